@@ -1,0 +1,8 @@
+namespace Game
+{
+    public interface IEmojiRelation
+    {
+        EmojiItem[] GetRelatedEmojiItems(int emojiId);
+
+    }
+}

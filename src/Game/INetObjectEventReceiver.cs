@@ -1,0 +1,10 @@
+namespace Game
+{
+    /// <summary>
+    /// Receives serialized events addressed to one networked object.
+    /// </summary>
+    public interface INetObjectEventReceiver
+    {
+        void ApplyEvent(byte[] data);
+    }
+}

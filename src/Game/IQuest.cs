@@ -1,0 +1,10 @@
+namespace Game
+{
+    /// <summary>
+    /// Base quest contract.
+    /// </summary>
+    public interface IQuest
+    {
+        void Init();
+    }
+}

@@ -1,0 +1,13 @@
+namespace Game
+{
+    /// <summary>
+    /// Mission categories.
+    /// </summary>
+    public enum MissionTypes
+    {
+        Campaign,
+        Quest,
+        Bosses,
+        Main
+    }
+}

@@ -1,0 +1,10 @@
+namespace Game
+{
+    /// <summary>
+    /// Multipliers for reward amounts.
+    /// </summary>
+    public enum ResourceRewardEffectorTypes
+    {
+        Double, Triple, Half
+    }
+}

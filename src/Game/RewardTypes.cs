@@ -1,0 +1,10 @@
+namespace Game
+{
+    /// <summary>
+    /// Reward kinds.
+    /// </summary>
+    public enum RewardTypes
+    {
+        ResourceReward
+    }
+}
