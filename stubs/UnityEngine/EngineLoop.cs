@@ -1,0 +1,495 @@
+// Stand-in for the Unity engine's player loop, Time, coroutines and yield instructions. EngineLoop is
+// the stand-in's own API: the host calls Step (or Run) the way the engine ticks frames.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class EngineLoop
+    {
+        private static readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
+        private static readonly List<(Object obj, float time)> _destroyQueue = new List<(Object, float)>();
+        private static volatile bool _quitRequested;
+
+        /// <summary>Runs each frame after the scripts' Update (stand-ins that tick with the engine hook in here).</summary>
+        public static event Action Ticked;
+
+        /// <summary>Runs each frame after LateUpdate.</summary>
+        public static event Action LateTicked;
+
+        public static bool QuitRequested => _quitRequested;
+
+        /// <summary>Queues an action to run on the loop's thread at the start of the next frame.</summary>
+        public static void Post(Action action) => _posted.Enqueue(action);
+
+        internal static void ScheduleDestroy(Object obj, float delay)
+        {
+            if (delay <= 0f)
+                obj._destroyPending = true;
+            _destroyQueue.Add((obj, Time.time + Math.Max(0f, delay)));
+        }
+
+        /// <summary>One frame: posted actions, scene loads, Start, Update, coroutines and invokes, LateUpdate, end of frame, destruction.</summary>
+        public static void Step(float deltaTime)
+        {
+            Time.Advance(deltaTime);
+            while (_posted.TryDequeue(out Action action))
+                Guard(action);
+            SceneManager.ProcessPendingLoads();
+
+            List<Component> components = World.AllComponents();
+            foreach (Component c in components)
+            {
+                if (c is MonoBehaviour mb && mb._awoken && !mb._started && !mb._destroyed && mb.isActiveAndEnabled)
+                {
+                    mb._started = true;
+                    if (Lifecycle.Call(mb, "Start") is IEnumerator routine && !mb._destroyed && mb.gameObject.activeInHierarchy)
+                        Coroutines.Start(mb, routine);
+                }
+            }
+            RunMessage(components, "Update");
+            Coroutines.Tick(false);
+            Ticked?.Invoke();
+            RunMessage(components, "LateUpdate");
+            LateTicked?.Invoke();
+            Coroutines.Tick(true);
+            ProcessDestroys();
+        }
+
+        private static void RunMessage(List<Component> components, string message)
+        {
+            foreach (Component c in components)
+            {
+                if (c is MonoBehaviour mb && mb._started && !mb._destroyed && mb.isActiveAndEnabled && Lifecycle.Find(mb.GetType(), message) != null)
+                    Lifecycle.Call(mb, message);
+            }
+        }
+
+        private static void ProcessDestroys()
+        {
+            float now = Time.time;
+            List<(Object obj, float time)> due = _destroyQueue.Where(d => d.time <= now).ToList();
+            _destroyQueue.RemoveAll(d => d.time <= now);
+            foreach ((Object obj, float _) in due)
+                World.DestroyNow(obj);
+        }
+
+        /// <summary>Runs frames in real time at Application.targetFrameRate (60 when unset) until Quit or until keepRunning says no.</summary>
+        public static void Run(Func<bool> keepRunning = null)
+        {
+            var clock = Stopwatch.StartNew();
+            double last = clock.Elapsed.TotalSeconds;
+            while (!_quitRequested && (keepRunning == null || keepRunning()))
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                Step((float)(now - last));
+                last = now;
+                int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
+                double wait = 1.0 / fps - (clock.Elapsed.TotalSeconds - now);
+                if (wait > 0)
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+            }
+            if (_quitRequested)
+                Lifecycle.SendToAll("OnApplicationQuit", null);
+        }
+
+        /// <summary>Runs frames of the given length until the condition holds or the timeout (in game seconds) passes.</summary>
+        public static bool RunUntil(Func<bool> condition, float timeoutSeconds, float frame = 1f / 30f)
+        {
+            float end = Time.time + timeoutSeconds;
+            while (!condition())
+            {
+                if (Time.time >= end)
+                    return false;
+                Step(frame);
+            }
+            return true;
+        }
+
+        internal static void RequestQuit() => _quitRequested = true;
+
+        /// <summary>Sends a Unity application message (OnApplicationPause, OnApplicationFocus, OnApplicationQuit) to every active script.</summary>
+        public static void SendApplicationMessage(string message, object arg = null) => Lifecycle.SendToAll(message, arg);
+
+        /// <summary>Destroys every object and resets the clock: a fresh engine for the next run in the same process.</summary>
+        public static void Reset()
+        {
+            Coroutines.Clear();
+            _destroyQueue.Clear();
+            while (_posted.TryDequeue(out _)) { }
+            World.Clear();
+            SceneManager.Reset();
+            Time.Reset();
+            Ticked = null;
+            LateTicked = null;
+            _quitRequested = false;
+        }
+
+        internal static void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+    }
+
+    public static class Time
+    {
+        private static readonly Stopwatch _real = Stopwatch.StartNew();
+        private static float _levelLoadTime;
+
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float smoothDeltaTime => deltaTime;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+        public static float realtimeSinceStartup => (float)_real.Elapsed.TotalSeconds;
+        public static float timeSinceLevelLoad => time - _levelLoadTime;
+
+        internal static void Advance(float dt)
+        {
+            unscaledDeltaTime = dt;
+            unscaledTime += dt;
+            deltaTime = dt * timeScale;
+            time += deltaTime;
+            frameCount++;
+        }
+
+        internal static void MarkLevelLoad() => _levelLoadTime = time;
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+            frameCount = 0;
+            timeScale = 1f;
+            _levelLoadTime = 0f;
+        }
+    }
+
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal MonoBehaviour Owner;
+        internal IEnumerator Root;
+        internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
+        internal object Waiting;
+        internal float ResumeAt;
+        internal int YieldFrame;
+        internal bool Done;
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float Seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            Seconds = seconds;
+        }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private readonly float _until;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            _until = Time.realtimeSinceStartup + time;
+        }
+
+        public override bool keepWaiting => Time.realtimeSinceStartup < _until;
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current => null;
+
+        public bool MoveNext() => keepWaiting;
+
+        public virtual void Reset() { }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => !_predicate();
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitWhile(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => _predicate();
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        private bool _isDone;
+        private Action<AsyncOperation> _completed;
+
+        public bool isDone => _isDone;
+
+        public virtual float progress => _isDone ? 1f : 0f;
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public int priority { get; set; }
+
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (_isDone)
+                    value(this);
+                else
+                    _completed += value;
+            }
+            remove => _completed -= value;
+        }
+
+        /// <summary>Marks the operation done (stand-in API for whatever runs it) and calls completed.</summary>
+        public void Complete()
+        {
+            if (_isDone)
+                return;
+            _isDone = true;
+            _completed?.Invoke(this);
+        }
+    }
+
+    /// <summary>Runs coroutines and Invoke calls the way Unity's scheduler does.</summary>
+    internal static class Coroutines
+    {
+        private static readonly List<Coroutine> _running = new List<Coroutine>();
+        private static readonly List<Invocation> _invokes = new List<Invocation>();
+
+        private sealed class Invocation
+        {
+            public MonoBehaviour Owner;
+            public string Method;
+            public float At;
+            public float Repeat;
+            public bool Cancelled;
+        }
+
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
+        {
+            if (routine == null)
+                return null;
+            var co = new Coroutine { Owner = owner, Root = routine };
+            co.Stack.Push(routine);
+            _running.Add(co);
+            Advance(co);
+            return co;
+        }
+
+        internal static void Stop(Coroutine co)
+        {
+            if (co == null)
+                return;
+            Finish(co);
+        }
+
+        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
+        {
+            foreach (Coroutine co in _running.Where(c => c.Owner == (object)owner && ReferenceEquals(c.Root, routine)).ToList())
+                Finish(co);
+        }
+
+        internal static void StopAll(MonoBehaviour owner)
+        {
+            foreach (Coroutine co in _running.Where(c => ReferenceEquals(c.Owner, owner)).ToList())
+                Finish(co);
+        }
+
+        private static void Finish(Coroutine co)
+        {
+            co.Done = true;
+            co.Stack.Clear();
+            _running.Remove(co);
+        }
+
+        internal static void Clear()
+        {
+            _running.Clear();
+            _invokes.Clear();
+        }
+
+        /// <summary>Resumes what waits on this frame: after Update (endOfFrame false) or at the frame's end (true).</summary>
+        internal static void Tick(bool endOfFrame)
+        {
+            foreach (Coroutine co in _running.ToList())
+            {
+                if (co.Done)
+                    continue;
+                if (co.Owner._destroyed || !co.Owner.gameObject.activeInHierarchy)
+                {
+                    Finish(co);
+                    continue;
+                }
+                if (Ready(co, endOfFrame))
+                {
+                    co.Waiting = null;
+                    Advance(co);
+                }
+            }
+            if (!endOfFrame)
+                RunInvokes();
+        }
+
+        private static bool Ready(Coroutine co, bool endOfFrame)
+        {
+            switch (co.Waiting)
+            {
+                case WaitForEndOfFrame _:
+                    return endOfFrame;
+                case WaitForSeconds _:
+                    return !endOfFrame && Time.time >= co.ResumeAt;
+                case Coroutine nested:
+                    return !endOfFrame && nested.Done;
+                case CustomYieldInstruction custom:
+                    return !endOfFrame && !custom.keepWaiting;
+                case AsyncOperation op:
+                    return !endOfFrame && op.isDone;
+                default:
+                    return !endOfFrame && Time.frameCount > co.YieldFrame;
+            }
+        }
+
+        private static void Advance(Coroutine co)
+        {
+            while (co.Stack.Count > 0)
+            {
+                IEnumerator top = co.Stack.Peek();
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    Finish(co);
+                    return;
+                }
+                if (co.Done)
+                    return;
+                if (!moved)
+                {
+                    co.Stack.Pop();
+                    continue;
+                }
+                object current = top.Current;
+                if (current is IEnumerator nested && !(current is CustomYieldInstruction))
+                {
+                    co.Stack.Push(nested);
+                    continue;
+                }
+                co.Waiting = current ?? NextFrame.Instance;
+                co.YieldFrame = Time.frameCount;
+                if (current is WaitForSeconds wait)
+                    co.ResumeAt = Time.time + wait.Seconds;
+                return;
+            }
+            Finish(co);
+            foreach (Coroutine waiter in _running.Where(w => ReferenceEquals(w.Waiting, co)).ToList())
+            {
+                waiter.Waiting = null;
+                Advance(waiter);
+            }
+        }
+
+        private sealed class NextFrame
+        {
+            public static readonly NextFrame Instance = new NextFrame();
+        }
+
+        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+        {
+            _invokes.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time, Repeat = repeat });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        {
+            foreach (Invocation i in _invokes.Where(i => ReferenceEquals(i.Owner, owner) && (method == null || i.Method == method)))
+                i.Cancelled = true;
+            _invokes.RemoveAll(i => i.Cancelled);
+        }
+
+        internal static bool IsInvoking(MonoBehaviour owner, string method) => _invokes.Any(i => ReferenceEquals(i.Owner, owner) && i.Method == method && !i.Cancelled);
+
+        private static void RunInvokes()
+        {
+            foreach (Invocation i in _invokes.Where(i => i.At <= Time.time).ToList())
+            {
+                if (i.Cancelled)
+                    continue;
+                if (i.Owner._destroyed)
+                {
+                    i.Cancelled = true;
+                    continue;
+                }
+                if (i.Repeat > 0f)
+                    i.At += i.Repeat;
+                else
+                    i.Cancelled = true;
+                if (!i.Owner.gameObject.activeInHierarchy)
+                    continue;
+                MethodInfo m = i.Owner.GetType().GetMethod(i.Method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (m == null)
+                {
+                    Debug.LogError("Trying to Invoke method: " + i.Owner.GetType().Name + "." + i.Method + " couldn't be called.");
+                    continue;
+                }
+                try
+                {
+                    m.Invoke(i.Owner, null);
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException ?? e);
+                }
+            }
+            _invokes.RemoveAll(i => i.Cancelled);
+        }
+    }
+}
