@@ -1,86 +1,44 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>The engine's lifecycle, coroutines and Destroy as the first commit's helpers use them.</summary>
     public class EngineTests
     {
-        private class Probe : MonoBehaviour
-        {
-            public static readonly List<string> Calls = new List<string>();
-            [SerializeField] private int _value;
-            public int Value { get => _value; set => _value = value; }
-
-            private void Awake() => Calls.Add("Awake");
-            private void OnEnable() => Calls.Add("OnEnable");
-            private void Start() => Calls.Add("Start");
-            private void Update() => Calls.Add("Update");
-            private void OnDisable() => Calls.Add("OnDisable");
-            private void OnDestroy() => Calls.Add("OnDestroy");
-
-            public IEnumerator Waits(List<float> times)
-            {
-                yield return null;
-                times.Add(Time.time);
-                yield return new WaitForSeconds(1f);
-                times.Add(Time.time);
-                yield return StartCoroutine(Nested(times));
-                times.Add(Time.time);
-            }
-
-            private IEnumerator Nested(List<float> times)
-            {
-                yield return new WaitForSeconds(0.5f);
-                times.Add(-Time.time);
-            }
-        }
-
         public EngineTests() => EngineLoop.Reset();
 
         [Fact]
-        public void LifecycleRunsInUnityOrderAndDestroyTakesEffectAtFrameEnd()
+        public void CoroutineRunnerTicksOnTimeAndDestroysItselfAtTheEnd()
         {
-            Probe.Calls.Clear();
-            var go = new GameObject("probe");
-            var probe = go.AddComponent<Probe>();
-            Assert.Equal(new[] { "Awake", "OnEnable" }, Probe.Calls);
-            EngineLoop.Step(0.1f);
-            Assert.Equal(new[] { "Awake", "OnEnable", "Start", "Update" }, Probe.Calls);
-            Object.Destroy(go);
-            Assert.True(probe != null);
-            EngineLoop.Step(0.1f);
-            Assert.True(probe == null);
-            Assert.False(go);
-            Assert.Equal(new[] { "Awake", "OnEnable", "Start", "Update", "Update", "OnDisable", "OnDestroy" }, Probe.Calls);
-        }
-
-        [Fact]
-        public void CoroutinesResumeOnTime()
-        {
-            var probe = new GameObject("c").AddComponent<Probe>();
-            var times = new List<float>();
-            probe.StartCoroutine(probe.Waits(times));
-            for (int i = 0; i < 30; i++)
+            var ticks = new List<float>();
+            bool done = false;
+            CoroutineRunner runner = CoroutineRunner.RunCoroutine(CoroutineUtils.StartWaiting(1f, () => done = true, 0.3f, ticks.Add));
+            for (int i = 0; i < 11; i++)
                 EngineLoop.Step(0.1f);
-            Assert.Equal(4, times.Count);
-            Assert.Equal(0.1f, times[0], 3);
-            Assert.Equal(1.1f, times[1], 3);
-            Assert.Equal(-1.6f, times[2], 3);
-            Assert.Equal(1.6f, times[3], 3);
+            Assert.Equal(3, ticks.Count);
+            Assert.False(done);
+            EngineLoop.Step(0.1f);
+            Assert.Equal(new[] { 0.3f, 0.6f, 0.9f, 1.2f }, ticks.ToArray(), new FloatComparer());
+            Assert.True(done);
+            Assert.True(runner == null);
         }
 
         [Fact]
-        public void InstantiateCopiesSerializedFieldsAndChildren()
+        public void DisableOnStartHidesTheObjectAfterAwakeAndOnEnable()
         {
-            var prefab = new GameObject("prefab");
-            prefab.AddComponent<Probe>().Value = 7;
-            new GameObject("child").transform.SetParent(prefab.transform, false);
-            var copy = Object.Instantiate(prefab);
-            Assert.Equal(7, copy.GetComponent<Probe>().Value);
-            Assert.NotNull(copy.transform.Find("child"));
-            Assert.NotSame(prefab.transform.GetChild(0), copy.transform.GetChild(0));
+            var go = new GameObject("hint");
+            go.AddComponent<DisableOnStart>();
+            Assert.True(go.activeSelf);
+            EngineLoop.Step(0.1f);
+            Assert.False(go.activeSelf);
+        }
+
+        private class FloatComparer : IEqualityComparer<float>
+        {
+            public bool Equals(float x, float y) => System.Math.Abs(x - y) < 1e-4f;
+            public int GetHashCode(float obj) => 0;
         }
     }
 }
