@@ -338,7 +338,7 @@ public class CharacterCustomizeUIController : MonoBehaviour
 
         DialogBoxModel.ShowDialog(LocalizationManager.GetTranslation("DialogBoxNoResources/Title"), text, "",
             DialogBoxModel.Buttons.OkCancel,
-            onOkClick: (() => {
+            confirmAction: (() => {
                 BuyNameProcess();
             }));
     }
@@ -393,7 +393,7 @@ public class CharacterCustomizeUIController : MonoBehaviour
             
             DialogBoxModel.ShowDialog(LocalizationManager.GetTranslation("DialogBoxNoResources/Title"), LocalizationManager.GetTranslation("DialogBoxNoResources/Content"),
                         "", DialogBoxModel.Buttons.OkCancel,
-                        onOkClick: (() => {
+                        confirmAction: (() => {
                             HallModel hallModel = ModelManager.Instance.GetModel<HallModel>();
                             // The out byte is read as a CurrencyTypes value. A type not named in
                             // the switch makes OK do nothing.
@@ -419,7 +419,7 @@ public class CharacterCustomizeUIController : MonoBehaviour
                                     else {
                                         DialogBoxModel.ShowDialog(LocalizationManager.GetTranslation("DialogBoxNoResources/Title"), LocalizationManager.GetTranslation("DialogBoxNoResources/Content_Likes"),
                                         "", DialogBoxModel.Buttons.OkCancel,
-                                        onOkClick: (() => {
+                                        confirmAction: (() => {
                                             
                                         }));
                                     }

@@ -14,7 +14,13 @@ public class DialogBoxModel : EVLAVIK.DictionaryModel
         Confirm = 2,
         Cancel = 4,
         Custom = 5,
-        All = 7
+        All = 7,
+        // Callers pass the OK / Yes handler as confirmAction: OK is the confirm button, Cancel / No the cancel button.
+        OK = Confirm,
+        Ok = Confirm,
+        OkCancel = Confirm | Cancel,
+        YesNo = Confirm | Cancel,
+        YES_NO = Confirm | Cancel
     }
 
     public event Action closeAction;

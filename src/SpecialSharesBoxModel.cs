@@ -1,4 +1,3 @@
-using Extensions;
 using Game;
 using UnityEngine;
 using EVLAVIK;
@@ -86,7 +85,7 @@ public class SpecialSharesBoxModel : DictionaryModel
     public void Buy()
     {
         var _player = _services.GetService<IPlayer>();
-        PlayerProfile _profile = _services.GetService<IClientManager>().GetPlayerProfile(_player.NetId);
+        PlayerProfile _profile = (PlayerProfile)_services.GetService<IClientManager>().GetPlayerProfile(_player.NetId);
         ResourcesModel _inventoryManager = _profile.Inventory;
 
         // An empty product name marks an offer with no store purchase; it is sent straight to the
