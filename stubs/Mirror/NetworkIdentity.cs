@@ -1,8 +1,9 @@
 // Stand-in for Mirror's NetworkIdentity and NetworkBehaviour: the network id, the side flags and the
 // owner's connection of a spawned object, and the table of spawned objects by id. A prefab's asset
-// id is its name: a clone takes it from "Name(Clone)" when it wakes, and clients find the prefab to
+// id is its name: a clone takes it from "Name(Clone)" when it wakes or is spawned, and clients find the prefab to
 // spawn by that name among NetworkManager.spawnPrefabs.
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Mirror
@@ -11,21 +12,30 @@ namespace Mirror
     {
         public static Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
 
+        // The runtime state is kept beside the component, not in its fields, so Instantiate (which
+        // copies a component's fields) gives a clone a fresh identity, as in Unity.
+        private static readonly ConditionalWeakTable<NetworkIdentity, State> _states = new ConditionalWeakTable<NetworkIdentity, State>();
+
         internal string assetId;
-        internal bool sceneObject;
 
-        public uint netId { get; internal set; }
+        private State Runtime => _states.GetValue(this, _ => new State());
 
-        public bool isServer { get; internal set; }
+        public uint netId { get => Runtime.netId; internal set => Runtime.netId = value; }
 
-        public bool isClient { get; internal set; }
+        public bool isServer { get => Runtime.isServer; internal set => Runtime.isServer = value; }
 
-        public bool isLocalPlayer { get; internal set; }
+        public bool isClient { get => Runtime.isClient; internal set => Runtime.isClient = value; }
+
+        public bool isLocalPlayer { get => Runtime.isLocalPlayer; internal set => Runtime.isLocalPlayer = value; }
 
         /// <summary>On the server, the connection of the client that owns this object.</summary>
-        public NetworkConnection connectionToClient { get; internal set; }
+        public NetworkConnection connectionToClient { get => Runtime.connectionToClient; internal set => Runtime.connectionToClient = value; }
 
-        private void Awake()
+        internal bool sceneObject { get => Runtime.sceneObject; set => Runtime.sceneObject = value; }
+
+        private void Awake() => TakeAssetId();
+
+        private void TakeAssetId()
         {
             if (string.IsNullOrEmpty(assetId))
                 assetId = name.Replace("(Clone)", "");
@@ -45,6 +55,7 @@ namespace Mirror
         internal static NetworkIdentity Of(GameObject obj)
         {
             NetworkIdentity identity = obj.GetComponent<NetworkIdentity>() ?? obj.AddComponent<NetworkIdentity>();
+            identity.TakeAssetId();
             foreach (NetworkBehaviour behaviour in obj.GetComponents<NetworkBehaviour>())
                 behaviour._identity = identity;
             return identity;
@@ -65,6 +76,16 @@ namespace Mirror
                 spawned[netId] = this;
             foreach (NetworkBehaviour behaviour in GetComponents<NetworkBehaviour>())
                 EngineLoop.Guard(behaviour.OnStartClient);
+        }
+
+        private class State
+        {
+            public uint netId;
+            public bool isServer;
+            public bool isClient;
+            public bool isLocalPlayer;
+            public NetworkConnection connectionToClient;
+            public bool sceneObject;
         }
     }
 
