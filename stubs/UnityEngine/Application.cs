@@ -28,6 +28,7 @@ namespace UnityEngine
             _dataPath = Path.GetFullPath(dataPath);
             _persistentDataPath = Path.GetFullPath(persistentDataPath);
             Directory.CreateDirectory(_persistentDataPath);
+            PlayerPrefs.Unload();
         }
 
         public static string dataPath => _dataPath;

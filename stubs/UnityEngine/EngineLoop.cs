@@ -118,13 +118,15 @@ namespace UnityEngine
         /// <summary>Sends a Unity application message (OnApplicationPause, OnApplicationFocus, OnApplicationQuit) to every active script.</summary>
         public static void SendApplicationMessage(string message, object arg = null) => Lifecycle.SendToAll(message, arg);
 
-        /// <summary>Destroys every object and resets the clock: a fresh engine for the next run in the same process.</summary>
+        /// <summary>Destroys every object, forgets the registered assets and the PlayerPrefs read, resets the clock: a fresh engine for the next run in the same process.</summary>
         public static void Reset()
         {
             Coroutines.Clear();
             _destroyQueue.Clear();
             while (_posted.TryDequeue(out _)) { }
             World.Clear();
+            Resources.Clear();
+            PlayerPrefs.Unload();
             SceneManager.Reset();
             Time.Reset();
             Ticked = null;
@@ -268,7 +270,9 @@ namespace UnityEngine
 
         public bool isDone => _isDone;
 
-        public virtual float progress => _isDone ? 1f : 0f;
+        internal float Progress;
+
+        public virtual float progress => _isDone ? 1f : Progress;
 
         public bool allowSceneActivation { get; set; } = true;
 

@@ -639,6 +639,14 @@ namespace UnityEngine
 
         internal static void RegisterAsset(ScriptableObject so) => _assets.Add(so);
 
+        /// <summary>Takes a hierarchy out of the running scenes (a registered prefab).</summary>
+        internal static void Unregister(GameObject go)
+        {
+            _gameObjects.Remove(go);
+            foreach (Transform child in go.transform)
+                Unregister(child.gameObject);
+        }
+
         internal static IEnumerable<GameObject> GameObjects() => _gameObjects.Where(g => !g._destroyed).ToList();
 
         internal static IEnumerable<GameObject> Roots() => GameObjects().Where(g => g.transform.parent == null);

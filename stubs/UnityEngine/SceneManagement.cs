@@ -147,6 +147,13 @@ namespace UnityEngine.SceneManagement
             _pending.Clear();
             foreach ((string name, LoadSceneMode mode, AsyncOperation op) in pending)
             {
+                if (op != null && !op.allowSceneActivation)
+                {
+                    // Unity holds a load at 90% until the script lets the scene activate.
+                    op.Progress = 0.9f;
+                    _pending.Add((name, mode, op));
+                    continue;
+                }
                 if (!_builders.TryGetValue(name, out Action builder))
                 {
                     op?.Complete();
@@ -204,15 +211,4 @@ namespace UnityEngine.SceneManagement
             sceneUnloaded = null;
         }
     }
-}
-
-namespace UnityEngine.Events
-{
-    public delegate void UnityAction();
-
-    public delegate void UnityAction<T0>(T0 arg0);
-
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 }
