@@ -46,6 +46,7 @@ namespace UnityEngine.Profiling.Memory.Experimental
                     "reservedBytes: " + Profiler.GetTotalReservedMemoryLong(),
                     "gcCollections: " + string.Join(",", Enumerable.Range(0, GC.MaxGeneration + 1).Select(GC.CollectionCount))
                 }.Concat(Resources.FindObjectsOfTypeAll<Object>().GroupBy(o => o.GetType().FullName).OrderBy(g => g.Key).Select(g => g.Key + ": " + g.Count()));
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
                 File.WriteAllLines(path, lines);
                 ok = true;
             }
