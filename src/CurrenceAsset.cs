@@ -121,9 +121,28 @@ public class Currency : ScriptableObject, IStoreItem
 /// </summary>
 [Serializable]
 [CreateAssetMenu(menuName = "CurrencyDatabase", fileName = "CurrencyDatabase Data")]
-public class CurrencyDatabase : ScriptableObject
+public class CurrencyDatabase : ScriptableObject, ICurrencyManager
 {
     public List<Currency> currencys;
+
+    private IServices _services;
+
+    void ICurrencyManager.Init(IServices services)
+    {
+        _services = services;
+    }
+
+    bool ICurrencyManager.IsInitialized => _services != null;
+
+    /// <summary>
+    /// Maps a currency id to its type number; an id that is not a currency gives -1, so inventory
+    /// lookups by emoji or equipment id match no currency.
+    /// </summary>
+    int ICurrencyManager.GetCurrencyTypes(int id)
+    {
+        var currency = currencys.FirstOrDefault(o => o.Id == id);
+        return currency != null ? (int)currency.CurrencyType : -1;
+    }
 
     /// <summary>
     /// The name match uses string ==, so it is ordinal and case-sensitive. First throws

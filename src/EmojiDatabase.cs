@@ -5,15 +5,26 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Game;
-using LoginState;
-using Networking;
 [Serializable]
 [CreateAssetMenu(menuName = "EmojiDatabase", fileName = "EmojiDatabase Data")]
-public class EmojiDatabase : ScriptableObject
+public class EmojiDatabase : ScriptableObject, IEmojiManager
 {
     public List<EmojiItem> emojis;
     public EmojiItem LikeId;
     public EmojiItem DisLikeId;
+
+    private IServices _services;
+
+    void IEmojiManager.Init(IServices services)
+    {
+        _services = services;
+    }
+
+    bool IEmojiManager.IsInitialized => _services != null;
+
+    bool IEmojiManager.IsLike(int id) => LikeId != null && LikeId.Id == id;
+
+    int IEmojiManager.AllCount() => emojis.Count;
   
     /// <summary>
     /// First throws when no emoji has this id, unlike the FirstOrDefault lookups in SharesItems.

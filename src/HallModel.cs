@@ -9,7 +9,6 @@ using Game;
 using System.Globalization;
 using UnityEngine.Purchasing;
 using I2.Loc;
-using Lean.Common;
 using DG.Tweening;
 
 /// <summary>

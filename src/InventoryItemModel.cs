@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using EVLAVIK;
-using IntEnum;
 using Game;
 using Barebones.Networking;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using EVLAVIK;
 using DG.Tweening;
-using IntEnum;
 using Game;
 
 /// <summary>

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using EVLAVIK;
-using IntEnum;
 using Game;
 using Barebones.Networking;
 using Mirror;

@@ -1,6 +1,5 @@
 using Barebones.MasterServer;
 using Barebones.Networking;
-using Stores;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

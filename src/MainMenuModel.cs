@@ -2,7 +2,6 @@ using Barebones.MasterServer;
 using I2.Loc;
 using UnityEngine;
 using EVLAVIK;
-using IntEnum;
 using Game;
 
 /// <summary>

@@ -4,7 +4,6 @@ using I2.Loc;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using EVLAVIK;
-using IntEnum;
 using Game;
 
 public class MainMenuOptionsModel : DictionaryModel

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Shapes;
 using Game;
 using DG.Tweening;
 

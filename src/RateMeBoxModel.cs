@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using EVLAVIK;
 using System;
-using Mirage;
 using Game;
 
 /// <summary>

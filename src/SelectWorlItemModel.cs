@@ -1,6 +1,5 @@
 using EVLAVIK;
 using Game;
-using Mirage;
 using I2.Loc;
 using UnityEngine;
 

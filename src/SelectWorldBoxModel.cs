@@ -1,4 +1,3 @@
-using Mirage;
 using Game;
 using UnityEngine;
 using EVLAVIK;

@@ -224,7 +224,7 @@ public class SharesItems : ScriptableObject
 
         string json = JsonUtility.ToJson(database);
 
-        File.WriteAllText(Path.Combine(Application.streamingAssetsPath, "SharesDatabase.json"), json);
+        File.WriteAllText(System.IO.Path.Combine(Application.streamingAssetsPath, "SharesDatabase.json"), json);
         Debug.Log(json);
     }
     [ContextMenu("LoadFromFile SharesDatabase.json")]
@@ -234,7 +234,7 @@ public class SharesItems : ScriptableObject
 
         // Throws if the file is missing. Nothing has been cleared at that point, because parsing
         // happens after the read.
-        string data = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "SharesDatabase.json"));
+        string data = File.ReadAllText(System.IO.Path.Combine(Application.streamingAssetsPath, "SharesDatabase.json"));
 
         LoadDataServer(data);
     }

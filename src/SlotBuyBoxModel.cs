@@ -1,6 +1,5 @@
 using Game;
 using I2.Loc;
-using Mirage;
 using UnityEngine;
 using EVLAVIK;
 

@@ -1,4 +1,3 @@
-using Extensions;
 using Game;
 using UnityEngine;
 using EVLAVIK;

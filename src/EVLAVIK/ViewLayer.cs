@@ -1,5 +1,4 @@
 using System;
-using LS;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

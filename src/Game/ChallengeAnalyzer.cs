@@ -5,6 +5,8 @@ namespace Game
 {
 	public interface IChallengeAnalyzer
 	{
+		void Init(IChallengeManager challengeManager, IPlayerActionsManager playerActionsManager, ChallengeTypes challengeType, ChallengeData data);
+
 		bool IsFull { get; }
 		List<IPlayer> CompletePlayers { get; }
 

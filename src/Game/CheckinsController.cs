@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using EVLAVIK;
-using EVLAVIK.Events;
-
 namespace Game
 {
     /// <summary>

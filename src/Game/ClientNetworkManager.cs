@@ -1,8 +1,6 @@
 using System;
 using Mirror;
 using EVLAVIK;
-using BarebonesLogger;
-using ChunkSystem;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.SceneManagement;
@@ -184,7 +182,7 @@ namespace Game
             _services.AddService<IClientBotsManager>(_clientBotsManagerManagerHolder.GetComponent<IClientBotsManager>());
             _services.AddService<ITutorialManager>(_tutorialControllerHolder.GetComponent<ITutorialManager>());
             _services.AddService<IRewardVideoManager>(_rewardVideoControllerHolder.GetComponent<IRewardVideoManager>());
-            _services.AddService<ChunkSystem.IIndicatorTargetManager>(_indicatorTargetManager.GetComponent<ChunkSystem.IIndicatorTargetManager>());
+            _services.AddService<IIndicatorTargetManager>(_indicatorTargetManager.GetComponent<IIndicatorTargetManager>());
 
             // The chat manager is a plain object rather than a component, and it takes the
             // container while the services after it are not yet added.
@@ -210,7 +208,7 @@ namespace Game
             _services.GetService<IRewardVideoManager>().Init(_services);
             _services.GetService<IBotSettingsPool>().Init(_services);
             _services.GetService<IClientMissionsManager>().Init(_services);
-            _services.GetService<ChunkSystem.IIndicatorTargetManager>().Init(_services);
+            _services.GetService<IIndicatorTargetManager>().Init(_services);
 
             // The resource loader is added after the group above has finished Init, so none of
             // those managers can find it during their own Init.

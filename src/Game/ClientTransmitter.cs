@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Core;
-using Dota;
 using Mirror;
 using MongoDB.Bson;
 

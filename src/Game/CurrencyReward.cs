@@ -1,6 +1,4 @@
 using System;
-using Bootstrap.Services;
-
 namespace Game
 {
 	/// <summary>

@@ -31,7 +31,7 @@ namespace Game
 
         void CharacterTeleport(uint netId, bool isBot, Vector2 postion, int idTeleport);
         void ActionObjectRequestData(int id);
-        void SendData(int dataType, byte[] data);
+        void SendData(int dataType, byte[] data = null);
         void OnRateMe(uint playerNetId, int rating);
 
         /// <summary>

@@ -1,4 +1,3 @@
-using App;
 using I2.Loc;
 using System.Linq;
 using UnityEngine;

@@ -1,15 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BarebonesLogger;
 using Barebones.MasterServer;
 using DG.Tweening;
 using MessagePack;
 using Mirror;
 using UnityEngine;
 using Game;
-using UniRx;
-
 namespace Game
 {
     /// <summary>

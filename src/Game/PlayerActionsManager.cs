@@ -210,12 +210,12 @@ namespace Game
             var isEquipmentChanged = false;
             switch (reward.RewardType)
             {
-                case RewardTypes.Resource:
+                case RewardTypes.ResourceReward:
                     var resourceReward = reward as ResourceReward;
                     for (var i = 0; i < resourceReward.RewardResources.Length; i++)
                     {
                         var resource = resourceReward.RewardResources[i];
-                        if (resource.ResourceType == GameResourceTypes.Currency)
+                        if (resource.ResourceType == GameResourceTypes.Сurrency)
                         {
                             var currencyResource = resource as CurrencyResource;
                             // Works on a copy so effectors never change the shared reward held in

@@ -7,7 +7,7 @@ namespace Game
     /// Keeps the equipped items and server account links for one player. Equipment setters also
     /// write property 1 of the server profile when one is attached.
     /// </summary>
-    public class PlayerProfile : IPlayerProfile
+    public partial class PlayerProfile : IPlayerProfile
     {
         private int _playerPermanentId;
         private int _equipmentHeadId;

@@ -1,4 +1,3 @@
-using MongoDB.Driver.Builders;
 using UnityEngine;
 
 namespace Game

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IxraVan.Server.DAL.Models;
 using UnityEngine;
 
 namespace Game

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using IxraVan.Server.DAL.Models;
-using Unity.Entities;
 using UnityEngine;
 
 namespace Game

@@ -3,7 +3,7 @@ using System;
 namespace Game
 {
     /// <summary>
-    /// Factory for reward effectors; only the two resource effector types are supported.
+    /// Factory for reward effectors; only the resource effector types are supported.
     /// </summary>
     public class RewordEffectorCreator
     {
@@ -12,8 +12,9 @@ namespace Game
         {
             switch (resourceRewardEffectorType)
             {
-                case ResourceRewardEffectorTypes.Additional:
-                case ResourceRewardEffectorTypes.Multiplied:
+                case ResourceRewardEffectorTypes.Double:
+                case ResourceRewardEffectorTypes.Triple:
+                case ResourceRewardEffectorTypes.Half:
                     return new ResourceRewardEffector(resourceRewardEffectorType, endTime);
                 // Any other type throws instead of returning null.
                 default:

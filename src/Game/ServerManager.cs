@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using IxraVan.Server.DAL.Models;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 using UnityEngine;

@@ -5,7 +5,6 @@ using Barebones.MasterServer;
 using Barebones.Networking;
 using MessagePack;
 using Mirror;
-using Mirror.LLAPI;
 using UnityEngine;
 using UnityEngine.Profiling;
 using UnityEngine.SceneManagement;

@@ -10,8 +10,6 @@ using Mobcast.Coffee.AssetSystem;
 using I2.Loc;
 using TMPro;
 using EVLAVIK;
-using Game.Interfaces;
-
 namespace Game
 {
     /// <summary>
@@ -349,7 +347,7 @@ namespace Game
         {
             var needLoadFile = value;
 
-            string path = Path.Combine(Application.streamingAssetsPath, "SharesDatabase.json");
+            string path = System.IO.Path.Combine(Application.streamingAssetsPath, "SharesDatabase.json");
 
             long modified = new DateTimeOffset(File.GetLastWriteTime(path)).ToUnixTimeSeconds();
 

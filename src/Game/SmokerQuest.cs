@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using IxraVan.Server.DAL.Models;
 using MessagePack;
 using UnityEngine;
 

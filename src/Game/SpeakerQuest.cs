@@ -1,4 +1,3 @@
-using IxraVan.Server.DAL.Models;
 using MessagePack;
 using UnityEngine;
 

@@ -385,7 +385,7 @@ namespace Game
                 return result;
             }
 
-            if (type == GameResourceTypes.Currency)
+            if (type == GameResourceTypes.Сurrency)
             {
                 var storeItems = Data.ItemsConteiner[indexInStore].Items;
                 var itemContainer = Data.ItemsConteiner[indexInStore];

@@ -1,0 +1,7 @@
+/// <summary>
+/// Codes passed to IGameAnalytics.Error.
+/// </summary>
+public static class Errors
+{
+    public const int Loaded = 1;
+}

@@ -1,0 +1,17 @@
+namespace Game
+{
+    /// <summary>
+    /// Values run from 0 with no gaps and fit in a byte: CurrencySet and AddResourceController
+    /// walk them by index.
+    /// </summary>
+    public enum CurrencyTypes
+    {
+        Crystals,
+        Coins,
+        Like,
+        Diamond,
+        Dollar,
+        Gold,
+        MetaCoins
+    }
+}

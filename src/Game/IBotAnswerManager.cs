@@ -1,0 +1,7 @@
+namespace Game
+{
+    public interface IBotAnswerManager
+    {
+        void Init();
+    }
+}

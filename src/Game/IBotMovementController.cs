@@ -1,0 +1,8 @@
+namespace Game
+{
+    public interface IBotMovementController
+    {
+        float Speed { get; }
+        void TeleportRandom();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Game
+{
+    public interface IBotSendSmileMod
+    {
+        void ResetSendSmileTimer();
+    }
+}

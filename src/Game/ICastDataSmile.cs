@@ -1,0 +1,7 @@
+namespace Game
+{
+    public interface ICastDataSmile : ICastData
+    {
+        int SmileId { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Game
+{
+    /// <summary>
+    /// Client side of a quest object; takes the data its server side sends.
+    /// </summary>
+    public interface IClientActionObject
+    {
+        void ApplyData(byte[] data);
+    }
+}

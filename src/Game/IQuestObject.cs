@@ -1,0 +1,8 @@
+namespace Game
+{
+    public interface IQuestObject
+    {
+        int Id { get; }
+        void Init(IServices services);
+    }
+}
