@@ -17,7 +17,7 @@ namespace Game
         /// Optional arguments keep simple purchases short; equipment packs pass
         /// allIdItemEquipments, and mission purchases pass missionId.
         /// </summary>
-        void BuyItem(uint playerNetId, int storeId, int idItem, GameResourceTypes type, int indexInStore, int indexInShares, string inAppId, bool isPack, int[] allIdItemEquipments = null, int missionId = 0, StoreItemTypes storeType = StoreItemTypes.None);
+        void BuyItem(uint playerNetId, int storeId, int idItem, GameResourceTypes type, int indexInStore, int indexInShares, string inAppId = "", bool isPack = false, int[] allIdItemEquipments = null, int missionId = 0, StoreItemTypes storeType = StoreItemTypes.None);
         void SellItem(uint playerNetId, int idItem, bool isPack);
         void BotDataRequest(uint playerNetId, uint botNetId);
         void GetOtherPlayerSkins();

@@ -9,7 +9,7 @@ namespace Game
     public interface IPoolObject
     {
         void Init(IPool pool);
-        void Activate(object data);
+        void Activate(object data = null);
         PoolObjectTypes PoolObjectType { get; }
         GameObject ObjectRef { get; }
         Transform ObjectTransform { get; }

@@ -10,7 +10,7 @@ namespace Game
         void UpdateChallengeWindow(ChallengeDescription challengeDescription, object data);
         void ShowTutorialBox(int screen, bool showAllButton);
         void ShowRewardVideoBox(RewardData rewardData, RewardVideoDescription data);
-        void ShowChallengeWindow(bool show);
+        void ShowChallengeWindow(bool _active);
         void ShowMissionMoreInfo(MissionDescription missionDescription);
         void ShowLevelInfoRobot(int level);
         void ShowQuarterBonusBox();
