@@ -17,7 +17,7 @@ namespace Game
         /// Optional arguments keep simple purchases short; equipment packs pass
         /// allIdItemEquipments, and mission purchases pass missionId.
         /// </summary>
-        void BuyItem(uint playerNetId, int storeId, int idItem, GameResourceTypes type, int indexInStore, int indexInShares, string inAppId, bool isPack, int[] allIdItemEquipments = null, int missionId = 0, StoreItemTypes storeType = StoreItemTypes.None);
+        void BuyItem(uint playerNetId, int storeId, int idItem, GameResourceTypes type, int indexInStore, int indexInShares, string inAppId = "", bool isPack = false, int[] allIdItemEquipments = null, int missionId = 0, StoreItemTypes storeType = StoreItemTypes.None);
         void SellItem(uint playerNetId, int idItem, bool isPack);
         void BotDataRequest(uint playerNetId, uint botNetId);
         void GetOtherPlayerSkins();
@@ -31,7 +31,7 @@ namespace Game
 
         void CharacterTeleport(uint netId, bool isBot, Vector2 postion, int idTeleport);
         void ActionObjectRequestData(int id);
-        void SendData(int dataType, byte[] data);
+        void SendData(int dataType, byte[] data = null);
         void OnRateMe(uint playerNetId, int rating);
 
         /// <summary>
