@@ -418,8 +418,6 @@ namespace Barebones.Networking
     {
         bool IsConnected { get; }
 
-        IPeer Peer { get; }
-
         event Action Connected;
 
         event Action Disconnected;
@@ -449,8 +447,6 @@ namespace Barebones.Networking
         private ServerPeer _peer;
 
         public bool IsConnected { get; private set; }
-
-        public IPeer Peer => _peer;
 
         public event Action Connected;
 
@@ -554,7 +550,7 @@ namespace Barebones.Networking
         }
     }
 
-    /// <summary>Calls Update on the registered objects every frame.</summary>
+    /// <summary>Calls Update on the registered objects every frame, after the scripts' Update (EngineLoop.Ticked).</summary>
     public class BmUpdateRunner : MonoBehaviour
     {
         private static BmUpdateRunner _instance;
@@ -578,11 +574,13 @@ namespace Barebones.Networking
         {
             if (!_runnables.Contains(updatable))
                 _runnables.Add(updatable);
+            EngineLoop.Ticked -= Run;
+            EngineLoop.Ticked += Run;
         }
 
         public void Remove(IUpdatable updatable) => _runnables.Remove(updatable);
 
-        private void Update()
+        private void Run()
         {
             foreach (IUpdatable updatable in _runnables.ToArray())
             {

@@ -195,7 +195,7 @@ namespace Barebones.MasterServer
             process.Start();
             _processes[port] = process;
             task.SetStatus(SpawnStatus.StartingProcess);
-            Logs.Info("Spawned " + string.Join(" ", info.ArgumentList) + " (process " + process.Id + ")");
+            Logs.Info("Spawned " + info.FileName + " " + string.Join(" ", info.ArgumentList) + " (process " + process.Id + ")");
         }
 
         private static void AddArg(ProcessStartInfo info, string name, string value)

@@ -20,13 +20,10 @@ namespace CUDLR
         public CommandAttribute(string cmd, string help, bool runOnMainThread = true)
         {
             Command = cmd;
-            Help = help;
             RunOnMainThread = runOnMainThread;
         }
 
         public string Command { get; }
-
-        public string Help { get; }
 
         public bool RunOnMainThread { get; }
     }

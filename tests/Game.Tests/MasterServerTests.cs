@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Barebones.MasterServer;
+using Barebones.Networking;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The master server listening with the project's ServerSocketTelepathy, a client in the same process.</summary>
+    public class MasterServerTests : IDisposable
+    {
+        private readonly string _dataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "msf-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly int _port;
+
+        public MasterServerTests()
+        {
+            EngineLoop.Reset();
+            Application.Configure(_dataPath, _dataPath);
+            Msf.Advanced.ServerSocketFactory = () => new ServerSocketTelepathy();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            _port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
+
+        public void Dispose()
+        {
+            Msf.Connection.Disconnect();
+            EngineLoop.Reset();
+            Directory.Delete(_dataPath, true);
+        }
+
+        private GameObject StartMaster()
+        {
+            var master = new GameObject("Master");
+            var server = master.AddComponent<MasterServerBehaviour>();
+            server.MasterPort = _port;
+            master.AddComponent<AuthModule>();
+            master.AddComponent<ProfilesModule>().ProfileFactory = (username, peer) => new ObservableServerProfile(username, peer)
+            {
+                new ObservableString(0, ""),
+                new ObservableDictionaryInt(2, new Dictionary<int, int> { { 1, 100 } }),
+                new ObservableInt(5, 6)
+            };
+            PumpUntil(() => server.IsRunning);
+            Msf.Connection.Connect("127.0.0.1", _port);
+            PumpUntil(() => Msf.Connection.IsConnected);
+            return master;
+        }
+
+        private static void PumpUntil(Func<bool> done)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(10), "timed out");
+                EngineLoop.Step(0.02f);
+                Thread.Sleep(2);
+            }
+        }
+
+        private static T Wait<T>(Func<T> result) where T : class
+        {
+            PumpUntil(() => result() != null);
+            return result();
+        }
+
+        [Fact]
+        public void ClientRegistersAndLogsInAndIsLoggedOutWhenItLeaves()
+        {
+            var auth = StartMaster().GetComponent<AuthModule>();
+
+            // As MainScene does: an unknown account is registered, then logged in.
+            string error = null;
+            Msf.Client.Auth.LogIn("player1", "secret", (info, e) => error = e);
+            Assert.Equal("Couldn't find an account with this name", Wait(() => error));
+            string registered = null;
+            Msf.Client.Auth.Register(new Dictionary<string, string> { { "username", "player1" }, { "password", "secret" } }, (ok, e) => registered = ok + ":" + e);
+            Assert.Equal("True:", Wait(() => registered));
+            AccountInfoPacket account = null;
+            Msf.Client.Auth.LogIn("player1", "secret", (info, e) => account = info);
+
+            Assert.Equal("player1", Wait(() => account).Username);
+            Assert.True(Msf.Client.Auth.IsLoggedIn);
+            Assert.Same(auth.LoggedInUsers["player1"].Peer, auth.GetLoggedInUser("player1").Peer);
+            Msf.Connection.Disconnect();
+            PumpUntil(() => auth.LoggedInUsers.Count == 0);
+        }
+
+        [Fact]
+        public void ProfileChangedOnAZoneServerIsReadBackAfterTheMasterRestarts()
+        {
+            GameObject master = StartMaster();
+            ObservableServerProfile profile = FilledZoneProfile();
+            Assert.Equal(100, profile.GetProperty<ObservableDictionaryInt>(2).GetValue(1));
+            profile.GetProperty<ObservableDictionaryInt>(2).SetValue(1, 250);
+            profile.GetProperty<ObservableString>(0).Set("Ann");
+            PumpUntil(() => File.Exists(System.IO.Path.Combine(_dataPath, "profiles.json")));
+
+            UnityEngine.Object.Destroy(master);
+            Msf.Connection.Disconnect();
+            EngineLoop.Step(0.02f);
+            StartMaster();
+            profile = FilledZoneProfile();
+
+            Assert.Equal(250, profile.GetProperty<ObservableDictionaryInt>(2).GetValue(1));
+            Assert.Equal("Ann", profile.GetProperty<ObservableString>(0).Value);
+            Assert.Equal(6, profile.GetProperty<ObservableInt>(5).Value);
+        }
+
+        /// <summary>As ServerNetworkManager.OnPlayerJoined does: an empty profile filled from the master.</summary>
+        private static ObservableServerProfile FilledZoneProfile()
+        {
+            var profile = new ObservableServerProfile("player1")
+            {
+                new ObservableString(0, ""),
+                new ObservableDictionaryInt(2, new Dictionary<int, int>()),
+                new ObservableInt(5, 0)
+            };
+            string filled = null;
+            Msf.Server.Profiles.FillProfileValues(profile, (ok, e) => filled = ok + ":" + e);
+            Assert.Equal("True:", Wait(() => filled));
+            return profile;
+        }
+    }
+}
