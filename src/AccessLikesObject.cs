@@ -71,7 +71,7 @@ public class AccessLikesObject : MonoBehaviour
         if (_services.GetService<IPlayer>() != null)
         {
             int countLikes = (int) _services.GetService<IClientManager>()
-                .GetPlayerProfile(_services.GetService<IPlayer>().NetId).Inventory.GetCurrencyCount(Currency.Likes);
+                .GetPlayerProfile(_services.GetService<IPlayer>().NetId).Inventory.GetCurrencyCount((byte)CurrencyTypes.Like);
 
             if (accessLikes > 0 && countLikes < accessLikes)
             {

@@ -185,7 +185,7 @@ public class SlotMachineBoxModel : DictionaryModel
         SetWinIndex(bonusNum);
         _uiWindowsSpinDayBonus.spinWheel();
         InteractableButtonSpin = false;
-        if (timeBonusType == TimeBonusTypes.Hourly)
+        if (timeBonusType == TimeBonusTypes.Hour)
         {
             // Analytics send the slot price only when no free spins remain; a free spin is
             // reported with an empty price array.

@@ -42,7 +42,7 @@ namespace Game
                     // Only player characters with a live transform are targets. Bots and other
                     // network object types are skipped.
                     if (localPlayers[i] != null && localPlayers[i].CharacterTransform != null && 
-                        localPlayers[i].GetNetworkObjectType == NetworkObjectTypes.player)
+                        localPlayers[i].GetNetworkObjectType == NetworkObjectTypes.Player)
                     {
                         Vector2 targetPos = new Vector2(localPlayers[i].CharacterTransform.position.x, localPlayers[i].CharacterTransform.position.y);
                         Vector2 sourcePos = new Vector2(_characterView.GetSmilePivot.position.x, _characterView.GetSmilePivot.position.y);

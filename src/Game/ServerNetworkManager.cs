@@ -331,7 +331,7 @@ namespace Game
 	        // already set when it is used as the profile key.
 	        NetworkServer.AddPlayerForConnection(conn, instance);
 			
-	        var profile = new PlayerProfile(id,_services);
+	        IPlayerProfile profile = new PlayerProfile(id,_services);
 	        if (ProfileMsf != null)
 	        {
 		        profile.ProfileMsf = ProfileMsf;
