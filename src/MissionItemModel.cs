@@ -342,7 +342,7 @@ public class MissionItemModel : DictionaryModel
         // fails.
         byte carencyNoEnough;
         IPlayer player = _services.GetService<IPlayer>();
-        PlayerProfile profile = (PlayerProfile)_services.GetService<IClientManager>().GetPlayerProfile(player.NetId);
+        IPlayerProfile profile = _services.GetService<IClientManager>().GetPlayerProfile(player.NetId);
 
         if (profile.Inventory.СheckForCoins(missionDescription.SkipPrice, out carencyNoEnough))
         {

@@ -123,7 +123,7 @@ public class MissionMoreInfoBoxModel : DictionaryModel
     public void OnSkip()
     {
         IPlayer player = _services.GetService<IPlayer>();
-        PlayerProfile profile = (PlayerProfile)_services.GetService<IClientManager>().GetPlayerProfile(player.NetId);
+        IPlayerProfile profile = _services.GetService<IClientManager>().GetPlayerProfile(player.NetId);
 
         byte carencyNoEnough;
 
