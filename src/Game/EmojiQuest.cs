@@ -7,9 +7,10 @@ using UnityEngine;
 namespace Game
 {
     /// <summary>
-    /// Collect a number of one emoji, within _time seconds when that is above 0. Each accepted emoji
+    /// Collect _count of one emoji, within _time seconds when that is above 0. Each accepted emoji
     /// earns the instant reward; the player whose emoji completes the quest earns the finish
-    /// reward.
+    /// reward. A _count of 0 sets no target: the quest takes every one of its emoji and never
+    /// completes (the DJ's music quest, which DjQuest never starts).
     /// </summary>
     public class EmojiQuest : MonoBehaviour, IEmojiQuest
     {
@@ -83,7 +84,7 @@ namespace Game
             }
             _senders.Add(player);
             _countRemain--;
-            if (_countRemain <= 0)
+            if (_countRemain == 0)
             {
                 _isCompleted = true;
                 _finisher = player;
