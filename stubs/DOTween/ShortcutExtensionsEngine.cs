@@ -18,9 +18,11 @@ namespace DG.Tweening
 
     public static partial class TweenSettingsExtensions
     {
+        /// <summary>A curve that no asset set (Unity would have given a default one) keeps the default ease.</summary>
         public static T SetEase<T>(this T t, AnimationCurve animCurve) where T : Tween
         {
-            t.EaseFunc = animCurve.Evaluate;
+            if (animCurve != null)
+                t.EaseFunc = animCurve.Evaluate;
             return t;
         }
     }
