@@ -1,0 +1,12 @@
+// Stand-in for the Popup inspector attribute: marks a field edited through a list of choices.
+using UnityEngine;
+
+public class PopupAttribute : PropertyAttribute
+{
+    public readonly object[] List;
+
+    public PopupAttribute(params object[] list)
+    {
+        List = list;
+    }
+}
