@@ -185,7 +185,7 @@ public class SlotMachineBoxModel : DictionaryModel
         SetWinIndex(bonusNum);
         _uiWindowsSpinDayBonus.spinWheel();
         InteractableButtonSpin = false;
-        if (timeBonusType == TimeBonusTypes.Hourly)
+        if (timeBonusType == TimeBonusTypes.Hour)
         {
             // Analytics send the slot price only when no free spins remain; a free spin is
             // reported with an empty price array.
@@ -385,7 +385,7 @@ public class SlotMachineBoxModel : DictionaryModel
     {
         byte typeStoreNoCoins;
         var _player = _services.GetService<IPlayer>();
-        PlayerProfile _profile = (PlayerProfile)_services.GetService<IClientManager>().GetPlayerProfile(_player.NetId);
+        IPlayerProfile _profile = _services.GetService<IClientManager>().GetPlayerProfile(_player.NetId);
         if (_profile.Inventory.СheckForCoins(randomBonusPatternDescription.SlotPrice, out typeStoreNoCoins))
         {
             foreach (var item in randomBonusPatternDescription.SlotPrice)
