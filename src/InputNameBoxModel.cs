@@ -75,7 +75,7 @@ public class InputNameBoxModel : DictionaryModel
         // START_TUTORIAL gates the first tutorial box so it opens once per stored profile.
         if (PlayerPrefs.GetInt("START_TUTORIAL", 0) == 0)
         {
-            _services.GetService<IUIGameplayController>().ShowTutorialBox(0);
+            _services.GetService<IUIGameplayController>().ShowTutorialBox(0, true);
             PlayerPrefs.SetInt("START_TUTORIAL", 1);
         }
 

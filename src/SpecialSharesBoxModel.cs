@@ -85,8 +85,8 @@ public class SpecialSharesBoxModel : DictionaryModel
     public void Buy()
     {
         var _player = _services.GetService<IPlayer>();
-        PlayerProfile _profile = (PlayerProfile)_services.GetService<IClientManager>().GetPlayerProfile(_player.NetId);
-        ResourcesModel _inventoryManager = _profile.Inventory;
+        IPlayerProfile _profile = _services.GetService<IClientManager>().GetPlayerProfile(_player.NetId);
+        IInventory _inventoryManager = _profile.Inventory;
 
         // An empty product name marks an offer with no store purchase; it is sent straight to the
         // server, with none of the bookkeeping that follows a store purchase.

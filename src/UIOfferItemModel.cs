@@ -40,7 +40,7 @@ public class UIOfferItemModel : EVLAVIK.DictionaryModel
     public void OnBuy()
     {
         IPlayer _player = _services.GetService<IPlayer>();
-        ClientInventoryProfile inventory = _services.GetService<IClientManager>().GetPlayerProfile(_player.NetId)
+        IInventory inventory = _services.GetService<IClientManager>().GetPlayerProfile(_player.NetId)
             .Inventory;
         if (sharesItem.ProductData.Name == "")
         {

@@ -312,7 +312,7 @@ namespace Game
             itemPrefab.transform.Find("LablePrice").GetComponent<TextMeshPro>().color = item.Items[0].Item.Result.PurchasePrice[0].Currency.TextColor;
             itemPrefab.transform.Find("LablePrice").GetComponent<TextMeshPro>().text = item.Items[0].Item.Result.PurchasePrice[0].Amount.ToString();
             // Data carries the item to BuyOnClick, which casts it back to EmojiItem.
-            itemPrefab.GetComponent<SpriteButton>().Data = item.Items[0].Item.Result;
+            itemPrefab.GetComponent<SpriteButton>().Data = (UnityEngine.Object)item.Items[0].Item.Result;
             itemPrefab.GetComponent<SpriteButton>().m_OnClick.AddListener(BuyOnClick);
             EmojiResource emojiResource = new EmojiResource(item.Items[0].Item.Result.Id, 0);
             // A locked stand or an already-owned emoji overrides the per-item state set above and

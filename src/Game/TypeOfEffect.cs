@@ -12,6 +12,7 @@ namespace Game
         Push,
         Plate,
         Particles,
-        TeleportToPoint
+        TeleportToPoint,
+        None
     }
 }

@@ -63,6 +63,10 @@ namespace UnityEngine
         {
         }
 
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+        }
+
         public void Stop() => _playing = false;
     }
 

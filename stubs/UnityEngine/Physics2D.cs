@@ -8,6 +8,9 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
+        public Vector2 offset { get; set; }
+
+        public Vector2 size { get; set; } = Vector2.one;
     }
 
     public enum RigidbodyType2D

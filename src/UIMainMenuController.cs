@@ -1,0 +1,37 @@
+using EVLAVIK;
+using Game;
+using UnityEngine;
+
+/// <summary>
+/// The main menu screen: starts the menu's models, shows the menu (with Continue when a world
+/// was entered before) and enters a world.
+/// </summary>
+public class UIMainMenuController : MonoBehaviour
+{
+    public static UIMainMenuController Instance { get; private set; }
+
+    public GameObject fpsHolder;
+
+    private void Awake()
+    {
+        Instance = this;
+    }
+
+    private void Start()
+    {
+        IServices services = FindObjectOfType<Services>();
+        var mainMenu = ModelManager.Instance.GetModel<MainMenuModel>();
+        mainMenu.Init(services);
+        ModelManager.Instance.GetModel<LogoutBoxModel>().Init(services);
+        mainMenu.ShowButtonContinue = PlayerPrefs.HasKey("WORLD_ID");
+        ViewManager.Instance.ShowView<MainMenuModel>();
+    }
+
+    /// <summary>
+    /// The same request as the in-game logout box makes: message 101, then the transition scene.
+    /// </summary>
+    public void OnEnterWorldClick(string idWorld = "World1", bool isNewGame = true)
+    {
+        ModelManager.Instance.GetModel<LogoutBoxModel>().OnEnterWorldClick(idWorld, isNewGame);
+    }
+}
