@@ -54,6 +54,7 @@ namespace UnityEngine
                         Coroutines.Start(mb, routine);
                 }
             }
+            Physics2D.Step();
             RunMessage(components, "Update");
             Coroutines.Tick(false);
             Ticked?.Invoke();
