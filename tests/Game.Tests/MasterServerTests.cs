@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using Barebones.MasterServer;
 using Barebones.Networking;
@@ -42,16 +43,30 @@ namespace Game.Tests
             var server = master.AddComponent<MasterServerBehaviour>();
             server.MasterPort = _port;
             master.AddComponent<AuthModule>();
-            master.AddComponent<ProfilesModule>().ProfileFactory = (username, peer) => new ObservableServerProfile(username, peer)
-            {
-                new ObservableString(0, ""),
-                new ObservableDictionaryInt(2, new Dictionary<int, int> { { 1, 100 } }),
-                new ObservableInt(5, 6)
-            };
+            master.AddComponent<ProfilesModule>();
+            // The master's profile factory: new players start from the DefaultPlayerData asset.
+            var defaults = ScriptableObject.CreateInstance<DefaultPlayerData>();
+            defaults.ItemHead = Item<ItemBodyPartHead>(1);
+            defaults.ItemBody = Item<ItemBodyPartBody>(2);
+            defaults.ItemLegs = Item<ItemBodyPartLegs>(3);
+            defaults.ItemVehicle = Item<ItemBodyPartVehicle>(4);
+            var coins = ScriptableObject.CreateInstance<Currency>();
+            coins.CurrencyType = CurrencyTypes.Coins;
+            defaults.Coins = new[] { new CurrencyDefinition(coins, 100) };
+            defaults.CountSlotInventory = 6;
+            typeof(PlayerProfilesModule).GetField("_defaultPlayerData", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(master.AddComponent<PlayerProfilesModule>(), defaults);
             PumpUntil(() => server.IsRunning);
             Msf.Connection.Connect("127.0.0.1", _port);
             PumpUntil(() => Msf.Connection.IsConnected);
             return master;
+        }
+
+        private static T Item<T>(int id) where T : ItemBodyPart
+        {
+            var item = ScriptableObject.CreateInstance<T>();
+            item.uniqueId = id;
+            return item;
         }
 
         private static void PumpUntil(Func<bool> done)
@@ -98,9 +113,10 @@ namespace Game.Tests
         {
             GameObject master = StartMaster();
             ObservableServerProfile profile = FilledZoneProfile();
-            Assert.Equal(100, profile.GetProperty<ObservableDictionaryInt>(2).GetValue(1));
-            profile.GetProperty<ObservableDictionaryInt>(2).SetValue(1, 250);
-            profile.GetProperty<ObservableString>(0).Set("Ann");
+            Assert.Equal(100, profile.GetProperty<ObservableDictionaryInt>(ProfileKeys.InventoryCurrencyData).GetValue((int)CurrencyTypes.Coins));
+            Assert.Equal(1, profile.GetProperty<ObservableDictionaryInt>(ProfileKeys.EquipmentData).GetValue((int)EquipmentType.Head));
+            profile.GetProperty<ObservableDictionaryInt>(ProfileKeys.InventoryCurrencyData).SetValue((int)CurrencyTypes.Coins, 250);
+            profile.GetProperty<ObservableString>(ProfileKeys.UserName).Set("Ann");
             PumpUntil(() => File.Exists(System.IO.Path.Combine(_dataPath, "profiles.json")));
 
             UnityEngine.Object.Destroy(master);
@@ -109,20 +125,15 @@ namespace Game.Tests
             StartMaster();
             profile = FilledZoneProfile();
 
-            Assert.Equal(250, profile.GetProperty<ObservableDictionaryInt>(2).GetValue(1));
-            Assert.Equal("Ann", profile.GetProperty<ObservableString>(0).Value);
-            Assert.Equal(6, profile.GetProperty<ObservableInt>(5).Value);
+            Assert.Equal(250, profile.GetProperty<ObservableDictionaryInt>(ProfileKeys.InventoryCurrencyData).GetValue((int)CurrencyTypes.Coins));
+            Assert.Equal("Ann", profile.GetProperty<ObservableString>(ProfileKeys.UserName).Value);
+            Assert.Equal(6, profile.GetProperty<ObservableInt>(ProfileKeys.SlotInventoryCount).Value);
         }
 
-        /// <summary>As ServerNetworkManager.OnPlayerJoined does: an empty profile filled from the master.</summary>
+        /// <summary>As a zone server does: an empty profile with every property, filled from the master.</summary>
         private static ObservableServerProfile FilledZoneProfile()
         {
-            var profile = new ObservableServerProfile("player1")
-            {
-                new ObservableString(0, ""),
-                new ObservableDictionaryInt(2, new Dictionary<int, int>()),
-                new ObservableInt(5, 0)
-            };
+            var profile = PlayerProfilesModule.CreateProfileInServer("player1");
             string filled = null;
             Msf.Server.Profiles.FillProfileValues(profile, (ok, e) => filled = ok + ":" + e);
             Assert.Equal("True:", Wait(() => filled));
