@@ -293,11 +293,7 @@ namespace UnityEngine
             Object asset;
             if (typeof(ScriptableObject).IsAssignableFrom(typeof(T)))
             {
-                var so = ScriptableObject.CreateInstance(typeof(T));
-                so.name = name;
-                _loaded[(name, typeof(T))] = so;
-                JsonUtility.FromJsonOverwrite(json, so);
-                asset = so;
+                asset = ScriptableObject.FromAsset(typeof(T), name, json, so => _loaded[(name, typeof(T))] = so);
             }
             else if (typeof(T) == typeof(TextAsset))
                 asset = new TextAsset(json) { name = name };

@@ -595,10 +595,7 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(string className)
         {
-            Type type = AppDomain.CurrentDomain.GetAssemblies()
-                .Select(a => a.GetType(className, false))
-                .FirstOrDefault(t => t != null)
-                ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).FirstOrDefault(t => t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t));
+            Type type = FindScript(className);
             if (type == null)
             {
                 Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
@@ -615,6 +612,36 @@ namespace UnityEngine
             Lifecycle.Call(so, "OnEnable");
             return so;
         }
+
+        /// <summary>
+        /// A data asset as the engine loads it: of the class its JSON names in "m_Script" (as a Unity asset file
+        /// names its script), else of the type asked for; its fields are read before Awake and OnEnable run.
+        /// <paramref name="loading"/> sees the asset before its fields are read (to cache it).
+        /// </summary>
+        internal static ScriptableObject FromAsset(Type type, string name, string json, Action<ScriptableObject> loading)
+        {
+            using (var doc = System.Text.Json.JsonDocument.Parse(json, new System.Text.Json.JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = System.Text.Json.JsonCommentHandling.Skip }))
+            {
+                if (doc.RootElement.ValueKind == System.Text.Json.JsonValueKind.Object && doc.RootElement.TryGetProperty("m_Script", out var script))
+                    type = FindScript(script.GetString());
+            }
+            if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))
+                return null;
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = name;
+            World.RegisterAsset(so);
+            loading(so);
+            JsonUtility.FromJsonOverwrite(json, so);
+            Lifecycle.Call(so, "Awake");
+            Lifecycle.Call(so, "OnEnable");
+            return so;
+        }
+
+        private static Type FindScript(string className) =>
+            AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType(className, false))
+                .FirstOrDefault(t => t != null)
+            ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).FirstOrDefault(t => t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t));
 
         private static IEnumerable<Type> SafeTypes(Assembly a)
         {

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Resources and TextAsset. Resources.Load finds first what the host registered
 // (Resources.Register, the stand-in's own API: prefabs and assets the host builds), then files under
-// <Application.dataPath>/Resources/: <path>.json for a ScriptableObject (CreateInstance, then
-// JsonUtility.FromJsonOverwrite), <path>.txt/.json/.bytes/.csv/.xml for a TextAsset. There is no art:
+// <Application.dataPath>/Resources/: <path>.json for a ScriptableObject (of the class its "m_Script" names,
+// else the type asked for; fields read with JsonUtility before Awake and OnEnable), <path>.txt/.json/.bytes/.csv/.xml for a TextAsset. There is no art:
 // a Sprite, Texture, AudioClip, AnimationClip, Material and the like always loads as a blank object
 // named after the path. Anything else not found (a prefab the host did not register) is null, as in Unity.
 // What was loaded is kept, so loading a path again gives the same object.
@@ -50,15 +50,14 @@ namespace UnityEngine
                 return asset;
             string file = Path.Combine(Application.dataPath, "Resources", path);
             string name = Path.GetFileName(path);
-            if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance))
+            if (systemTypeInstance.IsAssignableFrom(typeof(ScriptableObject)) && File.Exists(file + ".json") || typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance))
             {
                 if (!File.Exists(file + ".json"))
                     return null;
-                var so = ScriptableObject.CreateInstance(systemTypeInstance);
-                so.name = name;
-                _loaded[(path, systemTypeInstance)] = so;
-                JsonUtility.FromJsonOverwrite(File.ReadAllText(file + ".json"), so);
-                return so;
+                // One asset per path, whatever type it is asked for as (an asset field may be of a base type or Object).
+                if (!_loaded.TryGetValue((path, typeof(ScriptableObject)), out asset))
+                    asset = ScriptableObject.FromAsset(systemTypeInstance, name, File.ReadAllText(file + ".json"), so => _loaded[(path, typeof(ScriptableObject))] = so);
+                return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
             }
             if (systemTypeInstance == typeof(TextAsset))
             {
