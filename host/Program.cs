@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Barebones.MasterServer;
 using Game;
 using Mirror;
@@ -53,8 +54,17 @@ namespace Host
                 default:
                     return Usage();
             }
+            // A stop signal quits as the engine does: OnApplicationQuit runs (a spawner ends its zone servers).
+            using var interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, Quit);
+            using var terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, Quit);
             EngineLoop.Run();
             return 0;
+        }
+
+        private static void Quit(PosixSignalContext context)
+        {
+            context.Cancel = true;
+            EngineLoop.Post(Application.Quit);
         }
 
         /// <summary>Prints the line once the condition holds (the program's own output, whatever the game does with its log).</summary>
