@@ -57,7 +57,7 @@ namespace Game.Tests
             {
                 Assert.False(clock.Elapsed > TimeSpan.FromSeconds(30) || _process.HasExited, "no " + what + "; master:\n" + string.Join("\n", _output));
                 EngineLoop.Step(0.02f);
-                Thread.Sleep(5);
+                Thread.Sleep(1);
             }
         }
 

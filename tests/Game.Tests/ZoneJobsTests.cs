@@ -146,9 +146,9 @@ namespace Game.Tests
             Advance(() => ann.Of<EffectMessage>().Any(m => m.EffectId == 1103 && m.EffectState == 1), 10, "the hearts effect over");
 
             ann.Network.Send(1003, new CheckinMessage { CheckinType = 1601 });
-            _master.PumpUntil(() => ann.Of<DataMessage>().Count(m => m.Id == 10) > 1, "the mission's progress");
+            _master.PumpUntil(() => ann.Of<DataMessage>().Count(m => m.Id == 10) > 1 && Stored(ann, 6) != null, "the mission's progress");
             Assert.Equal(0, Missions(ann).MainMissionProgress[0].CurrentCount);
-            Advance(() => false, 30, "");
+            Advance(() => false, 30);
             _master.PumpUntil(() => Missions(ann).MainMissionProgress[0].CurrentCount == 1, "the missions saved on the master");
 
             TimeBonus Hour() => MessagePackSerializer.Deserialize<PlayerBonusEventsProfile>(Convert.FromBase64String(Stored(ann, 8))).TimeBonuses[0];
@@ -158,7 +158,7 @@ namespace Game.Tests
             _master.PumpUntil(() => Hour().Position == 1, "the chain at its second link");
             ann.Network.Send(1030, new DataMessage { Id = (int)DataMessageTypes.DevAddServerTime, Data = BitConverter.GetBytes(3600) });
             _master.PumpUntil(() => Hour().Failed, "the chain failed: its second link was not taken");
-            Advance(() => false, 61, "");
+            Advance(() => false, 61);
             _master.PumpUntil(() => !Hour().Failed, "a new chain");
             Assert.Equal(0, Hour().Position);
             Assert.Equal(new[] { false, false, false }, Hour().CollectedBonuses);
@@ -245,15 +245,19 @@ namespace Game.Tests
         private static void Receive<T>(NetworkClient client, int id, List<MessageBase> got) where T : MessageBase, new() =>
             client.RegisterHandler(id, m => got.Add(m.ReadMessage<T>()));
 
-        /// <summary>Steps the zone's clock a second a frame until the condition holds, for at most the given seconds.</summary>
-        private void Advance(Func<bool> done, int seconds, string what)
+        /// <summary>
+        /// Steps the zone's clock a second a frame, for at most the given seconds or until the condition holds; then waits for
+        /// the messages on their way (what names the condition; none: only the clock is stepped).
+        /// </summary>
+        private void Advance(Func<bool> done, int seconds, string what = null)
         {
             for (int i = 0; i < seconds && !done(); i++)
             {
                 EngineLoop.Step(1f);
-                Thread.Sleep(3);
+                Thread.Sleep(1);
             }
-            Assert.True(what == "" || done(), "no " + what);
+            if (what != null)
+                _master.PumpUntil(done, what);
         }
 
         private static void SmileAt(Client client, int emoji, int objectId) =>
@@ -267,7 +271,7 @@ namespace Game.Tests
         private PlayerMissionsProfile Missions(Client client) =>
             MessagePackSerializer.Deserialize<PlayerMissionsProfile>(Convert.FromBase64String(Stored(client, 6)));
 
-        /// <summary>A property of the player's profile as the master keeps it (profiles.json).</summary>
+        /// <summary>A property of the player's profile as the master keeps it (profiles.json); null before the master keeps it.</summary>
         private string Stored(Client client, short key)
         {
             var profile = new ObservableServerProfile(client.Username) { new ObservableString(key) };
@@ -276,7 +280,9 @@ namespace Game.Tests
             {
                 try
                 {
-                    profile.FromBytes(Convert.FromBase64String(JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file))[client.Username]));
+                    if (!JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)).TryGetValue(client.Username, out string stored))
+                        return null;
+                    profile.FromBytes(Convert.FromBase64String(stored));
                     return profile.GetProperty<ObservableString>(key).Value;
                 }
                 catch (Exception e) when (e is IOException || e is JsonException)
