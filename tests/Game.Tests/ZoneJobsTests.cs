@@ -85,6 +85,7 @@ namespace Game.Tests
                     Assert.Contains(ann.Of<AddCurrencyMessage>(), m => m.NetId == ann.Player.NetId && m.CurrencyType == (int)CurrencyTypes.MetaCoins && m.count == 2);
                     continue;
                 }
+                Assert.True(won > 0, "no winner of challenge " + challenge);
                 Assert.Equal(ann.Player.NetId, ((ChallengeMessage)ann.Got[won]).CompletedPlayer);
                 var paid = (AddCurrencyMessage)ann.Got.Take(won).Last(m => m is AddCurrencyMessage);
                 Assert.Equal((ann.Player.NetId, (int)CurrencyTypes.Crystals, 10), (paid.NetId, paid.CurrencyType, paid.count));
