@@ -64,8 +64,10 @@ namespace Game.Tests
             Client ann = Join();
             Client bob = Join();
             var cycles = new List<int>();
-            while (cycles.Count < 2)
+            // The pool's challenges come in random order: until each has run.
+            while (cycles.Distinct().Count() < 3)
             {
+                Assert.True(cycles.Count < 16, "not every challenge came: " + string.Join(",", cycles));
                 Advance(() => ann.Of<ChallengeMessage>().Count(m => m.ChallengeState == 0) > cycles.Count, 100, "a challenge started");
                 int challenge = ann.Of<ChallengeMessage>().Last().ChallengeId;
                 cycles.Add(challenge);
@@ -90,7 +92,6 @@ namespace Game.Tests
                 var paid = (AddCurrencyMessage)ann.Got.Take(won).Last(m => m is AddCurrencyMessage);
                 Assert.Equal((ann.Player.NetId, (int)CurrencyTypes.Crystals, 10), (paid.NetId, paid.CurrencyType, paid.count));
             }
-            Assert.NotEqual(cycles[0], cycles[1]);
             Assert.DoesNotContain(bob.Of<ChallengeMessage>(), m => m.ChallengeState == 2 && m.CompletedPlayer == bob.Player.NetId);
             Assert.DoesNotContain(bob.Of<AddCurrencyMessage>(), m => m.NetId == bob.Player.NetId);
         }
