@@ -1,7 +1,9 @@
 // Stand-in for CUDLR (the in-game web console): a Server component that, while enabled, serves the
 // static [Route] handlers of the loaded assemblies over HTTP on 127.0.0.1 at its Port, and runs the
 // static [Command]s through the route /console/run?command=<command and arguments>, answering with
-// what the command wrote with Console.Log. Handlers marked runOnMainThread run on the frame loop.
+// what the command wrote with Console.Log; /console/out answers with all the console has written,
+// including what came later (answers to a command's requests). Handlers marked runOnMainThread run
+// on the frame loop.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,11 +75,21 @@ namespace CUDLR
         private static readonly object _lock = new object();
         private static readonly object _runLock = new object();
         private static readonly StringBuilder _output = new StringBuilder();
+        private static readonly StringBuilder _all = new StringBuilder();
 
         public static void Log(string str)
         {
             lock (_lock)
+            {
                 _output.AppendLine(str);
+                _all.AppendLine(str);
+            }
+        }
+
+        internal static string Output()
+        {
+            lock (_lock)
+                return _all.ToString();
         }
 
         /// <summary>Runs the command whose name starts the line, with the words after it as its arguments; returns what it logged.</summary>
@@ -160,6 +172,11 @@ namespace CUDLR
                 if (path == "/console/run")
                 {
                     context.Response.WriteString(Console.Run(context.Request.QueryString["command"], _commands));
+                    return;
+                }
+                if (path == "/console/out")
+                {
+                    context.Response.WriteString(Console.Output());
                     return;
                 }
                 (RouteAttribute attribute, MethodInfo method) = _routes.FirstOrDefault(r => r.attribute.Route.IsMatch(path) && r.attribute.Methods.IsMatch(context.Request.HttpMethod));
