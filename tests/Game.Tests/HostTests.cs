@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using Barebones.MasterServer;
@@ -15,8 +16,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The programs as the README starts them: the host's master (with -spawnZones, which spawns the zone server)
-    /// in a child process, this process a bare client that joins through the master.
+    /// The programs as the README starts them: the host's master (with -spawnZones, which spawns a zone server per
+    /// world) in a child process, this process a bare client that joins through the master.
     /// </summary>
     public class HostTests : IDisposable
     {
@@ -24,6 +25,8 @@ namespace Game.Tests
         private readonly ConcurrentQueue<string> _masterOutput = new ConcurrentQueue<string>();
         private readonly Process _master;
         private readonly int _masterPort = FreePort();
+        private readonly int _restPort = FreePort();
+        private readonly HttpClient _http = new HttpClient();
 
         public HostTests()
         {
@@ -31,7 +34,7 @@ namespace Game.Tests
             Application.Configure(_run, System.IO.Path.Combine(_run, "client"));
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
             foreach (string arg in new[] { typeof(Host.Program).Assembly.Location, "master", "-spawnZones", "-MasterPort", _masterPort.ToString(),
-                         "-RestPort", FreePort().ToString(), "-ZonePort", FreePort().ToString(), "-Worlds", "World1", "-Zones", "Level1", "-RunFolder", _run })
+                         "-RestPort", _restPort.ToString(), "-ZonePort", FreePort().ToString(), "-Worlds", "World1,World2", "-Zones", "Level1", "-RunFolder", _run })
                 start.ArgumentList.Add(arg);
             _master = Process.Start(start);
             _master.OutputDataReceived += (sender, e) => _masterOutput.Enqueue(e.Data);
@@ -44,6 +47,7 @@ namespace Game.Tests
         {
             NetworkManager.singleton?.StopClient();
             Msf.Connection.Disconnect();
+            _http.Dispose();
             _master.Kill(true);
             _master.WaitForExit();
             EngineLoop.Reset();
@@ -53,41 +57,21 @@ namespace Game.Tests
         [Fact]
         public void TheZoneRegistersItsRoomAndAPlayerJoiningThroughTheMasterIsSpawnedWithItsProfileAndInitData()
         {
-            PumpUntil(() => _masterOutput.Any(l => l != null && l.StartsWith("Room registered: Level1")), "the zone's room registered");
-
-            Msf.Connection.Connect("127.0.0.1", _masterPort);
-            PumpUntil(() => Msf.Connection.IsConnected, "connected to the master");
-            AccountInfoPacket account = null;
-            Msf.Client.Auth.LogInAsGuest((info, error) => account = info);
-            PumpUntil(() => account != null, "logged in");
-            ResponseStatus entered = ResponseStatus.Default;
-            Msf.Connection.SendMessage(101, "Level1,World1,false,1.0", (status, response) => entered = status);
-            PumpUntil(() => entered != ResponseStatus.Default, "world entered");
-            Assert.Equal(ResponseStatus.Success, entered);
-            RoomAccessPacket access = null;
-            Msf.Connection.SendMessage(MessageHelper.Create(102), (status, response) => access = response.Deserialize(new RoomAccessPacket()));
-            PumpUntil(() => access != null, "zone access");
+            AccountInfoPacket account = LogIn();
+            RoomAccessPacket access = EnterWorld("Level1,World1,false,1.0");
             Assert.Equal("Level1_Client", access.SceneName);
 
-            // A bare client: the player prefab is found by name; the access token is UnetGameRoom's message 40.
-            var prefab = new GameObject("Player");
-            prefab.SetActive(false);
-            prefab.AddComponent<NetworkIdentity>();
-            var manager = new GameObject("NetworkManager").AddComponent<NetworkManager>();
-            manager.spawnPrefabs.Add(prefab);
-            manager.networkPort = access.RoomPort;
-            NetworkClient client = manager.StartClient();
             GetOtherPlayerNamesMessage names = null;
             InitDataUser init = null;
             SharesDataMessage shares = null;
             SyncInventoryPlayeMessage inventory = null;
-            client.RegisterHandler(1007, m => names = m.ReadMessage<GetOtherPlayerNamesMessage>());
-            client.RegisterHandler(1029, m => init = m.ReadMessage<InitDataUser>());
-            client.RegisterHandler(1027, m => shares = m.ReadMessage<SharesDataMessage>());
-            client.RegisterHandler(1012, m => inventory = m.ReadMessage<SyncInventoryPlayeMessage>());
-            PumpUntil(() => client.isConnected, "connected to the zone");
-            client.Send(40, new StringMessage(access.Token));
-            ClientScene.AddPlayer(client.connection, new StringMessage(account.Username));
+            NetworkClient client = Join(access, account, c =>
+            {
+                c.RegisterHandler(1007, m => names = m.ReadMessage<GetOtherPlayerNamesMessage>());
+                c.RegisterHandler(1029, m => init = m.ReadMessage<InitDataUser>());
+                c.RegisterHandler(1027, m => shares = m.ReadMessage<SharesDataMessage>());
+                c.RegisterHandler(1012, m => inventory = m.ReadMessage<SyncInventoryPlayeMessage>());
+            });
 
             PumpUntil(() => names != null && NetworkIdentity.spawned.Values.Any(i => i.isLocalPlayer), "spawned");
             uint netId = NetworkIdentity.spawned.Values.Single(i => i.isLocalPlayer).netId;
@@ -103,6 +87,122 @@ namespace Game.Tests
             Assert.Equal(6, inventory.Slots.Length);
             Assert.Contains(inventory.Slots, s => s.emojiId == 103 && s.emojiCount == 10);
         }
+
+        [Fact]
+        public void AFullWorldSendsAPlayerWhoMayBeMovedToAnotherWorldAndRefusesOneWhoChoseIt()
+        {
+            AccountInfoPacket first = LogIn();
+            Assert.Equal("World:World1 MaxUser:0\n", Command("mserver world maxuser World1 0"));
+            Join(EnterWorld("Level1,World1,True,1.0"), first, c => { });
+            PumpUntil(() => NetworkIdentity.spawned.Values.Any(i => i.isLocalPlayer), "spawned");
+            Msf.Connection.Disconnect();
+            LogIn();
+
+            // IsFlledWorld counts from -1: World1 is full with one player over its limit.
+            (ResponseStatus status, IIncommingMessage response) = Request(MessageHelper.Create(101, "Level1,World1,False,1.0"));
+            Assert.Equal((ResponseStatus.Error, "World Filled"), (status, response.AsString()));
+            Assert.Equal("World2", EnterWorld("Level1,World1,True,1.0").Properties[MsfDictKeys.Region]);
+        }
+
+        [Fact]
+        public void AWorldAddedFromTheConsoleIsListedAndReachedByTeleportUntilRemovedThenItsZoneIsUnknown()
+        {
+            AccountInfoPacket account = LogIn();
+            Assert.Equal("SUCESSS  Add World:World3 MaxUser:200 \n", Command("mserver world add World3"));
+            PumpUntil(() => _masterOutput.Count(l => l != null && l.StartsWith("Room registered: Level1")) == 3, "World3's zone");
+            Assert.Equal(new[] { "World1:0/200", "World2:0/200", "World3:0/200" }, Worlds());
+
+            // As GamesRoom.TeleportPlayerToAnotherZone asks (100); the client then takes the access (102).
+            IMessage teleport = MessageHelper.Create(100, new TeleportRequestPacket { Username = account.Username, WorldId = "World3", ZoneName = "Level1", Position = "1,2,0" });
+            Assert.Equal(ResponseStatus.Success, Request(teleport).Status);
+            RoomAccessPacket access = Request(MessageHelper.Create(102)).Response.Deserialize(new RoomAccessPacket());
+            Assert.Equal(("World3", "1,2,0", "Level1_Client"), (access.Properties[MsfDictKeys.Region], access.Properties[GameModule.ZonePosition], access.SceneName));
+
+            Command("mserver world remove World3");
+            Assert.Equal(new[] { "World1:0/200", "World2:0/200" }, Worlds());
+            PumpUntil(() => Request(teleport).Response.AsString() == "Zone was not found", "World3's zone gone");
+            Assert.Equal("Zone not found: WorldId: World1 NameZone: Level9", Request(MessageHelper.Create(101, "Level9,World1,True,1.0")).Response.AsString());
+        }
+
+        [Fact]
+        public void ConsoleCommandsReachAConnectedPlayersCoinsAndEmojiAndTheZonesAnswers()
+        {
+            AccountInfoPacket account = LogIn();
+            SyncInventoryPlayeMessage inventory = null;
+            bool named = false;
+            NetworkClient client = Join(EnterWorld("Level1,World1,True,1.0"), account, c =>
+            {
+                c.RegisterHandler(1012, m => inventory = m.ReadMessage<SyncInventoryPlayeMessage>());
+                c.RegisterHandler(1006, m => named |= m.ReadMessage<ChangePlayerNameMessage>().PlayerName == "Ann");
+            });
+            PumpUntil(() => NetworkIdentity.spawned.Values.Any(i => i.isLocalPlayer), "spawned");
+            // The admin handlers find the player by its character's name.
+            client.Send(1006, new ChangePlayerNameMessage { NetId = NetworkIdentity.spawned.Values.Single(i => i.isLocalPlayer).netId, PlayerName = "Ann" });
+            PumpUntil(() => named, "named");
+            Assert.Equal(("1\n", "1"), (Command("mserver online"), Get("/mserver/online")));
+            Assert.Contains("Room: World:World1 MaxUser:200  Name:Level1 Online:1", Command("mserver room list"));
+
+            Command("user coins add Ann 1 50");
+            PumpUntil(() => inventory?.CurrecyAmount[Array.IndexOf(inventory.CurrecyId, (int)CurrencyTypes.Coins)] == 150, "coins added");
+            Command("user emoji add Ann 103 5");
+            PumpUntil(() => inventory.Slots.Any(s => s.emojiId == 103 && s.emojiCount == 15), "emoji added");
+            Command("mserver server info");
+            PumpUntil(() => Get("/console/out").Contains("{\"name\":\"Level1\",\"memorytotal\""), "the zones' server info");
+            _http.PostAsync("http://127.0.0.1:" + _restPort + "/mserver/fps", new StringContent("fps=30")).Result.EnsureSuccessStatusCode();
+            Assert.Equal("30", Get("/mserver/fps"));
+        }
+
+        /// <summary>Waits for both worlds' zones, connects to the master and logs in as a guest (MainMenuController.NewGame).</summary>
+        private AccountInfoPacket LogIn()
+        {
+            PumpUntil(() => _masterOutput.Count(l => l != null && l.StartsWith("Room registered: Level1")) >= 2, "the zones' rooms registered");
+            Msf.Connection.Connect("127.0.0.1", _masterPort);
+            PumpUntil(() => Msf.Connection.IsConnected, "connected to the master");
+            AccountInfoPacket account = null;
+            Msf.Client.Auth.LogInAsGuest((info, error) => account = info);
+            PumpUntil(() => account != null, "logged in");
+            return account;
+        }
+
+        /// <summary>Message 101 as LogoutBoxModel.OnEnterWorldClick builds it ("level,world,isNewGame,version"), then the zone access (102).</summary>
+        private RoomAccessPacket EnterWorld(string request)
+        {
+            Assert.Equal(ResponseStatus.Success, Request(MessageHelper.Create(101, request)).Status);
+            return Request(MessageHelper.Create(102)).Response.Deserialize(new RoomAccessPacket());
+        }
+
+        /// <summary>A bare client: the player prefab is found by name; the access token is UnetGameRoom's message 40.</summary>
+        private NetworkClient Join(RoomAccessPacket access, AccountInfoPacket account, Action<NetworkClient> handlers)
+        {
+            var prefab = new GameObject("Player");
+            prefab.SetActive(false);
+            prefab.AddComponent<NetworkIdentity>();
+            var manager = new GameObject("NetworkManager").AddComponent<NetworkManager>();
+            manager.spawnPrefabs.Add(prefab);
+            manager.networkPort = access.RoomPort;
+            NetworkClient client = manager.StartClient();
+            handlers(client);
+            PumpUntil(() => client.isConnected, "connected to the zone");
+            client.Send(40, new StringMessage(access.Token));
+            ClientScene.AddPlayer(client.connection, new StringMessage(account.Username));
+            return client;
+        }
+
+        private (ResponseStatus Status, IIncommingMessage Response) Request(IMessage message)
+        {
+            (ResponseStatus, IIncommingMessage) answer = default;
+            bool answered = false;
+            Msf.Connection.SendMessage(message, (status, response) => (answer, answered) = ((status, response), true));
+            PumpUntil(() => answered, "answer to " + message.OpCode);
+            return answer;
+        }
+
+        private string[] Worlds() =>
+            Request(MessageHelper.Create(104)).Response.Deserialize<WorldDataMessage>().WorldDatas.Select(w => w.id + ":" + w.count + "/" + w.max).ToArray();
+
+        private string Get(string path) => _http.GetStringAsync("http://127.0.0.1:" + _restPort + path).Result;
+
+        private string Command(string command) => Get("/console/run?command=" + Uri.EscapeDataString(command));
 
         private void PumpUntil(Func<bool> done, string what)
         {

@@ -130,10 +130,25 @@ namespace Game.Tests
             Assert.Equal(6, profile.GetProperty<ObservableInt>(ProfileKeys.SlotInventoryCount).Value);
         }
 
-        /// <summary>As a zone server does: an empty profile with every property, filled from the master.</summary>
-        private static ObservableServerProfile FilledZoneProfile()
+        [Fact]
+        public void AGuestsResetProfileIsBuiltAgainFromPlayerProfilesModulesDefaults()
         {
-            var profile = PlayerProfilesModule.CreateProfileInServer("player1");
+            StartMaster();
+            AccountInfoPacket account = null;
+            Msf.Client.Auth.LogInAsGuest((info, e) => account = info);
+            string guest = Wait(() => account).Username;
+            FilledZoneProfile(guest).GetProperty<ObservableDictionaryInt>(ProfileKeys.InventoryCurrencyData).SetValue((int)CurrencyTypes.Coins, 250);
+            PumpUntil(() => File.Exists(System.IO.Path.Combine(_dataPath, "profiles.json")));
+
+            new GameObject("Main").AddComponent<MainScene>().ResetPlayer();
+
+            Assert.Equal(100, FilledZoneProfile(guest).GetProperty<ObservableDictionaryInt>(ProfileKeys.InventoryCurrencyData).GetValue((int)CurrencyTypes.Coins));
+        }
+
+        /// <summary>As a zone server does: an empty profile with every property, filled from the master.</summary>
+        private static ObservableServerProfile FilledZoneProfile(string username = "player1")
+        {
+            var profile = PlayerProfilesModule.CreateProfileInServer(username);
             string filled = null;
             Msf.Server.Profiles.FillProfileValues(profile, (ok, e) => filled = ok + ":" + e);
             Assert.Equal("True:", Wait(() => filled));
