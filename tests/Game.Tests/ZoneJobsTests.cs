@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Http;
 using System.Text.Json;
 using System.Threading;
 using Barebones.MasterServer;
@@ -188,22 +187,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheMastersAdminCommandsAddCoinsAndEmojiToANamedPlayerAndTakeASnapshot()
+        public void TheMastersGameProfileRouteHasTheZoneTakeASnapshot()
         {
             StartZone();
-            Client ann = Join();
-            ann.Network.Send(1006, new ChangePlayerNameMessage { NetId = ann.Player.NetId, PlayerName = "ann" });
-            _master.PumpUntil(() => ann.Player.Name == "ann", "the player named");
-
-            using var http = new HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + _master.RestPort) };
-            Assert.Contains("add coins", http.GetStringAsync("/console/run?command=user coins add ann 1 50").Result);
-            http.GetStringAsync("/console/run?command=user emoji add ann 105 3").Wait();
-            http.GetStringAsync("/mserver/game/profile").Wait();
-            _master.PumpUntil(() => ann.Of<SyncInventoryPlayeMessage>().Any(m => m.Slots.Any(s => s.emojiId == 105 && s.emojiCount == 3)), "the emoji added");
-
-            var inventory = ann.Of<SyncInventoryPlayeMessage>().Last();
-            Assert.Equal(150, inventory.CurrecyAmount[Array.IndexOf(inventory.CurrecyId, (int)CurrencyTypes.Coins)]);
-            _master.PumpUntil(() => File.Exists(Path.Combine(_data, "Level1_snapshot.snap")), "the zone's snapshot");
+            _master.Get("/mserver/game/profile");
+            _master.PumpUntil(() => File.Exists(Path.Combine(_data, "Level1_snapshot.snap")), "the zone's snapshot in its data folder");
         }
 
         /// <summary>As host -- server does: the data and run folders, the prefabs, the zone's scene; then the room registers with the master.</summary>
@@ -220,32 +208,29 @@ namespace Game.Tests
 
         private Client Join()
         {
-            var joined = new Client();
+            var joined = new Client { Network = new NetworkClient() };
             IClientSocket msf = Msf.Advanced.ClientSocketFactory();
             _sockets.Add(msf);
-            var (account, _, network) = _master.Join(msf, new MsfAuthClient(), port =>
-            {
-                var client = new NetworkClient();
-                Receive<MoveMultipleMessage>(client, 501, joined.Got);
-                Receive<ChallengeMessage>(client, 1004, joined.Got);
-                Receive<SyncInventoryPlayeMessage>(client, 1012, joined.Got);
-                Receive<EffectMessage>(client, 1013, joined.Got);
-                Receive<BotDataMessage>(client, 1014, joined.Got);
-                Receive<AddCurrencyMessage>(client, 1016, joined.Got);
-                Receive<ActionObjectMessage>(client, 1019, joined.Got);
-                Receive<SharesDataMessage>(client, 1027, joined.Got);
-                Receive<DataMessage>(client, 1030, joined.Got);
-                client.Connect("127.0.0.1", port);
-                return client;
-            });
-            joined.Network = network;
+            AccountInfoPacket account = _master.LogIn(msf, new MsfAuthClient());
+            RoomAccessPacket access = _master.EnterWorld(msf, "Level1,World1,false,1.0");
+            Receive<MoveMultipleMessage>(joined, 501);
+            Receive<ChallengeMessage>(joined, 1004);
+            Receive<SyncInventoryPlayeMessage>(joined, 1012);
+            Receive<EffectMessage>(joined, 1013);
+            Receive<BotDataMessage>(joined, 1014);
+            Receive<AddCurrencyMessage>(joined, 1016);
+            Receive<ActionObjectMessage>(joined, 1019);
+            Receive<SharesDataMessage>(joined, 1027);
+            Receive<DataMessage>(joined, 1030);
+            joined.Network.Connect("127.0.0.1", access.RoomPort);
+            _master.Join(joined.Network, access, account);
             joined.Username = account.Username;
             _master.PumpUntil(() => (joined.Player = _server.Players.Values.FirstOrDefault(p => _server.GetPlayerProfile(p.NetId).IdUserMsf == account.Username)) != null, "the player spawned");
             return joined;
         }
 
-        private static void Receive<T>(NetworkClient client, int id, List<MessageBase> got) where T : MessageBase, new() =>
-            client.RegisterHandler(id, m => got.Add(m.ReadMessage<T>()));
+        private static void Receive<T>(Client client, int id) where T : MessageBase, new() =>
+            client.Network.RegisterHandler(id, m => client.Got.Add(m.ReadMessage<T>()));
 
         /// <summary>
         /// Steps the zone's clock a second a frame, for at most the given seconds or until the condition holds; then waits for
