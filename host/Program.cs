@@ -6,6 +6,7 @@ using Barebones.MasterServer;
 using Game;
 using Mirror;
 using UnityEngine;
+using Unity.Entities;
 using UnityEngine.SceneManagement;
 using Path = System.IO.Path;
 
@@ -16,6 +17,7 @@ namespace Host
     /// registers the scene builders and prefabs, loads the first scene and runs the frame loop.
     ///   host master [-spawnZones] [-Setting value ...]
     ///   host server -msfLoadScene &lt;zone&gt;_Server [-msfRegion &lt;world&gt;] [-msfRoomPort n] [-Setting value ...]
+    ///   host client [--device GUID] [--name NAME] [-Setting value ...]
     /// </summary>
     public static class Program
     {
@@ -51,6 +53,24 @@ namespace Host
                     WhenUp(() => NetworkServer.active, () =>
                         $"Zone server up: {zone} of {world}, players on {settings.MachineIp}:{NetworkManager.singleton?.networkPort}, master {Msf.Args.MasterIp ?? settings.MachineIp}:{(Msf.Args.MasterPort > 0 ? Msf.Args.MasterPort : settings.MasterPort)}");
                     break;
+                case "client":
+                    string data = Path.Combine(repo, "data");
+                    string device = Option(args, "--device");
+                    if (device == null)
+                    {
+                        // The stand-in's own id, kept in the client's folder.
+                        Application.Configure(data, Path.Combine(run, "client"));
+                        device = SystemInfo.deviceUniqueIdentifier;
+                    }
+                    SystemInfo.SetDeviceUniqueIdentifier(device);
+                    Application.Configure(data, Path.Combine(run, "client-" + device));
+                    ClientScenes.Register(settings, Prefabs.Register(Scene.Asset<ServerSettings>("Settings/ServerSettings"), Scene.Asset<ClientSettings>("Settings/ClientSettings")));
+                    ClientConsole.Start(Option(args, "--name"));
+                    DefaultWorldInitialization.Initialize("Default World", false);
+                    ConnectToMaster(settings);
+                    Console.WriteLine($"Client up: device {device}, master {settings.MachineIp}:{settings.MasterPort}; type help for the commands");
+                    SceneManager.LoadFirstScene(ClientScenes.First);
+                    break;
                 default:
                     return Usage();
             }
@@ -81,9 +101,28 @@ namespace Host
             EngineLoop.Ticked += check;
         }
 
+        /// <summary>What MSF's connection-to-master component does: connects, and again while the master is not reached.</summary>
+        private static void ConnectToMaster(HostSettings settings)
+        {
+            float next = 0f;
+            EngineLoop.Ticked += () =>
+            {
+                if (Msf.Connection.IsConnected || Time.time < next)
+                    return;
+                next = Time.time + 1f;
+                Msf.Connection.Connect(settings.MachineIp, settings.MasterPort);
+            };
+        }
+
+        private static string Option(string[] args, string name)
+        {
+            int index = Array.IndexOf(args, name);
+            return index >= 0 && index + 1 < args.Length ? args[index + 1] : null;
+        }
+
         private static int Usage()
         {
-            Console.Error.WriteLine("usage: host master [-spawnZones] | server -msfLoadScene <zone>_Server [-msfRegion <world>] [-msfRoomPort <port>]; settings (data/host.json) as -Name value");
+            Console.Error.WriteLine("usage: host master [-spawnZones] | server -msfLoadScene <zone>_Server [-msfRegion <world>] [-msfRoomPort <port>] | client [--device GUID] [--name NAME]; settings (data/host.json) as -Name value");
             return 1;
         }
 

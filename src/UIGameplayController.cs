@@ -60,6 +60,7 @@ public class UIGameplayController : MonoBehaviour, IUIGameplayController
                 slotMachineView.gameObject.AddComponent<UI_InfiniteScroll>();
         }
 
+        services.GetService<IClientReceiver>().OnSyncInventory += ShowInventory;
         _bonusEvents.OnProfileReceived += OnBonusProfileReceived;
         // After the tutorial the player arrives in the hall with the start hints still to show.
         if (ResetUserEndTutorial.ShowStartHint)
@@ -67,6 +68,29 @@ public class UIGameplayController : MonoBehaviour, IUIGameplayController
             _bonusEvents.OnProfileReceived += ShowStartHint;
         }
         ViewManager.Instance.ShowView<HallModel>();
+    }
+
+    /// <summary>
+    /// The inventory panel: one item per slot of the local player's inventory, in slot order.
+    /// </summary>
+    private void ShowInventory(IPlayer player)
+    {
+        if (player.NetId != _services.GetService<IClientManager>().LocalPlayerNetId)
+        {
+            return;
+        }
+        var emojiManager = _services.GetService<IEmojiManager>();
+        var items = new ListModel();
+        ModelManager.Instance.GetModel<InventoryModel>().Items = items;
+        foreach (var slot in _services.GetService<IClientManager>().GetPlayerProfile(player.NetId).Inventory.GetResources<SlotInventoryResource>().OrderBy(s => s.Order))
+        {
+            var emoji = slot.Emoji == null ? null : emojiManager.GetEmoji(slot.Emoji.ItemId);
+            items.Add(new InventoryItemModel(_services)
+            {
+                SlotOrder = slot.Order, Id = emoji?.Id ?? 0, IsEmpty = emoji == null, Icon = emoji?.Image, Name = emoji?.Name,
+                Count = slot.Emoji?.Count ?? 0, IsInfinity = emoji != null && emoji.CountDefault == 0, Interactable = true
+            });
+        }
     }
 
     public void ShowStartHint()

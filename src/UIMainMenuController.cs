@@ -12,6 +12,8 @@ public class UIMainMenuController : MonoBehaviour
 
     public GameObject fpsHolder;
 
+    [SerializeField] private GameObject _gameAnalitycsHolder;
+
     private void Awake()
     {
         Instance = this;
@@ -20,6 +22,12 @@ public class UIMainMenuController : MonoBehaviour
     private void Start()
     {
         IServices services = FindObjectOfType<Services>();
+        // The menu's models report to analytics, as the consent screen and the zone do.
+        if (!services.HasService<IGameAnalytics>())
+        {
+            services.AddService<IGameAnalytics>(_gameAnalitycsHolder.GetComponent<IGameAnalytics>());
+            services.GetService<IGameAnalytics>().Init(services);
+        }
         var mainMenu = ModelManager.Instance.GetModel<MainMenuModel>();
         mainMenu.Init(services);
         ModelManager.Instance.GetModel<LogoutBoxModel>().Init(services);

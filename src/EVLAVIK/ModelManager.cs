@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
 
 namespace EVLAVIK
 {
@@ -18,10 +21,23 @@ namespace EVLAVIK
             return _models.TryGetValue(typeof(T), out DictionaryModel model) ? (T)model : CreateModel<T>();
         }
 
+        /// <summary>
+        /// The model is registered before its constructor runs, so a constructor that looks up its own model
+        /// or view (MissionsBoxModel) gets this one.
+        /// </summary>
         public T CreateModel<T>() where T : DictionaryModel, new()
         {
-            T model = new T();
+            var model = (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
             _models[typeof(T)] = model;
+            try
+            {
+                typeof(T).GetConstructor(Type.EmptyTypes).Invoke(model, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                _models.Remove(typeof(T));
+                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            }
             model.propertyChanged += ViewManager.Instance.OnModelPropertyChanged;
             return model;
         }

@@ -36,6 +36,11 @@ namespace Game
             Services = services;
             ClientTransmitter = services.GetService<IClientTransmitter>();
             GetUniqueId = (_uniqueIdAsset as IUnique).GetUniqueId;
+            // Its spot takes dropped emoji for it.
+            if (_smileReceiverHolder != null)
+            {
+                _smileReceiverHolder.GetComponent<INonPlayerSmileReceiver>().Init(services);
+            }
         }
 
         /// <summary>
