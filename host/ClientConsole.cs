@@ -86,6 +86,7 @@ quit                             quits";
         private static void Watch()
         {
 
+
             foreach (KeyValuePair<uint, NetworkIdentity> pair in NetworkIdentity.spawned.Where(p => p.Value != null && p.Value.isClient).ToList())
             {
                 string name = pair.Value.GetComponent<ICharacter>()?.Name;

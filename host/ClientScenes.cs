@@ -4,6 +4,7 @@ using System.Linq;
 using Barebones.MasterServer;
 using Game;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -54,7 +55,11 @@ namespace Host
         };
 
         /// <summary>The stores of the zone (the server's StoreSceneStatic objects, here with isServer false).</summary>
-        private static readonly string[] Stores = { "SlotStore", "EquipmentStore", "GoldStore", "CrystalStore", "RubyStore", "SpinStore", "NameStore" };
+        private static readonly string[] Stores = { "SlotStore", "GoldStore", "CrystalStore", "RubyStore", "SpinStore", "NameStore" };
+
+        /// <summary>A wardrobe booth's buttons and the pivots of its lock and speed badges (CharacterCustomizeUIController's fields).</summary>
+        private static readonly string[] BoothButtons = { "_Ok", "_headLeft", "_headRight", "_bodyLeft", "_bodyRight", "_legsLeft", "_legsRight", "_vehicleLeft", "_vehicleRight", "_resetButton", "_buynameButton" };
+        private static readonly string[] BoothBadges = { "_lockIconHeadPivote", "_lockIconBodyPivote", "_lockIconLegsPivote", "_lockIconVehiclePivote", "_speedIconHeadPivote", "_speedIconBodyPivote", "_speedIconLegsPivote", "_speedIconVehiclePivote" };
 
         public static void Register(HostSettings settings, List<GameObject> spawnPrefabs)
         {
@@ -95,9 +100,13 @@ namespace Host
             GameObject sound = Scene.Object("SoundManager");
             Scene.Add<SoundManager>(sound, ("_mixer", Prefabs.Mixer()), ("_audio2d", Resources.Load<GameObject>("Prefabs/Audio2D")),
                 ("_audioSfx", sound.AddComponent<AudioSource>()), ("_volumeCurve", Prefabs.Linear()));
+            // The log: Debug's messages also to a file, and log4net's to a file and Debug.
+            GameObject log = Scene.Object("Log");
+            Scene.Add<LogInit>(log);
+            Scene.Add<LoggerInitialization>(log);
             GameObject gdpr = Scene.Object("GDPR");
             Scene.Add<GDPRController>(gdpr, ("_servicesHolder", services), ("_gameAnalitycsHolder", analytics), ("_soundManager", sound));
-            Scene.Wake(analytics, gdpr);
+            Scene.Wake(log, analytics, gdpr);
         }
 
         private static void Menu()
@@ -180,7 +189,9 @@ namespace Host
             Scene.Set(smoker.GetComponent<SmokerCtrl>(), "_animator", smoker.AddComponent<Animator>());
             GameObject board = LevelObject<QuestMissionsView>(level, "QuestBoard", new Vector3(-4f, 6f), false);
             Trigger(board, new Vector2(4f, 3f));
-            Scene.Set(board.GetComponent<QuestMissionsView>(), "_buttons", new List<SpriteButton> { Button(board, "CoffeeRun", new Vector3(0f, 1f)) });
+            SpriteButton quest = Button(board, "CoffeeRun", new Vector3(0f, 1f));
+            quest.iconSpriteRenderer = Prefabs.Sprite(Scene.Object("Icon", quest.gameObject));
+            Scene.Set(board.GetComponent<QuestMissionsView>(), "_buttons", new List<SpriteButton> { quest });
             Scene.Set(holders[typeof(LevelObjectsManager)].GetComponent<LevelObjectsManager>(), "_levelObjects", new[] { dj, speaker, smoker, board });
             GameObject bar = Checkin(level, "Bar", new Vector3(10f, -2f));
             GameObject danceFloor = Checkin(level, "DanceFloor", new Vector3(0f, 9f));
@@ -191,6 +202,8 @@ namespace Host
             foreach (string store in Stores)
                 Scene.Add<StoreSceneStatic>(Scene.Object(store, stores));
             EmojiShelf(stores, new Vector3(-8f, -4f));
+            Booth(stores, "EquipmentStore", new Vector3(14f, -8f), true);
+            Scene.Set(clientManager, "_localDressingRoom", Booth(level, "DressingRoom", new Vector3(20f, -8f), false));
             GameObject binoculars = Scene.Object("Binoculars", stores, new Vector3(12f, 4f));
             Scene.Add<StoreSceneStatic>(binoculars);
             var observation = Scene.Add<ObservationController>(binoculars, ("_labelPrice", Prefabs.Label(binoculars, "Price")));
@@ -206,8 +219,11 @@ namespace Host
 
             // A local teleport between two spots, and a teleport to each other zone.
             GameObject teleport = Scene.Object("LocalTeleport", level, new Vector3(-12f, -6f));
-            Trigger(teleport, new Vector2(2f, 2f));
+            Trigger(teleport, new Vector2(4f, 4f));
             var local = Scene.Add<TeleportLocalController>(teleport, ("_points", new[] { Scene.Object("PointA", level, new Vector3(12f, -6f)).transform, Scene.Object("PointB", level, new Vector3(12f, 0f)).transform }));
+            local.OnTeleport = new UnityEvent();
+            local.EndTeleport = new UnityEvent();
+            local.onUnlock = new UnityEvent();
             Click(Button(teleport, "Button", default), local.Teleport);
             float y = -10f;
             foreach (string other in settings.Zones.Where(z => z != zone))
@@ -219,6 +235,7 @@ namespace Host
                 Trigger(exit, new Vector2(2f, 2f));
                 var toZone = Scene.Add<TeleportToAnotherZoneController>(exit);
                 toZone.isStartOpen = true;
+                toZone.onUnlock = new UnityEvent();
                 toZone.effectPlayer = effect;
                 toZone.exitPosition = Scene.Object("Exit", exit, exit.transform.position + Vector3.right * 3f).transform;
                 Click(Button(exit, "Button", default), toZone.Teleport);
@@ -272,6 +289,39 @@ namespace Host
             go.AddComponent<CastReceiver>();
             Scene.Add<CheckinCtrl>(go, ("_spriteActive", Inactive(Scene.Object("Active", go, position))), ("_spriteReady", Scene.Object("Ready", go, position)));
             return go;
+        }
+
+        /// <summary>
+        /// A wardrobe booth: enter and leave, previous and next part, reset and buy-a-name buttons, the badges, labels
+        /// and backdrop. The store's booth sells parts; the dressing room (off until entered) shows the owned ones.
+        /// </summary>
+        private static CharacterCustomizeUIController Booth(GameObject parent, string name, Vector3 position, bool store)
+        {
+            GameObject go = Scene.Object(name, parent, position);
+            if (store)
+                Scene.Add<StoreSceneStatic>(go);
+            else
+                go.SetActive(false);
+            var fields = BoothButtons.Select(f => (f, (object)Button(go, f.TrimStart('_'), default)))
+                .Concat(BoothBadges.Select(f =>
+                {
+                    GameObject badge = Inactive(Scene.Object("Badge", Scene.Object(f.TrimStart('_'), go)));
+                    Prefabs.Label(badge, "Label");
+                    return (f, (object)badge.transform.parent);
+                }))
+                .Append(("_lableEntryPrice", Prefabs.Label(go, "EntryPrice"))).Append(("_labelButtonName", Prefabs.Label(go, "NamePrice")))
+                .Append(("_iconLock", Resources.Load<Sprite>("Textures/UI/lock"))).Append(("background", Inactive(Scene.Object("Background", go))));
+            var booth = Scene.Add<CharacterCustomizeUIController>(go, fields.ToArray());
+            SpriteButton ok = go.transform.Find("Ok").GetComponent<SpriteButton>();
+            booth.buttonEnterExit = ok.GetComponent<SpriteRenderer>();
+            booth.icoBtnEnter = Resources.Load<Sprite>("Textures/UI/wardrobe_enter");
+            booth.icoBtnBuy = Resources.Load<Sprite>("Textures/UI/wardrobe_buy");
+            booth.icoBtnExit = Resources.Load<Sprite>("Textures/UI/wardrobe_exit");
+            booth.showEnterObjets = new[] { Inactive(Scene.Object("Panel", go)) };
+            booth.cameraPosition = Scene.Object("CameraPosition", go, position + new Vector3(0f, 1f)).transform;
+            booth.exitPlayerPosition = Scene.Object("ExitPosition", go, position + new Vector3(0f, -3f)).transform;
+            Click(ok, store ? booth.Enter : booth.LocalEnter);
+            return booth;
         }
 
         /// <summary>The emoji store's shelf: its view opens when the player walks up; each item a button that opens the buy box.</summary>

@@ -82,7 +82,7 @@ namespace Host
             GameObject view = parent == null ? Scene.Object("CharacterView") : Child(parent, "CharacterView");
             var animator = view.AddComponent<Animator>();
             GameObject skin = Child(view, "View");
-            SpriteRenderer head = Part(skin, "Head", out Animator headAnimator), body = Part(skin, "Body", out Animator bodyAnimator), legs = Part(skin, "Legs", out Animator legsAnimator);
+            SpriteRenderer head = Part(skin, "head", out Animator headAnimator), body = Part(skin, "body", out Animator bodyAnimator), legs = Part(skin, "legs", out Animator legsAnimator);
             GameObject cast = Child(view, "CastReceiver", new Vector3(0f, 1.5f));
             cast.layer = CastLayer;
             cast.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 3f);
@@ -101,24 +101,24 @@ namespace Host
                 ("_radius", Child(view, "Radius").AddComponent<SpriteRenderer>()), ("_topDataObjects", new[] { top }));
             characterView.playerShadow = Child(view, "Shadow").transform;
             characterView.vehicleShadow = Child(view, "VehicleShadow").transform;
-            characterView.legsPivot = legs.transform;
+            characterView.legsPivot = legs.transform.parent;
             Scene.Add<CharacterCustomizeController>(view, ("_characterView", characterView), ("_itemsDatabase", Scene.Asset<ItemsDatabasePartBody>("Items/ItemsDatabase")),
                 ("_itemsHead", Scene.Asset<ItemBodyPartHead>("Items/Head1")), ("_itemsBody", Scene.Asset<ItemBodyPartBody>("Items/Body1")),
                 ("_itemsLegs", Scene.Asset<ItemBodyPartLegs>("Items/Legs1")), ("_itemsVehicle", Scene.Asset<ItemBodyPartVehicle>("Items/Vehicle1")),
-                ("_headRenderer", head), ("_bodyRenderer", body), ("_legsRenderer", legs), ("_vehicleConteiner", Child(skin, "Vehicle").transform), ("_animatorPlayer", animator));
+                ("_headRenderer", head), ("_bodyRenderer", body), ("_legsRenderer", legs), ("_vehicleConteiner", Child(skin, "vechicle").transform), ("_animatorPlayer", animator));
             Scene.Add<OutlineObjectController>(view).outlines = new _2dxFX_Outline[0];
             Scene.Add<EffectsController>(view, ("_effectsCollection", Scene.Asset<EffectsCollection>("Effects/EffectsCollection")),
                 ("_headSprite", head), ("_bodySprite", body), ("_legsSprite", legs), ("_headAnimator", headAnimator), ("_bodyAnimator", bodyAnimator), ("_legsAnimator", legsAnimator));
             return view;
         }
 
-        /// <summary>A skin part: its sprite and its animator, whose controller has the part's idle clip.</summary>
+        /// <summary>A skin part: its anchor with an animator (whose controller has the part's idle clip) and its sprite ("head0001").</summary>
         private static SpriteRenderer Part(GameObject skin, string name, out Animator animator)
         {
             GameObject part = Child(skin, name);
             animator = part.AddComponent<Animator>();
-            animator.runtimeAnimatorController = new RuntimeAnimatorController { name = name, animationClips = new[] { new AnimationClip { name = name.ToLowerInvariant() + "_idle" } } };
-            return Sprite(part);
+            animator.runtimeAnimatorController = new RuntimeAnimatorController { name = name, animationClips = new[] { new AnimationClip { name = name + "_idle" } } };
+            return Sprite(Child(part, name + "0001"));
         }
 
         /// <summary>A sprite renderer with the default sprite material, as Unity gives one.</summary>

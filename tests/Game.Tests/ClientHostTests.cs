@@ -40,34 +40,32 @@ namespace Game.Tests
         {
             Child master = Start(new[] { "master", "-spawnZones" });
             master.WaitFor("Room registered: Level1");
-            Child ann = Start(new[] { "client", "--device", Guid.NewGuid().ToString(), "--name", "Ann" });
-            Child bob = Start(new[] { "client", "--device", Guid.NewGuid().ToString(), "--name", "Bob" });
+            (Child ann, string annId) = EnterTheHall("Ann");
+            (Child bob, string bobId) = EnterTheHall("Bob");
 
-            foreach (Child client in new[] { ann, bob })
-            {
-                client.WaitFor("[popup] GDPR/Title");
-                client.Type("popup 1");
-                client.WaitFor("[show] MainMenuModel");
-                client.WaitFor("[login] ");
-                client.Type("call MainMenuModel NewGame");
-            }
-            string annId = LocalPlayer(ann), bobId = LocalPlayer(bob);
-
-            foreach (Child client in new[] { ann, bob })
-            {
-                client.WaitFor("[show] HallModel");
-                client.WaitFor("[show] InputNameBoxModel {Name=\"\"");
-                client.WaitFor("[hide] InputNameBoxModel");
-            }
+            // Each sees the other's player, named (at once, or when the name comes).
             ann.WaitFor($"[spawn] {bobId} player");
-            bob.WaitFor($"[spawn] {annId} player");
-            ann.WaitFor(l => l == $"[name] {bobId} Bob" || l.StartsWith($"[spawn] {bobId} player \"Bob\""));
-            bob.WaitFor(l => l == $"[name] {annId} Ann" || l.StartsWith($"[spawn] {annId} player \"Ann\""));
+            ann.WaitFor($"[name] {bobId} Bob");
+            if (!bob.WaitFor($"[spawn] {annId} player").Contains("\"Ann\""))
+                bob.WaitFor($"[name] {annId} Ann");
         }
 
-        /// <summary>The net id of the client's own player, as it spawns.</summary>
-        private static string LocalPlayer(Child client) =>
-            Regex.Match(client.WaitFor(l => Regex.IsMatch(l, @"^\[spawn\] \d+\* player")), @"\d+").Value;
+        /// <summary>A new player through consent, log-in and the menu's new game into the hall, where the name box opens (--name types the name).</summary>
+        private (Child, string) EnterTheHall(string name)
+        {
+            Child client = Start(new[] { "client", "--device", Guid.NewGuid().ToString(), "--name", name });
+            client.WaitFor("[popup] GDPR/Title");
+            client.Type("popup 1");
+            client.WaitFor("[show] MainMenuModel");
+            client.WaitFor("[login] ");
+            client.Type("call MainMenuModel NewGame");
+            client.WaitFor("[scene] Level1_Client");
+            string id = Regex.Match(client.WaitFor(l => Regex.IsMatch(l, @"^\[spawn\] \d+\* player")), @"\d+").Value;
+            client.WaitFor("[show] HallModel");
+            client.WaitFor("[show] InputNameBoxModel {Name=\"\"");
+            client.WaitFor($"[name] {id} {name}");
+            return (client, id);
+        }
 
         private Child Start(string[] args)
         {
