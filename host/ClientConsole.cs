@@ -89,7 +89,7 @@ quit                             quits";
 
             foreach (KeyValuePair<uint, NetworkIdentity> pair in NetworkIdentity.spawned.Where(p => p.Value != null && p.Value.isClient).ToList())
             {
-                string name = pair.Value.GetComponent<ICharacter>()?.Name;
+                string name = pair.Value.GetComponent<ICharacter>()?.Name ?? "";
                 if (!_characters.TryGetValue(pair.Key, out string known))
                     Print($"[spawn] {Character(pair.Value)}");
                 else if (name != known)

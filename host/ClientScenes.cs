@@ -228,6 +228,10 @@ namespace Host
             float y = -10f;
             foreach (string other in settings.Zones.Where(z => z != zone))
             {
+                // The server's portal (ZoneScene) is in the client's scene too; only the server acts on it.
+                GameObject portal = Scene.Object("PortalTo" + other, level, new Vector3(-10f, 0f));
+                Trigger(portal, Vector2.one);
+                Scene.Add<PortalZone>(portal).ZoneId = other;
                 var effect = Resources.Load<EffectDescription>("Effects/TeleportTo" + other);
                 if (effect == null)
                     continue;
