@@ -20,8 +20,8 @@ namespace Host
     /// <summary>
     /// The client's screen and input, for Unity's renderer and input are not rebuilt. It prints each scene as it
     /// loads, the log-in to the master, each view as the ViewManager shows or hides it (with its model's properties),
-    /// each native popup with its actions, each character as it appears, is named or leaves, and each notice of the
-    /// hall; and it reads typed commands (help lists them) that do what a click on a view's button, a typed field, a
+    /// each native popup with its actions, each character as it appears, is named or leaves, each notice and chat line
+    /// of the hall and the fps counter when it is switched on; and it reads typed commands (help lists them) that do what a click on a view's button, a typed field, a
     /// press on a world object, a drag of an inventory emoji or the joystick does. A reader thread takes the lines;
     /// they run on the frame loop.
     /// </summary>
@@ -34,12 +34,13 @@ view <model>                     a model's properties; <model> may be a path to 
 call <model> <method> [args]     calls a model's public method (a click on its view's button)
 set <model> <property> <value>   sets a model's property through its setter (a typed field, a toggle)
 popup [n|title]                  the popup on screen; with an action (number or title), chooses it
-players                          the characters here: netId, name, position (* the local player)
+players                          the characters here: netId, name, position (* the local player), a player's head,body,legs,vehicle
 objects                          the level objects the input reaches
 drop <emojiId> <netId|object>    drags an inventory emoji onto a character or an object and lets go
 tap <object>                     taps an object's spot (check-in points)
 click <object>                   presses a world button (an object's SpriteButton)
 move <x> <y> [seconds]           holds the joystick (axes -1..1) for the seconds given or until 'move 0 0'
+chat <text>                      sends a line to the hall's chat (the chat box's field and send button)
 quit                             quits";
 
         private static readonly Dictionary<uint, string> _characters = new Dictionary<uint, string>();
@@ -57,6 +58,8 @@ quit                             quits";
             Msf.Client.Auth.LoggedIn += () => Print("[login] " + Msf.Client.Auth.AccountInfo.Username);
             MNPopup.Shown += popup => Print($"[popup] {popup.Title}: {popup.Message} | {Actions(popup)}");
             EngineLoop.Ticked += Watch;
+            ClientNetworkManager.OnInitAllServices += services =>
+                ((IClientChatManager)services.GetService<ClientChatManager>()).OnChatMessage += m => Print($"[chat] {m.SenderNetId} {m.Text}");
             new Thread(Read) { IsBackground = true, Name = "Console" }.Start();
         }
 
@@ -133,6 +136,7 @@ quit                             quits";
                     case "tap": Input.Press(ScreenPoint(Spot(Find(args[0]).GetComponentInChildren<CastReceiver>()))); break;
                     case "click": Click(Find(args[0])); break;
                     case "move": Move(Number(args[0]), Number(args[1]), args.Length > 2 ? Number(args[2]) : 0f); break;
+                    case "chat": ((IClientChatManager)((IServices)Object.FindObjectOfType<Services>()).GetService<ClientChatManager>()).SendMessage(0, default, line.Substring(5)); break;
                     case "quit": Application.Quit(); break;
                     default: Print("[error] no command " + words[0] + "; help lists them"); break;
                 }
@@ -271,7 +275,9 @@ quit                             quits";
         {
             ICharacter character = identity.GetComponent<ICharacter>();
             Vector3 p = identity.transform.position;
-            return $"{identity.netId}{(identity.isLocalPlayer ? "*" : "")} {(character is IPlayer ? "player" : character is INewBot ? "bot" : identity.name)} \"{character?.Name}\" ({p.x:0.#},{p.y:0.#})";
+            CharacterCustomizeController look = character is IPlayer ? character.CharacterView?.GetCustomizeController() : null;
+            return $"{identity.netId}{(identity.isLocalPlayer ? "*" : "")} {(character is IPlayer ? "player" : character is INewBot ? "bot" : identity.name)} \"{character?.Name}\" ({p.x:0.#},{p.y:0.#})"
+                + (look == null ? "" : $" wears {look.ItemsHead?.Id},{look.ItemsBody?.Id},{look.ItemsLegs?.Id},{look.ItemsVehicle?.Id}");
         }
 
         private static string Describe(DictionaryModel model, string indent)
@@ -294,5 +300,11 @@ quit                             quits";
         };
 
         private static void Print(string text) => Console.WriteLine(text);
+
+        /// <summary>The frame counter the fps holders show.</summary>
+        public sealed class Fps : MonoBehaviour
+        {
+            private void OnEnable() => Print($"[fps] {1f / Mathf.Max(Time.deltaTime, 0.001f):0}");
+        }
     }
 }

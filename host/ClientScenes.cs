@@ -121,6 +121,7 @@ namespace Host
             Scene.Add<MainMenuController>(menu).canvansLoading = loading;
             GameObject fps = Scene.Object("Fps", menu);
             fps.SetActive(false);
+            fps.AddComponent<ClientConsole.Fps>();
             Scene.Add<UIMainMenuController>(menu, ("_gameAnalitycsHolder", analytics)).fpsHolder = fps;
             Scene.Wake(analytics, menu);
         }
@@ -146,6 +147,7 @@ namespace Host
             ui.AddComponent<Canvas>().worldCamera = mainCamera;
             GameObject fps = Scene.Object("Fps", ui);
             fps.SetActive(false);
+            fps.AddComponent<ClientConsole.Fps>();
             Scene.Set(ui.GetComponent<UIGameplayController>(), "_fpsHolder", fps);
             Scene.Set(holders[typeof(ClientChallengeManager)].GetComponent<ClientChallengeManager>(), "_challengeMusic", holders[typeof(ClientChallengeManager)].AddComponent<AudioSource>());
             GameObject tutorial = holders[typeof(TutorialManager)];

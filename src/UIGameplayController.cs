@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Linq;
+using Barebones.MasterServer;
 using EVLAVIK;
 using Game;
 using I2.Loc;
@@ -51,6 +52,8 @@ public class UIGameplayController : MonoBehaviour, IUIGameplayController
         models.GetModel<QuarterBonusBoxModel>().Init(services);
         models.GetModel<SlotMachineBoxModel>().Init(services);
         models.GetModel<OptionsBoxModel>().Init(services);
+        // The id the options box copies: the player's account on the master, as the zone knows it.
+        models.GetModel<OptionsBoxModel>().IdUser = Msf.Client.Auth.AccountInfo?.Username;
 
         // The slot machine's window carries its wheel.
         var slotMachineView = ViewManager.Instance.GetView<SlotMachineBoxModel>();
@@ -71,7 +74,8 @@ public class UIGameplayController : MonoBehaviour, IUIGameplayController
     }
 
     /// <summary>
-    /// The inventory panel: one item per slot of the local player's inventory, in slot order.
+    /// The hall's coins and the inventory panel: one item per slot of the local player's
+    /// inventory, in slot order.
     /// </summary>
     private void ShowInventory(IPlayer player)
     {
@@ -79,16 +83,24 @@ public class UIGameplayController : MonoBehaviour, IUIGameplayController
         {
             return;
         }
+        var inventory = _services.GetService<IClientManager>().GetPlayerProfile(player.NetId).Inventory;
+        var hall = ModelManager.Instance.GetModel<HallModel>();
+        hall.CurrencyGold = inventory.GetCurrencyCount((int)CurrencyTypes.Coins);
+        hall.CurrencyCrystals = inventory.GetCurrencyCount((int)CurrencyTypes.Crystals);
+        hall.CurrencyRubins = inventory.GetCurrencyCount((int)CurrencyTypes.Diamond);
         var emojiManager = _services.GetService<IEmojiManager>();
         var items = new ListModel();
-        ModelManager.Instance.GetModel<InventoryModel>().Items = items;
-        foreach (var slot in _services.GetService<IClientManager>().GetPlayerProfile(player.NetId).Inventory.GetResources<SlotInventoryResource>().OrderBy(s => s.Order))
+        var inventoryModel = ModelManager.Instance.GetModel<InventoryModel>();
+        inventoryModel.Items = items;
+        foreach (var slot in inventory.GetResources<SlotInventoryResource>().OrderBy(s => s.Order))
         {
             var emoji = slot.Emoji == null ? null : emojiManager.GetEmoji(slot.Emoji.ItemId);
             items.Add(new InventoryItemModel(_services)
             {
                 SlotOrder = slot.Order, Id = emoji?.Id ?? 0, IsEmpty = emoji == null, Icon = emoji?.Image, Name = emoji?.Name,
-                Count = slot.Emoji?.Count ?? 0, IsInfinity = emoji != null && emoji.CountDefault == 0, Interactable = true
+                Count = slot.Emoji?.Count ?? 0, IsInfinity = emoji != null && emoji.CountDefault == 0, Interactable = true,
+                // A sync in edit mode keeps the panel in edit mode (InventoryModel.StartEditMode).
+                IsEdit = inventoryModel.IsEditMode, IsShowButtonInfo = inventoryModel.IsEditMode && emoji != null
             });
         }
     }

@@ -1,3 +1,4 @@
+using Barebones.MasterServer;
 using EVLAVIK;
 using Game;
 using UnityEngine;
@@ -33,6 +34,24 @@ public class UIMainMenuController : MonoBehaviour
         ModelManager.Instance.GetModel<LogoutBoxModel>().Init(services);
         mainMenu.ShowButtonContinue = PlayerPrefs.HasKey("WORLD_ID");
         ViewManager.Instance.ShowView<MainMenuModel>();
+        Msf.Client.Auth.LoggedIn += OnLoggedIn;
+        if (Msf.Client.Auth.IsLoggedIn)
+        {
+            OnLoggedIn();
+        }
+    }
+
+    private void OnDestroy()
+    {
+        Msf.Client.Auth.LoggedIn -= OnLoggedIn;
+    }
+
+    /// <summary>
+    /// The id the options copy: the player's account on the master.
+    /// </summary>
+    private void OnLoggedIn()
+    {
+        ModelManager.Instance.GetModel<MainMenuOptionsModel>().IdUser = Msf.Client.Auth.AccountInfo.Username;
     }
 
     /// <summary>
