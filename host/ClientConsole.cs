@@ -34,7 +34,7 @@ view <model>                     a model's properties; <model> may be a path to 
 call <model> <method> [args]     calls a model's public method (a click on its view's button)
 set <model> <property> <value>   sets a model's property through its setter (a typed field, a toggle)
 popup [n|title]                  the popup on screen; with an action (number or title), chooses it
-players                          the characters here: netId, name, position (* the local player), a player's head,body,legs,vehicle
+players                          the characters here: netId, name, position (* the local player), once shown head,body,legs,vehicle
 objects                          the level objects the input reaches
 drop <emojiId> <netId|object>    drags an inventory emoji onto a character or an object and lets go
 tap <object>                     taps an object's spot (check-in points)
@@ -275,7 +275,7 @@ quit                             quits";
         {
             ICharacter character = identity.GetComponent<ICharacter>();
             Vector3 p = identity.transform.position;
-            CharacterCustomizeController look = character is IPlayer ? character.CharacterView?.GetCustomizeController() : null;
+            CharacterCustomizeController look = character?.CharacterView?.GetCustomizeController();
             return $"{identity.netId}{(identity.isLocalPlayer ? "*" : "")} {(character is IPlayer ? "player" : character is INewBot ? "bot" : identity.name)} \"{character?.Name}\" ({p.x:0.#},{p.y:0.#})"
                 + (look == null ? "" : $" wears {look.ItemsHead?.Id},{look.ItemsBody?.Id},{look.ItemsLegs?.Id},{look.ItemsVehicle?.Id}");
         }

@@ -308,7 +308,9 @@ namespace Host
                 Scene.Add<StoreSceneStatic>(go);
             else
                 go.SetActive(false);
-            var fields = BoothButtons.Select(f => (f, (object)Button(go, f.TrimStart('_'), default)))
+            // The panel shown inside the booth holds the buy-a-name button (a name bought hides the panel).
+            GameObject panel = Inactive(Scene.Object("Panel", go));
+            var fields = BoothButtons.Select(f => (f, (object)Button(f == "_buynameButton" ? panel : go, f.TrimStart('_'), default)))
                 .Concat(BoothBadges.Select(f =>
                 {
                     GameObject badge = Inactive(Scene.Object("Badge", Scene.Object(f.TrimStart('_'), go)));
@@ -323,7 +325,7 @@ namespace Host
             booth.icoBtnEnter = Resources.Load<Sprite>("Textures/UI/wardrobe_enter");
             booth.icoBtnBuy = Resources.Load<Sprite>("Textures/UI/wardrobe_buy");
             booth.icoBtnExit = Resources.Load<Sprite>("Textures/UI/wardrobe_exit");
-            booth.showEnterObjets = new[] { Inactive(Scene.Object("Panel", go)) };
+            booth.showEnterObjets = new[] { panel };
             booth.cameraPosition = Scene.Object("CameraPosition", go, position + new Vector3(0f, 1f)).transform;
             booth.exitPlayerPosition = Scene.Object("ExitPosition", go, position + new Vector3(0f, -3f)).transform;
             Click(ok, store ? booth.Enter : booth.LocalEnter);

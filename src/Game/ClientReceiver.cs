@@ -286,14 +286,14 @@ namespace Game
                     }
                     else
                     {
-                        // A net id that is spawned but not yet listed is added to Characters, but
-                        // it does not move until the next message. Add throws if a null entry for
-                        // that id is already in the map.
+                        // A net id that is spawned but not yet listed is added to Characters and
+                        // initialised (a bot then asks for its data), but it does not move until
+                        // the next message.
                         NetworkIdentity character;
                         NetworkIdentity.spawned.TryGetValue(msg.netIds[i], out character);
                         if (character != null)
                         {
-                            _clientManager.Characters.Add(msg.netIds[i], character.GetComponent<ICharacter>());
+                            _clientManager.GetCharacters();
                         }
                     }
                 }                

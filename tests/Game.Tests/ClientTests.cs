@@ -23,6 +23,65 @@ namespace Game.Tests
             return target;
         }
 
+        /// <summary>The hall's screen started with the services its boxes use (bonus settings as the client settings hold them).</summary>
+        private static IServices Hall(BonusEventsSettings settings, out ClientManager clientManager)
+        {
+            var client = new GameObject("client");
+            client.SetActive(false);
+            IServices services = client.AddComponent<Services>();
+            clientManager = Set(client.AddComponent<ClientManager>(), "_clientSettings",
+                Set(ScriptableObject.CreateInstance<ClientSettings>(), "_bonusEventsSettings", settings));
+            var sound = new GameObject("sound");
+            sound.SetActive(false);
+            var soundManager = Set(Set(sound.AddComponent<SoundManager>(), "_mixer", new AudioMixer()), "_volumeCurve", new AnimationCurve());
+            client.AddComponent<PurchaserIAP>();
+            services.AddService<IClientManager>(clientManager);
+            services.AddService<ISoundManager>(soundManager);
+            services.AddService<IClientBonusEventsManager>(client.AddComponent<ClientBonusEventsManager>());
+            services.AddService<IClientMissionsManager>(client.AddComponent<ClientMissionsManager>());
+            services.AddService<IClientReceiver>(client.AddComponent<ClientReceiver>());
+            services.AddService<IUIGameplayController>(client.AddComponent<UIGameplayController>());
+            client.SetActive(true);
+            services.GetService<IUIGameplayController>().Init(services);
+            return services;
+        }
+
+        [Fact]
+        public void AChallengesWindowOpensAtItsStartTheHallTogglesItAndItsEndClosesIt()
+        {
+            var checkin = ScriptableObject.CreateInstance<CheckinDescription>();
+            checkin.IconUI = "Checkins/Bar";
+            var challenge = ScriptableObject.CreateInstance<ChallengeDescription>();
+            challenge.UniqueId = 5;
+            challenge.ChallengeType = ChallengeTypes.CheckinSeries;
+            challenge.Duration = 60;
+            challenge.CheckinDescriptions = new List<CheckinDescription> { checkin };
+            challenge.ChallengeReward = new RewardData { Coins = new List<Coins> { new Coins { coins = ScriptableObject.CreateInstance<Currency>(), count = 10 } } };
+            IServices services = Hall(ScriptableObject.CreateInstance<BonusEventsSettings>(), out _);
+            var pool = Set(new GameObject("pool").AddComponent<ChallengesPool>(), "_challengSet",
+                Set(ScriptableObject.CreateInstance<ChallengeSet>(), "_challenges", new List<ChallengeDescription> { challenge }));
+            ((IChallengesPool)pool).Init();
+            services.AddService<IChallengesPool>(pool);
+            IUIGameplayController ui = services.GetService<IUIGameplayController>();
+            var hall = ModelManager.Instance.GetModel<HallModel>();
+            View window = ViewManager.Instance.GetView<ChallegeCheckinBoxModel>();
+
+            ui.ChallengeInfo(0, 5, 0);
+            EngineLoop.Step(1f);
+            Assert.True(window.IsShowing() && hall.ShowHideButonChallenge);
+            Assert.Equal(10, ModelManager.Instance.GetModel<ChallegeCheckinBoxModel>().CountCoins);
+            Assert.Equal("00:59", hall.TimerChallenge);
+            ui.UpdateChallengeWindow(challenge, new[] { true });
+            Assert.True(ModelManager.Instance.GetModel<ChallegeCheckinBoxModel>().Items.Cast<ChallegeCheckinItemModel>().Single().IsDone);
+
+            hall.ShowHideChallenge();
+            Assert.False(window.IsShowing());
+            hall.ShowHideChallenge();
+            Assert.True(window.IsShowing());
+            ui.ChallengeInfo(1, 5, 0);
+            Assert.False(window.IsShowing() || hall.ShowHideButonChallenge);
+        }
+
         [Fact]
         public void BonusTimeButtonOpensTheHourlyBoxWithTheChainsCards()
         {
@@ -43,23 +102,7 @@ namespace Game.Tests
             settings.RandomBonusCollection = ScriptableObject.CreateInstance<RandomBonusCollection>();
             settings.RandomBonusCollection.Descriptions.Add(7, pattern);
 
-            var client = new GameObject("client");
-            client.SetActive(false);
-            IServices services = client.AddComponent<Services>();
-            var clientManager = Set(client.AddComponent<ClientManager>(), "_clientSettings",
-                Set(ScriptableObject.CreateInstance<ClientSettings>(), "_bonusEventsSettings", settings));
-            var sound = new GameObject("sound");
-            sound.SetActive(false);
-            var soundManager = Set(Set(sound.AddComponent<SoundManager>(), "_mixer", new AudioMixer()), "_volumeCurve", new AnimationCurve());
-            client.AddComponent<PurchaserIAP>();
-            services.AddService<IClientManager>(clientManager);
-            services.AddService<ISoundManager>(soundManager);
-            services.AddService<IClientBonusEventsManager>(client.AddComponent<ClientBonusEventsManager>());
-            services.AddService<IClientMissionsManager>(client.AddComponent<ClientMissionsManager>());
-            services.AddService<IClientReceiver>(client.AddComponent<ClientReceiver>());
-            services.AddService<IUIGameplayController>(client.AddComponent<UIGameplayController>());
-            client.SetActive(true);
-            services.GetService<IUIGameplayController>().Init(services);
+            IServices services = Hall(settings, out ClientManager clientManager);
             services.GetService<IClientBonusEventsManager>().Init(services);
 
             // The second hourly card is the one to take now; the third can be changed by a spin.
