@@ -124,26 +124,26 @@ namespace Game.Tests
             again.WaitFor(l => Regex.IsMatch(l, @"^\[spawn\] \d+\* player ""Ann""|^\[name\] \d+ Ann$"));
         }
 
-        /// <summary>C4: the coin lists and the offers; coins and an offer bought with crystals, while the billing stand-in refuses the in-app ones.</summary>
+        /// <summary>C4: the coin lists and the offers; crystals bought with rubies and the special offer with crystals, while the billing stand-in refuses the in-app ones.</summary>
         [Fact]
-        public void TheStoreListsItsTabsSellsForCrystalsAndTheInAppPurchasesAreRefused()
+        public void TheStoreListsItsTabsSellsForInGameCurrencyAndTheInAppPurchasesAreRefused()
         {
             (Child ann, _, _) = EnterTheHall("Ann");
             ann.Type("call HallModel ShopGold");
             ann.WaitFor("[show] StoreUIModel");
             foreach (string tab in new[] { "TabCrystalSelect", "TabRubinSelect", "TabOfferSelect" })
                 ann.Type($"set StoreUIModel {tab} true");
-            Assert.Contains("GoldItems=[2], CrystalItems=[2], RubinItems=[1], OfferItems=[3]", Ask(ann, "view StoreUIModel", "StoreUIModel {"));
+            string store = Ask(ann, "view StoreUIModel", "StoreUIModel {");
+            Assert.Contains("GoldItems=[2], CrystalItems=[2], RubinItems=[1], OfferItems=[3]", store);
 
-            // 500 coins and the style pack for money: refused, nothing is bought (else the coins would pass 200 first).
+            // 500 coins and the style pack for money: refused, nothing is bought (else the coins would pass 100).
             ann.Type("call StoreUIModel.GoldItems[1] OnClick");
             ann.Type("call StoreUIModel.OfferItems[1] OnBuy");
-            // 100 coins for 10 crystals; the offer of 100 coins, 20 hearts and 20 pizzas for 30 crystals.
-            ann.Type("call StoreUIModel.GoldItems[0] OnClick");
-            Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=200, CurrencyCrystals=90"));
-            ann.Type("call StoreUIModel.OfferItems[0] OnBuy");
-            Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=300, CurrencyCrystals=60"));
-            Assert.Contains("Count=30", Ask(ann, "view InventoryModel.Items[0]", "InventoryItemModel {"));
+            // 50 crystals for the 5 rubies, then the special offer (a vehicle and 20 likes) for 150 crystals.
+            ann.Type("call StoreUIModel.CrystalItems[0] OnClick");
+            Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=100, CurrencyCrystals=150, CurrencyRubins=0"));
+            ann.Type("call StoreUIModel.OfferItems[2] OnBuy");
+            Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=100, CurrencyCrystals=0, CurrencyRubins=0"));
             Assert.Contains("OfferItems=[3]", Ask(ann, "view StoreUIModel", "StoreUIModel {"));
         }
 
