@@ -470,6 +470,9 @@ namespace Game
         {
             var msg = netMsg.ReadMessage<OtherPlayerSkinsMessage>();
 
+            // As for the names: players who just spawned are listed first, so they get their skins.
+            _clientManager.GetCharacters();
+
             for (int i = 0; i < msg.Skins.Length; i++)
             {
                 ICharacter player;

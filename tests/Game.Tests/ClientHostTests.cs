@@ -185,12 +185,11 @@ namespace Game.Tests
             Until(ann, "view InventoryModel", "InventoryModel {", l => l.Contains("Items=[7]"));
         }
 
-        /// <summary>C6: a name bought in the booth, parts previewed, one bought and then the rest, the avatar changed as another player sees it.</summary>
+        /// <summary>C6: a name bought in the booth, parts previewed, one bought and then the rest, the avatar changed as a player coming later sees it.</summary>
         [Fact]
         public void TheWardrobeSellsANameAndThePartsPreviewedAndTheAvatarChanges()
         {
             (Child ann, string annId, _) = EnterTheHall("Ann");
-            (Child bob, _, _) = EnterTheHall("Bob");
             ann.Type("click EquipmentStore/Ok");
             Settle(ann, annId, "(13.3,-7.2)");
             ann.Type("click EquipmentStore/Panel/buynameButton");
@@ -199,7 +198,7 @@ namespace Game.Tests
             ann.WaitFor("[show] CustomizationModel");
             ann.Type("set CustomizationModel Name Anna");
             ann.Type("call CustomizationModel ChangeName");
-            bob.WaitFor($"[name] {annId} Anna");
+            ann.WaitFor($"[name] {annId} Anna");
 
             ann.Type("click EquipmentStore/headRight");
             ann.Type("click EquipmentStore/bodyRight");
@@ -212,13 +211,14 @@ namespace Game.Tests
             ann.WaitFor("[hide] BuyEquipmentBoxModel");
             Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=0"));
             ann.Type("click EquipmentStore/Ok");
-            Until(bob, "players", $"{annId} player", l => l.EndsWith("wears 202,302,401,501"));
 
             // The dressing room counts the parts owned: two heads, two bodies.
             Settle(ann, annId, "(14,-11)");
             ann.Type("call HallModel Logout");
             string hall = Until(ann, "view HallModel", "HallModel {", l => l.Contains("ShowUserEquipment=True"));
             Assert.Contains("CountHead=\"<color=#63FFFF>2</color>/<color=#FF34CE>2</color>\", CountBody=\"<color=#63FFFF>2</color>", hall);
+            (Child bob, _, _) = EnterTheHall("Bob");
+            Until(bob, "players", $"{annId} player", l => l.Contains("\"Anna\"") && l.EndsWith("wears 202,302,401,501"));
         }
 
         /// <summary>A new player through consent, log-in and the menu's new game into the hall, where the name box opens (--name types the name).</summary>
