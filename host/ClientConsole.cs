@@ -21,9 +21,9 @@ namespace Host
     /// The client's screen and input, for Unity's renderer and input are not rebuilt. It prints each scene as it
     /// loads, the log-in to the master, each view as the ViewManager shows or hides it (with its model's properties),
     /// each native popup with its actions, each character as it appears, is named or leaves, each notice and chat line
-    /// of the hall and the fps counter when it is switched on; and it reads typed commands (help lists them) that do what a click on a view's button, a typed field, a
-    /// press on a world object, a drag of an inventory emoji or the joystick does. A reader thread takes the lines;
-    /// they run on the frame loop.
+    /// of the hall and the fps counter when it is switched on; and it reads typed commands (help lists them) that do
+    /// what a click on a view's button, a typed field, a press on a world object, a drag of an inventory emoji, the
+    /// joystick or the chat's field does. A reader thread takes the lines; they run on the frame loop.
     /// </summary>
     public static class ClientConsole
     {
@@ -136,7 +136,7 @@ quit                             quits";
                     case "tap": Input.Press(ScreenPoint(Spot(Find(args[0]).GetComponentInChildren<CastReceiver>()))); break;
                     case "click": Click(Find(args[0])); break;
                     case "move": Move(Number(args[0]), Number(args[1]), args.Length > 2 ? Number(args[2]) : 0f); break;
-                    case "chat": ((IClientChatManager)((IServices)Object.FindObjectOfType<Services>()).GetService<ClientChatManager>()).SendMessage(0, default, line.Substring(5)); break;
+                    case "chat": ((IClientChatManager)((IServices)Object.FindObjectOfType<Services>()).GetService<ClientChatManager>()).SendMessage(0, default, string.Join(" ", args)); break;
                     case "quit": Application.Quit(); break;
                     default: Print("[error] no command " + words[0] + "; help lists them"); break;
                 }
