@@ -263,7 +263,7 @@ namespace Barebones.MasterServer
         /// <summary>Asks the room for an access token for the peer; the properties go with the request to the room.</summary>
         public void GetAccess(IPeer peer, Dictionary<string, string> properties, RoomAccessCallback callback)
         {
-            var request = new RoomAccessRequestPacket { PeerId = peer.Id, Username = peer.GetExtension<IUserExtension>()?.Username ?? "", Properties = properties };
+            var request = new PeerAccountInfoPacket { PeerId = peer.Id, Username = peer.GetExtension<IUserExtension>()?.Username ?? "", Properties = properties };
             Peer.SendMessage(MessageHelper.Create(MsfOpCodes.ProvideRoomAccessCheck, request), (status, response) =>
             {
                 if (status != ResponseStatus.Success)

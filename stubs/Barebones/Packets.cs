@@ -37,7 +37,7 @@ namespace Barebones.MasterServer
         }
     }
 
-    /// <summary>What the master tells a room about a player whose access token it confirmed.</summary>
+    /// <summary>What the master tells a room about a player: whose access it asks for, or whose token it confirmed.</summary>
     public class PeerAccountInfoPacket : SerializablePacket
     {
         public int PeerId;
@@ -130,28 +130,6 @@ namespace Barebones.MasterServer
         public override void ToBinaryWriter(BinaryWriter writer) => WriteDictionary(writer, Data);
 
         public override void FromBinaryReader(BinaryReader reader) => Data = ReadDictionary(reader);
-    }
-
-    /// <summary>The master asks a room for access for one of its peers.</summary>
-    internal class RoomAccessRequestPacket : SerializablePacket
-    {
-        public int PeerId;
-        public string Username = "";
-        public Dictionary<string, string> Properties = new Dictionary<string, string>();
-
-        public override void ToBinaryWriter(BinaryWriter writer)
-        {
-            writer.Write(PeerId);
-            writer.Write(Username);
-            WriteDictionary(writer, Properties);
-        }
-
-        public override void FromBinaryReader(BinaryReader reader)
-        {
-            PeerId = reader.ReadInt32();
-            Username = reader.ReadString();
-            Properties = ReadDictionary(reader);
-        }
     }
 
     /// <summary>A room tells the master about one of its players: a token to confirm, or a player who left.</summary>

@@ -116,7 +116,7 @@ public class UnetGameRoom : NetworkBehaviour
     /// <summary>The master asks for a player's access: a new token, the room's address and its properties with the request's.</summary>
     private void OnProvideRoomAccess(IIncommingMessage message)
     {
-        var request = message.Deserialize(new RoomAccessRequestPacket());
+        var request = message.Deserialize(new PeerAccountInfoPacket());
         var properties = new Dictionary<string, string>(_options.Properties);
         foreach (KeyValuePair<string, string> pair in request.Properties)
             properties[pair.Key] = pair.Value;
