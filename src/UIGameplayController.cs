@@ -21,6 +21,8 @@ public class UIGameplayController : MonoBehaviour, IUIGameplayController
 
     private IServices _services;
     private IClientBonusEventsManager _bonusEvents;
+    private IClientMissionsManager _missions;
+    private (MissionDescription mission, MissionTypes type, bool newLevel)? _completed;
     private ResetUserEndTutorial _reset;
     private Coroutine _challengeTimer;
 
@@ -62,6 +64,11 @@ public class UIGameplayController : MonoBehaviour, IUIGameplayController
 
         services.GetService<IClientReceiver>().OnSyncInventory += ShowInventory;
         _bonusEvents.OnProfileReceived += OnBonusProfileReceived;
+        _missions = services.GetService<IClientMissionsManager>();
+        _missions.OnLevelUp += OnLevelUp;
+        _missions.OnCampaignMissionCompleted += (id, newLevel) => ShowMissionComplete(id, MissionTypes.Campaign, newLevel);
+        _missions.OnOtherMissionCompleted += (id, type) => ShowMissionComplete(id, type, false);
+        _missions.OnUpdateMissionsData += ShowMissionCompleteBox;
         // After the tutorial the player arrives in the hall with the start hints still to show.
         if (ResetUserEndTutorial.ShowStartHint)
         {
@@ -212,6 +219,81 @@ public class UIGameplayController : MonoBehaviour, IUIGameplayController
         {
             ShowDailyBonusBox();
         }
+    }
+
+    /// <summary>
+    /// A new level: the missions box shows its level-up popup with the level's reward until it is closed.
+    /// </summary>
+    private void OnLevelUp(int level)
+    {
+        var reward = LevelReward(level);
+        var box = ModelManager.Instance.GetModel<MissionsBoxModel>();
+        box.Level = level;
+        box.RewardLevelUp = reward;
+        box.LevelUp = true;
+        _services.GetService<IGameAnalytics>().MissionLevelUp(reward, level);
+    }
+
+    /// <summary>
+    /// The reward for the level left, as the server grants it (LevelRewards by the old level).
+    /// </summary>
+    private RewardData LevelReward(int level)
+    {
+        return _missions.CampaignDescription.LevelRewards[level - 1].LevelReward;
+    }
+
+    /// <summary>
+    /// A mission done (or skipped) is reported; its box opens once the missions data is updated.
+    /// </summary>
+    private void ShowMissionComplete(int missionId, MissionTypes type, bool newLevel)
+    {
+        if (!_missions.MissionsCollection.Descriptions.TryGetValue(missionId, out var mission))
+        {
+            return;
+        }
+        var analytics = _services.GetService<IGameAnalytics>();
+        switch (type)
+        {
+            case MissionTypes.Quest:
+                analytics.MissionQuestTaskComplete(mission, IsSkipMission);
+                break;
+            case MissionTypes.Bosses:
+                analytics.MissionQuestBossComplete(mission, IsSkipMission);
+                break;
+            default:
+                analytics.MissionCampaignComplete(mission, mission.Level, IsSkipMission,
+                    _missions.CampaignDescription.Nodes.FindIndex(n => n.MissionId == missionId));
+                break;
+        }
+        IsSkipMission = false;
+        _completed = (mission, type, newLevel);
+    }
+
+    /// <summary>
+    /// The mission-complete box offers the reward, with the level-up when the mission brought a new level.
+    /// </summary>
+    private void ShowMissionCompleteBox()
+    {
+        if (_completed == null)
+        {
+            return;
+        }
+        var (mission, type, newLevel) = _completed.Value;
+        _completed = null;
+        var box = ModelManager.Instance.GetModel<MissionsCompleteBoxModel>();
+        var level = _missions.PlayerMissionsProfile.Level;
+        box.idMission = mission.uniqueId;
+        box.Name = mission.MissionName;
+        box.Reward = mission.CompleteReward;
+        box.IsQuest = type == MissionTypes.Quest;
+        box.IsBoss = type == MissionTypes.Bosses;
+        box.Level = level;
+        box.ProggressLevel = _missions.LevelProgress;
+        box.ProggressLevelLable = $"{_missions.CompletedOnLevelCount}/{_missions.LevelMissions(level).Count}";
+        box.LevelUp = newLevel;
+        box.RewardLevelUp = newLevel ? LevelReward(level) : null;
+        box.ShowHide = true;
+        ViewManager.Instance.ShowView<MissionsCompleteBoxModel>();
     }
 
     public void ShowRateMe()
