@@ -1,7 +1,6 @@
 // Stand-in for the Amplitude analytics SDK: the events and user properties it is given are kept in the
-// process (LoggedEvents, UserProperties) and, with logging on, written to the log; nothing is sent.
+// process (LoggedEvents, UserProperties) and, with logging on, written to the device log; nothing is sent.
 using System.Collections.Generic;
-using UnityEngine;
 
 public class Amplitude
 {
@@ -40,6 +39,6 @@ public class Amplitude
     {
         LoggedEvents.Add(new KeyValuePair<string, IDictionary<string, object>>(evt, properties));
         if (logging)
-            Debug.Log("Amplitude: " + evt + (properties != null ? " " + string.Join(", ", properties) : ""));
+            DeviceLog.Write("Amplitude", evt + DeviceLog.Values(properties));
     }
 }

@@ -1,9 +1,8 @@
 // Stand-in for the Appodeal ads SDK (the old API the project calls): there is no ad to show, so nothing
-// is loaded, caching a rewarded video fails, and show does nothing. Only a test may load an ad
-// (LoadAdForTest); showing it then runs the listener's callbacks as the SDK would.
+// is loaded, caching a rewarded video fails, and show does nothing (both said in the device log). Only a
+// test may load an ad (LoadAdForTest); showing it then runs the listener's callbacks as the SDK would.
 using System.Collections.Generic;
 using AppodealAds.Unity.Common;
-using UnityEngine;
 
 namespace AppodealAds.Unity.Common
 {
@@ -64,7 +63,7 @@ namespace AppodealAds.Unity.Api
             _reward = new KeyValuePair<string, double>(rewardCurrency, rewardAmount);
         }
 
-        public static void initialize(string appKey, int adTypes) => Debug.Log("Appodeal: initialized");
+        public static void initialize(string appKey, int adTypes) => DeviceLog.Write("Appodeal", "initialized");
 
         public static void setLogLevel(LogLevel log)
         {
@@ -104,7 +103,10 @@ namespace AppodealAds.Unity.Api
         public static void cache(int adTypes)
         {
             if ((adTypes & REWARDED_VIDEO) != 0 && !isLoaded(REWARDED_VIDEO))
+            {
+                DeviceLog.Write("Appodeal", "rewarded video failed to load: no ad");
                 _rewardedVideoListener?.onRewardedVideoFailedToLoad();
+            }
         }
 
         public static bool isLoaded(int adTypes) => (_loaded & adTypes) != 0;
@@ -122,7 +124,10 @@ namespace AppodealAds.Unity.Api
         public static bool show(int adTypes, string placement)
         {
             if (!canShow(adTypes, placement))
+            {
+                DeviceLog.Write("Appodeal", "no ad to show (" + placement + ")");
                 return false;
+            }
             _loaded &= ~adTypes;
             if ((adTypes & REWARDED_VIDEO) != 0 && _rewardedVideoListener != null)
             {

@@ -1,5 +1,5 @@
 // Stand-in for the AppsFlyer SDK: the events it is given are kept in the process (TrackedEvents) and, in
-// debug mode, written to the log; nothing is sent, so no conversion data comes back.
+// debug mode, written to the device log; nothing is sent, so no conversion data comes back.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,6 +25,6 @@ public class AppsFlyer : MonoBehaviour
     {
         TrackedEvents.Add(new KeyValuePair<string, Dictionary<string, string>>(eventName, eventValues));
         if (_isDebug)
-            Debug.Log("AppsFlyer: " + eventName + " " + string.Join(", ", eventValues));
+            DeviceLog.Write("AppsFlyer", eventName + DeviceLog.Values(eventValues));
     }
 }

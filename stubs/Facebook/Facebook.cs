@@ -1,7 +1,7 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): it initializes, but sign-in is not rebuilt: a login
-// answers with an error in its result and no access token, and Graph API calls answer with an error.
+// answers with an error in its result (and in the device log) and no access token, and Graph API calls
+// answer with an error.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Facebook.Unity
 {
@@ -76,10 +76,14 @@ namespace Facebook.Unity
             onInitComplete?.Invoke();
         }
 
-        public static void ActivateApp() => Debug.Log("Facebook: app activated");
+        public static void ActivateApp() => DeviceLog.Write("Facebook", "app activated");
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
-            => callback?.Invoke(new ErrorResult("Facebook sign-in is not available"));
+        {
+            var refusal = new ErrorResult("Facebook sign-in is not available");
+            DeviceLog.Write("Facebook", "login failed: " + refusal.Error);
+            callback?.Invoke(refusal);
+        }
 
         public static void LogOut()
         {

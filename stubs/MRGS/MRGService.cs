@@ -1,6 +1,5 @@
-// Stand-in for the MRGS SDK: it logs its start and the sessions' starts and stops; there is no MRGS
-// server, so no server data reaches the delegate.
-using UnityEngine;
+// Stand-in for the MRGS SDK: it writes its start and the sessions' starts and stops to the device log; there
+// is no MRGS server, so no server data reaches the delegate.
 
 namespace MRGS
 {
@@ -19,11 +18,11 @@ namespace MRGS
         public void init(IMRGSServerDataDelegate serverDataDelegate, string appId, string secret)
         {
             _serverDataDelegate = serverDataDelegate;
-            Debug.Log("MRGS: started, app " + appId);
+            DeviceLog.Write("MRGS", "started, app " + appId);
         }
 
-        public void onStart() => Debug.Log("MRGS: session started");
+        public void onStart() => DeviceLog.Write("MRGS", "session started");
 
-        public void onStop() => Debug.Log("MRGS: session stopped");
+        public void onStop() => DeviceLog.Write("MRGS", "session stopped");
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for myTracker (Mycom.Tracker.Unity): it logs the tracker's start and the sessions' pauses and
-// resumes it is told of; nothing is sent.
-using UnityEngine;
+// Stand-in for myTracker (Mycom.Tracker.Unity): it writes the tracker's start and the sessions' pauses and
+// resumes it is told of to the device log; nothing is sent.
 
 namespace Mycom.Tracker.Unity
 {
@@ -10,8 +9,8 @@ namespace Mycom.Tracker.Unity
 
         public static void Create(string trackerId) => _trackerId = trackerId;
 
-        public static void Init() => Debug.Log("MyTracker: started, tracker " + _trackerId);
+        public static void Init() => DeviceLog.Write("MyTracker", "started, tracker " + _trackerId);
 
-        public static void OnPause(bool pause) => Debug.Log("MyTracker: session " + (pause ? "paused" : "resumed"));
+        public static void OnPause(bool pause) => DeviceLog.Write("MyTracker", "session " + (pause ? "paused" : "resumed"));
     }
 }

@@ -51,21 +51,21 @@ namespace UnityEngine
         /// <summary>True from Play until Stop, or until the clip has run its length when it does not loop.</summary>
         public bool isPlaying => _playing && clip != null && (loop || Time.time < _endTime);
 
+        /// <summary>Stand-in API: a source starts a clip (Play or PlayOneShot): what would be heard.</summary>
+        public static event System.Action<AudioSource, AudioClip> Started;
+
         public void Play()
         {
+            Started?.Invoke(this, clip);
             _playing = true;
             _endTime = Time.time + (clip != null ? clip.length / Mathf.Max(Mathf.Abs(pitch), 0.01f) : 0f);
         }
 
         public void PlayScheduled(double time) => Play();
 
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
+        public void PlayOneShot(AudioClip clip) => Started?.Invoke(this, clip);
 
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
+        public void PlayOneShot(AudioClip clip, float volumeScale) => Started?.Invoke(this, clip);
 
         public void Stop() => _playing = false;
     }
