@@ -11,6 +11,7 @@ using Game;
 using Mirror;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityStandardAssets.CrossPlatformInput;
 using Object = UnityEngine.Object;
@@ -40,12 +41,14 @@ drop <emojiId> <netId|object>    drags an inventory emoji onto a character or an
 tap <object>                     taps an object's spot (check-in points)
 click <object>                   presses a world button (an object's SpriteButton)
 move <x> <y> [seconds]           holds the joystick (axes -1..1) for the seconds given or until 'move 0 0'
+sounds                           the sounds started since the last look: clip (source)
 quit                             quits";
 
         private static readonly Dictionary<uint, string> _characters = new Dictionary<uint, string>();
         private static string _name;
         private static float _releaseAt = float.MaxValue;
         private static string _lastNotice;
+        private static readonly List<string> _sounds = new List<string>();
 
         /// <param name="name">Typed into the name box when the game opens it.</param>
         public static void Start(string name)
@@ -57,6 +60,7 @@ quit                             quits";
             Msf.Client.Auth.LoggedIn += () => Print("[login] " + Msf.Client.Auth.AccountInfo.Username);
             MNPopup.Shown += popup => Print($"[popup] {popup.Title}: {popup.Message} | {Actions(popup)}");
             EngineLoop.Ticked += Watch;
+            AudioSource.Started += (source, clip) => _sounds.Add($"{clip?.name} ({PathOf(source.transform)})");
             new Thread(Read) { IsBackground = true, Name = "Console" }.Start();
         }
 
@@ -133,6 +137,7 @@ quit                             quits";
                     case "tap": Input.Press(ScreenPoint(Spot(Find(args[0]).GetComponentInChildren<CastReceiver>()))); break;
                     case "click": Click(Find(args[0])); break;
                     case "move": Move(Number(args[0]), Number(args[1]), args.Length > 2 ? Number(args[2]) : 0f); break;
+                    case "sounds": Print(string.Join("\n", _sounds)); _sounds.Clear(); break;
                     case "quit": Application.Quit(); break;
                     default: Print("[error] no command " + words[0] + "; help lists them"); break;
                 }
@@ -206,11 +211,11 @@ quit                             quits";
         private static void Objects()
         {
             IEnumerable<Component> reached = Object.FindObjectsOfType<CastReceiver>().Where(c => c.GetComponentInParent<CharacterView>() == null)
-                .Concat<Component>(Object.FindObjectsOfType<SpriteButton>())
+                .Concat<Component>(Object.FindObjectsOfType<SpriteButton>()).Concat(Object.FindObjectsOfType<Button>())
                 .Concat(Object.FindObjectsOfType<Collider2D>().Where(c => c.isTrigger));
             foreach (IGrouping<GameObject, Component> group in reached.GroupBy(c => c.gameObject))
             {
-                string kinds = string.Join(",", group.Select(c => c is CastReceiver ? c.GetComponent<ICheckinCtrl>() != null ? "tap" : "drop" : c is SpriteButton ? "click" : "area").Distinct());
+                string kinds = string.Join(",", group.Select(c => c is CastReceiver ? c.GetComponent<ICheckinCtrl>() != null ? "tap" : "drop" : c is SpriteButton || c is Button ? "click" : "area").Distinct());
                 Vector3 p = group.Key.transform.position;
                 Print($"{PathOf(group.Key.transform)} ({p.x:0.#},{p.y:0.#}) {kinds}");
             }
@@ -225,9 +230,14 @@ quit                             quits";
             ((IServices)Object.FindObjectOfType<Services>()).GetService<IInputManager>().DropOnNearestCast(new CastDataSmile(emojiId), ScreenPoint(Spot(spot)));
         }
 
-        /// <summary>What the event system does on a press: the object's pointer handlers (its own, or its button's) get it.</summary>
+        /// <summary>What the event system does on a press: the object's pointer handlers (its own, or its button's) get it; a UI button clicks.</summary>
         private static void Click(GameObject go)
         {
+            if (go.GetComponent<Button>() is { } button && go.activeInHierarchy)
+            {
+                button.onClick.Invoke();
+                return;
+            }
             IPointerDownHandler[] handlers = go.GetComponents<IPointerDownHandler>();
             if (handlers.Length == 0)
                 handlers = go.GetComponentsInChildren<IPointerDownHandler>();

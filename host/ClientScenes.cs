@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Barebones.MasterServer;
+using EVLAVIK;
 using Game;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -106,7 +108,10 @@ namespace Host
             Scene.Add<LoggerInitialization>(log);
             GameObject gdpr = Scene.Object("GDPR");
             Scene.Add<GDPRController>(gdpr, ("_servicesHolder", services), ("_gameAnalitycsHolder", analytics), ("_soundManager", sound));
-            Scene.Wake(log, analytics, gdpr);
+            // Starts the SDKs (analytics, ads, sign-in); AppsFlyer calls back the object of this name.
+            GameObject sdk = Scene.Object("SDKManager");
+            Scene.Add<SDKManager>(sdk);
+            Scene.Wake(log, analytics, gdpr, sdk);
         }
 
         private static void Menu()
@@ -150,7 +155,10 @@ namespace Host
             Scene.Set(holders[typeof(ClientChallengeManager)].GetComponent<ClientChallengeManager>(), "_challengeMusic", holders[typeof(ClientChallengeManager)].AddComponent<AudioSource>());
             GameObject tutorial = holders[typeof(TutorialManager)];
             Scene.Set(tutorial.GetComponent<TutorialManager>(), "_animEmojiDrag", Inactive(Scene.Object("AnimEmojiDrag", tutorial)));
-            Scene.Set(tutorial.GetComponent<TutorialManager>(), "_facebookButton", Scene.Object("FacebookButton", tutorial));
+            // The hall's Facebook button opens the binding box; the tutorial hides it once bound.
+            GameObject facebook = Scene.Object("FacebookButton", tutorial);
+            facebook.AddComponent<Button>().onClick.AddListener(() => ViewManager.Instance.ShowView<FacebookBindingBoxModel>());
+            Scene.Set(tutorial.GetComponent<TutorialManager>(), "_facebookButton", facebook);
 
             GameObject msf = Scene.Object("Msf");
             Scene.Add<UnetRoomConnector>(msf);
@@ -208,6 +216,10 @@ namespace Host
             Scene.Add<StoreSceneStatic>(binoculars);
             var observation = Scene.Add<ObservationController>(binoculars, ("_labelPrice", Prefabs.Label(binoculars, "Price")));
             Click(Button(binoculars, "Button", default), observation.Open);
+            // The video stand offers a reward for watching a video.
+            GameObject video = Scene.Object("VideoStand", level, new Vector3(-8f, 8f));
+            var videos = holders[typeof(RewardVideoManager)].GetComponent<RewardVideoManager>();
+            Click(Button(video, "Button", default), () => videos.ShowVideo(Scene.Asset<RewardVideoDescription>("Video/Rewarded")));
             GameObject slotMachine = Scene.Object("SlotMachine", level, new Vector3(-10f, 4f));
             Click(Button(slotMachine, "Button", default), Scene.Add<SlotmachineSceneController>(slotMachine).Open);
             GameObject bonus = Scene.Object("BonusButton", level, new Vector3(10f, 6f));
