@@ -39,7 +39,7 @@ players                          the characters here: netId, name, position (* t
 objects                          the level objects the input reaches
 drop <emojiId> <netId|object>    drags an inventory emoji onto a character or an object and lets go
 tap <object>                     taps an object's spot (check-in points)
-click <object>                   presses a world button (an object's SpriteButton)
+click <object>                   presses a world button (an object's SpriteButton) or a hall button (UI Button)
 move <x> <y> [seconds]           holds the joystick (axes -1..1) for the seconds given or until 'move 0 0'
 sounds                           the sounds started since the last look: clip (source)
 quit                             quits";
