@@ -110,7 +110,7 @@ namespace Host
             foreach (string other in settings.Zones.Where(z => z != zone))
             {
                 GameObject portal = Scene.Object("PortalTo" + other, portals, new Vector3(-10, 0));
-                Scene.Add<BoxCollider2D>(portal);
+                Scene.Add<BoxCollider2D>(portal).isTrigger = true;
                 var portalZone = Scene.Add<PortalZone>(portal);
                 portalZone.ZoneId = other;
                 portalZone.NewPosition = new Vector3(10, 0);

@@ -45,7 +45,8 @@ public class GamesRoom : UnetGameRoom
         var request = new TeleportRequestPacket
         {
             Username = player.Username,
-            WorldId = worldId,
+            // The server's PortalZone names no world (a zone server keeps no WORLD_ID): this room's world.
+            WorldId = string.IsNullOrEmpty(worldId) ? Region : worldId,
             ZoneName = zone,
             Position = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", pos.x, pos.y, pos.z)
         };

@@ -22,9 +22,9 @@ namespace Game.Tests
     /// <summary>
     /// The zone server's jobs that run by themselves (JOBS S9–S14): the host's zone scene on a copy of data/ in this process,
     /// its clock stepped by the test (a minute in sixty frames), the host's master in a child process, and players that are
-    /// bare clients joining through the master.
+    /// bare clients joining through the master. The jobs a player's message drives are in ZonePlayerJobsTests.cs.
     /// </summary>
-    public class ZoneJobsTests : IClassFixture<MasterProcess>, IDisposable
+    public partial class ZoneJobsTests : IClassFixture<MasterProcess>, IDisposable
     {
         private readonly MasterProcess _master;
         private readonly string _data;
@@ -200,7 +200,7 @@ namespace Game.Tests
             int rooms = _master.Printed("Room registered: Level1");
             Application.Configure(_data, _data + "-run");
             Prefabs.Register(Host.Scene.Asset<ServerSettings>("Settings/ServerSettings"));
-            ZoneScene.Register(new HostSettings { MasterPort = _master.Port, ZonePort = MasterProcess.FreePort() }, "Level1", "World1");
+            ZoneScene.Register(new HostSettings { MasterPort = _master.Port, ZonePort = MasterProcess.FreePort(), Zones = new[] { "Level1", "Level2" } }, "Level1", "World1");
             SceneManager.LoadFirstScene("Level1_Server");
             _server = ((IServices)Object.FindObjectOfType<Services>()).GetService<IServerManager>();
             _master.PumpUntil(() => _master.Printed("Room registered: Level1") > rooms, "the zone's room registered");
@@ -222,9 +222,16 @@ namespace Game.Tests
             Receive<ActionObjectMessage>(joined, 1019);
             Receive<SharesDataMessage>(joined, 1027);
             Receive<DataMessage>(joined, 1030);
+            Receive<ChangePlayerNameMessage>(joined, 1006);
+            Receive<SmileMessageNotification>(joined, 1008);
+            Receive<ChangeAvatarMessageNotification>(joined, 1009);
+            Receive<OtherPlayerSkinsMessage>(joined, 1015);
+            Receive<TeleportPositionMessage>(joined, 1021);
+            Receive<InitDataUser>(joined, 1029);
             joined.Network.Connect("127.0.0.1", access.RoomPort);
             _master.Join(joined.Network, access, account);
             joined.Username = account.Username;
+            joined.Msf = msf;
             _master.PumpUntil(() => (joined.Player = _server.Players.Values.FirstOrDefault(p => _server.GetPlayerProfile(p.NetId).IdUserMsf == account.Username)) != null, "the player spawned");
             return joined;
         }
@@ -258,10 +265,12 @@ namespace Game.Tests
         private PlayerMissionsProfile Missions(Client client) =>
             MessagePackSerializer.Deserialize<PlayerMissionsProfile>(Convert.FromBase64String(Stored(client, 6)));
 
+        private string Stored(Client client, short key) => Stored(client, new ObservableString(key))?.Value;
+
         /// <summary>A property of the player's profile as the master keeps it (profiles.json); null before the master keeps it.</summary>
-        private string Stored(Client client, short key)
+        private T Stored<T>(Client client, T property) where T : class, IObservableProperty
         {
-            var profile = new ObservableServerProfile(client.Username) { new ObservableString(key) };
+            var profile = new ObservableServerProfile(client.Username) { property };
             string file = Path.Combine(_master.Run, "master", "profiles.json");
             while (true)
             {
@@ -270,7 +279,7 @@ namespace Game.Tests
                     if (!JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)).TryGetValue(client.Username, out string stored))
                         return null;
                     profile.FromBytes(Convert.FromBase64String(stored));
-                    return profile.GetProperty<ObservableString>(key).Value;
+                    return property;
                 }
                 catch (Exception e) when (e is IOException || e is JsonException)
                 {
@@ -319,6 +328,7 @@ namespace Game.Tests
         {
             public readonly List<MessageBase> Got = new List<MessageBase>();
             public NetworkClient Network;
+            public IClientSocket Msf;
             public string Username;
             public IPlayer Player;
 
