@@ -19,7 +19,7 @@ namespace Game.Tests
     public partial class ZoneJobsTests
     {
         [Fact]
-        public void APlayerWhoLeavesIsRemovedOnceAndItsMissionsAreSaved()
+        public void APlayerWhoLeavesIsRemovedAndItsMissionsAreSaved()
         {
             StartZone();
             Client ann = Join();
@@ -44,15 +44,17 @@ namespace Game.Tests
             // 500 → 501 to everyone.
             ann.Network.Send(500, new MoveSingleMessage { position = new Vector2(3, 4) });
             Advance(() => bob.Of<MoveMultipleMessage>().Any(m => m.netIds.Contains(ann.Player.NetId)), 1, "Ann's move");
-            int moved = Array.IndexOf(bob.Of<MoveMultipleMessage>().Last(m => m.netIds.Contains(ann.Player.NetId)).netIds, ann.Player.NetId);
-            Assert.Equal(new Vector2(3, 4), bob.Of<MoveMultipleMessage>().Last(m => m.netIds.Contains(ann.Player.NetId)).positions[moved]);
+            MoveMultipleMessage move = bob.Of<MoveMultipleMessage>().Last(m => m.netIds.Contains(ann.Player.NetId));
+            Assert.Equal(new Vector2(3, 4), move.positions[Array.IndexOf(move.netIds, ann.Player.NetId)]);
 
-            // The tutorial's teleport (1025 with its id): broadcast 1021, the tutorial ended on the master and the profile reset.
+            // The tutorial's teleport (1025 with its id): broadcast 1021, the tutorial ended on the master and the profile reset
+            // (the crystals spent on a slot come back).
+            Buy(ann, new BuyItemMessage { StoreId = 801, IdItem = 601, Type = GameResourceTypes.SlotInventory }, crystals: -10);
             ann.Network.Send(1025, new CharacterTeleportMessage { NetId = ann.Player.NetId, Postion = new Vector2(12, 0), IdTeleport = 1 });
             _master.PumpUntil(() => bob.Of<TeleportPositionMessage>().Any(m => m.PlayerNetId == ann.Player.NetId && m.Postion == new Vector2(12, 0)), "the teleport");
             _master.PumpUntil(() => Stored(ann, new ObservableInt(7)).Value == 1, "the tutorial's end kept");
             _master.PumpUntil(() => bob.Of<ChangeAvatarMessageNotification>().Any(m => m.SenderNetId == ann.Player.NetId), "the reset skin");
-            Assert.Equal(6, Inventory(ann).Slots.Length);
+            Assert.Equal(100, Currency(ann, CurrencyTypes.Crystals));
 
             // The portal (the scene's, to this zone: the only one running) finds Ann by her name; the master holds her access.
             Object.FindObjectOfType<PortalZone>().ZoneId = "Level1";
