@@ -13,20 +13,21 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The client's jobs as the README starts them: the master (with -spawnZones, which spawns the zone server) and the
-    /// clients, each a child process driven through its console as a player clicks and types.
+    /// The client's jobs as the README starts them: the master (with -spawnZones, which spawns the zone servers) and
+    /// clients, each a child process driven through its console: consent, main menu, log in, enter a world, hall and
+    /// name box (C1), then each job's typed commands (C2-C11).
     /// </summary>
     public class ClientHostTests : IDisposable
     {
         private readonly string _run = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "client-tests-" + Guid.NewGuid().ToString("N"));
         private readonly List<Child> _children = new List<Child>();
         private readonly string[] _settings;
+        private string _zones = "Level1";
 
         public ClientHostTests()
         {
             _settings = new[] { "-MasterPort", FreePort().ToString(), "-RestPort", FreePort().ToString(), "-ZonePort", FreePort().ToString(),
-                "-Worlds", "World1", "-Zones", "Level1", "-RunFolder", _run };
-            Start(new[] { "master", "-spawnZones" }).WaitFor("Room registered: Level1");
+                "-Worlds", "World1", "-RunFolder", _run };
         }
 
         public void Dispose()
@@ -36,12 +37,13 @@ namespace Game.Tests
             Directory.Delete(_run, true);
         }
 
-        /// <summary>C1 and the hall (C3): two players see each other, chat, and are told of a smile; the hall's boxes open.</summary>
+        /// <summary>C1, and the hall (C3): two players see each other, chat, and are told of a smile, which the history lists.</summary>
         [Fact]
-        public void TwoClientsComeIntoTheHallSeeEachOtherChatAndOpenTheHallsBoxes()
+        public void TwoClientsComeIntoTheHallSeeEachOtherChatAndAreToldOfASmile()
         {
-            (Child ann, string annId, _) = EnterTheHall("Ann");
-            (Child bob, string bobId, _) = EnterTheHall("Bob");
+            StartMaster();
+            (Child ann, string annId) = EnterTheHall("Ann");
+            (Child bob, string bobId) = EnterTheHall("Bob");
 
             // Each sees the other's player, named (at once, or when the name comes).
             ann.WaitFor($"[spawn] {bobId} player");
@@ -58,30 +60,23 @@ namespace Game.Tests
             ann.Type("call ChatBoxModel Close");
             ann.WaitFor("[hide] ChatBoxModel");
 
-            // A heart from Ann, off the spot both arrived on, to Bob, who has not moved: both are told, and Ann's history lists it.
-            ann.Type("move -1 0 1");
-            Until(ann, "players", $"{annId}* player", l => X(l) < -2f);
+            // A heart from Ann, off the spot both arrived on, to Bob, who has not moved (C5): both are told, and Ann's history lists it.
+            Walk(ann, -1f, 0f, 1f);
             ann.Type($"drop 103 {bobId}");
             ann.WaitFor(l => l.StartsWith("[notice] Ann ") && l.EndsWith(" Bob"));
             bob.WaitFor(l => l.StartsWith("[notice] Ann ") && l.EndsWith(" Bob"));
             ann.Type("call HallModel ShowHistoryNotification");
             ann.WaitFor("[show] NotificationHistoryBoxModel");
             ann.WaitFor(l => Regex.IsMatch(l, @"Items\[\d+\] HistoryItemModel \{Text=""\d+\. Ann .* Bob""\}"));
-
-            foreach ((string click, string box) in new[] { ("OnClickShowRateMe", "RateMeBoxModel"), ("OnClickShowBonusTime", "QuarterBonusBoxModel"),
-                         ("OpenDaylie", "MissionsBoxModel"), ("ShowOptions", "OptionsBoxModel") })
-            {
-                ann.Type("call HallModel " + click);
-                ann.WaitFor("[show] " + box);
-            }
         }
 
         /// <summary>C2: the options in the hall and in the menu, reset progress, logout, and continue after a restart.</summary>
         [Fact]
-        public void OptionsResetTheProgressAndAfterALogoutTheMenuContinuesTheGame()
+        public void C2OptionsResetTheProgressAndAfterALogoutTheMenuContinuesTheGame()
         {
+            StartMaster();
             string device = Guid.NewGuid().ToString();
-            (Child ann, _, string user) = EnterTheHall("Ann", device);
+            (Child ann, _) = EnterTheHall("Ann", device);
             ann.Type("call HallModel ShowOptions");
             ann.WaitFor("[show] OptionsBoxModel");
             ann.Type("set OptionsBoxModel SoundVolume 0.3");
@@ -89,8 +84,8 @@ namespace Game.Tests
             ann.WaitFor("[fps] ");
             for (int i = 0; i < 5; i++)
                 ann.Type("call OptionsBoxModel ClickShowFps");
-            string options = Ask(ann, "view OptionsBoxModel", "OptionsBoxModel {");
-            Assert.Contains($"SoundVolume=0.3, MusicVolume=0.7, Version=\"Version: 1.0\", IdUser=\"{user}\", DevMenu=True", options);
+            string options = Poll(ann, "view OptionsBoxModel", "OptionsBoxModel {", @"SoundVolume=0\.3, MusicVolume=0\.7, Version=""Version: 1\.0"", IdUser=""\w+"", DevMenu=True");
+            string user = Regex.Match(options, @"IdUser=""(\w+)""").Groups[1].Value;
 
             // Reset progress: the menu again, and a new game asks for the name the reset profile lost.
             ann.Type("call OptionsBoxModel NewGame");
@@ -106,12 +101,12 @@ namespace Game.Tests
             ann.Type("call LogoutBoxModel Logout");
             ann.WaitForExit();
 
-            // Started again: the menu offers to continue, its options show the id and the fps counter, and the game goes on named.
+            // Started again: the menu offers to continue, its options show the account's id and the fps counter, and the game goes on named.
             Child again = Start(new[] { "client", "--device", device });
             again.WaitFor("[popup] GDPR/Title");
             again.Type("popup 1");
             again.WaitFor("[show] MainMenuModel {ShowButtonContinue=True");
-            again.WaitFor("[login] ");
+            Assert.Equal("[login] " + user, again.WaitFor("[login] "));
             again.Type("call MainMenuModel Options");
             again.WaitFor($"[show] MainMenuOptionsModel {{SoundVolume=0.7, MusicVolume=0.7, Version=\"Version: 1.0\", IdUser=\"{user}\"}}");
             for (int i = 0; i < 5; i++)
@@ -126,70 +121,71 @@ namespace Game.Tests
 
         /// <summary>C4: the coin lists and the offers; crystals bought with rubies and the special offer with crystals, while the billing stand-in refuses the in-app ones.</summary>
         [Fact]
-        public void TheStoreListsItsTabsSellsForInGameCurrencyAndTheInAppPurchasesAreRefused()
+        public void C4TheStoreListsItsTabsSellsForInGameCurrencyAndTheInAppPurchasesAreRefused()
         {
-            (Child ann, _, _) = EnterTheHall("Ann");
+            StartMaster();
+            (Child ann, _) = EnterTheHall("Ann");
             ann.Type("call HallModel ShopGold");
             ann.WaitFor("[show] StoreUIModel");
             foreach (string tab in new[] { "TabCrystalSelect", "TabRubinSelect", "TabOfferSelect" })
                 ann.Type($"set StoreUIModel {tab} true");
-            string store = Ask(ann, "view StoreUIModel", "StoreUIModel {");
-            Assert.Contains("GoldItems=[2], CrystalItems=[2], RubinItems=[1], OfferItems=[3]", store);
+            Poll(ann, "view StoreUIModel", "StoreUIModel {", @"GoldItems=\[2\], CrystalItems=\[2\], RubinItems=\[1\], OfferItems=\[3\]");
 
             // 500 coins and the style pack for money: refused, nothing is bought (else the coins would pass 100).
             ann.Type("call StoreUIModel.GoldItems[1] OnClick");
             ann.Type("call StoreUIModel.OfferItems[1] OnBuy");
             // 50 crystals for the 5 rubies, then the special offer (a vehicle and 20 likes) for 150 crystals.
             ann.Type("call StoreUIModel.CrystalItems[0] OnClick");
-            Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=100, CurrencyCrystals=150, CurrencyRubins=0"));
+            Poll(ann, "view HallModel", "HallModel {", "CurrencyGold=100, CurrencyCrystals=150, CurrencyRubins=0");
             ann.Type("call StoreUIModel.OfferItems[2] OnBuy");
-            Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=100, CurrencyCrystals=0, CurrencyRubins=0"));
-            Assert.Contains("OfferItems=[3]", Ask(ann, "view StoreUIModel", "StoreUIModel {"));
+            Poll(ann, "view HallModel", "HallModel {", "CurrencyGold=100, CurrencyCrystals=0, CurrencyRubins=0");
+            Poll(ann, "view StoreUIModel", "StoreUIModel {", @"OfferItems=\[3\]");
         }
 
-        /// <summary>C5: emoji dropped on a bot and on an object, bought on the shelf (one and a pack), sold (one and all), a slot bought, edit mode.</summary>
+        /// <summary>
+        /// C5: a heart dropped on the dancing bot (first seen walking), emoji bought on the shelf (one and a pack), sold (one and all),
+        /// a slot bought, edit mode through a sync. The smile on a player is in the first test, on an object in C10's.
+        /// </summary>
         [Fact]
-        public void EmojiAreDroppedBoughtAndSoldASlotIsBoughtAndEditModeHoldsThroughASync()
+        public void C5EmojiGoToABotAreBoughtAndSoldASlotIsBoughtAndEditModeHoldsThroughASync()
         {
-            (Child ann, _, _) = EnterTheHall("Ann");
-            // The dancing bot, once shown (its data has come).
-            string dancer = Regex.Match(ann.WaitFor(l => Regex.IsMatch(l, @"^\[spawn\] \d+ bot ""Dancer""|^\[name\] \d+ Dancer$")), @"\d+").Value;
-            Until(ann, "players", $"{dancer} bot", l => l.Contains(" wears "));
+            StartMaster();
+            (Child ann, _) = EnterTheHall("Ann");
+            string dancer = BotId(ann, "Dancer");
+            // Once shown (its data has come).
+            Poll(ann, "players", dancer + " bot", " wears ");
             ann.Type($"drop 103 {dancer}");
             ann.WaitFor(l => l.StartsWith("[notice] Ann ") && l.EndsWith(" Dancer"));
-            ann.Type("drop 104 Smoker");
-            Until(ann, "view InventoryModel.Items[1]", "InventoryItemModel {", l => l.Contains("Id=104, IsEmpty=False, Icon=\"Emoji/Coffee\", Name=\"Emoji/Coffee\", Count=9"));
-            Assert.Contains("Count=9", Ask(ann, "view InventoryModel.Items[0]", "InventoryItemModel {"));
 
             // In edit mode an ice bought on the shelf arrives with its info button; the empty slot has none.
             ann.Type("call InventoryModel StartEditMode");
             ann.Type("click EmojiStore/View/Item3");
             ann.WaitFor("[show] EmojiBuySellModel");
             ann.Type("call EmojiBuySellModel Buy");
-            string ice = Until(ann, "view InventoryModel.Items[3]", "InventoryItemModel {", l => l.Contains("Id=106"));
-            Assert.Contains("Count=10, IsInfinity=False, Interactable=True, IsEdit=True, IsShowButtonInfo=True", ice);
-            Assert.Contains("IsEdit=True, IsShowButtonInfo=False", Ask(ann, "view InventoryModel.Items[4]", "InventoryItemModel {"));
+            Poll(ann, "view InventoryModel.Items[3]", "InventoryItemModel {", "Id=106, .*Count=10, IsInfinity=False, Interactable=True, IsEdit=True, IsShowButtonInfo=True");
+            Poll(ann, "view InventoryModel.Items[4]", "InventoryItemModel {", "IsEmpty=True, .*IsEdit=True, IsShowButtonInfo=False");
             ann.Type("call InventoryModel StopEditMode");
             ann.Type("click EmojiStore/View/Item0");
             ann.Type("call EmojiBuySellModel BuyPack");
-            Until(ann, "view InventoryModel.Items[0]", "InventoryItemModel {", l => l.Contains("Count=59"));
+            Poll(ann, "view InventoryModel.Items[0]", "InventoryItemModel {", "Id=103, .*Count=59");
 
             ann.Type("call InventoryModel.Items[1] ShowInfoEmoji");
             ann.Type("call EmojiBuySellModel Sell");
-            Until(ann, "view InventoryModel.Items[1]", "InventoryItemModel {", l => l.Contains("Count=8"));
+            Poll(ann, "view InventoryModel.Items[1]", "InventoryItemModel {", "Id=104, .*Count=9");
             ann.Type("call EmojiBuySellModel SellPack");
-            Until(ann, "view InventoryModel.Items[1]", "InventoryItemModel {", l => l.Contains("IsEmpty=True"));
+            Poll(ann, "view InventoryModel.Items[1]", "InventoryItemModel {", "IsEmpty=True");
             ann.Type("call InventoryModel ShowBoxBuySlot");
             ann.WaitFor("[show] SlotBuyBoxModel");
             ann.Type("call SlotBuyBoxModel Buy");
-            Until(ann, "view InventoryModel", "InventoryModel {", l => l.Contains("Items=[7]"));
+            Poll(ann, "view InventoryModel", "InventoryModel {", @"Items=\[7\]");
         }
 
         /// <summary>C6: a name bought in the booth, parts previewed, one bought and then the rest, the avatar changed as a player coming later sees it.</summary>
         [Fact]
-        public void TheWardrobeSellsANameAndThePartsPreviewedAndTheAvatarChanges()
+        public void C6TheWardrobeSellsANameAndThePartsPreviewedAndTheAvatarChanges()
         {
-            (Child ann, string annId, _) = EnterTheHall("Ann");
+            StartMaster();
+            (Child ann, string annId) = EnterTheHall("Ann");
             ann.Type("click EquipmentStore/Ok");
             Settle(ann, annId, "(13.3,-7.2)");
             ann.Type("click EquipmentStore/Panel/buynameButton");
@@ -202,80 +198,262 @@ namespace Game.Tests
 
             ann.Type("click EquipmentStore/headRight");
             ann.Type("click EquipmentStore/bodyRight");
-            Until(ann, "players", $"{annId}* player", l => l.EndsWith("wears 202,302,401,501"));
+            Poll(ann, "players", annId + "* player", "wears 202,302,401,501$");
             ann.Type("click EquipmentStore/Ok");
             ann.WaitFor("[show] BuyEquipmentBoxModel");
             ann.Type("call BuyEquipmentBoxModel BuyHead");
-            Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=50, CurrencyCrystals=80"));
+            Poll(ann, "view HallModel", "HallModel {", "CurrencyGold=50, CurrencyCrystals=80");
             ann.Type("call BuyEquipmentBoxModel BuyAll");
             ann.WaitFor("[hide] BuyEquipmentBoxModel");
-            Until(ann, "view HallModel", "HallModel {", l => l.Contains("CurrencyGold=0"));
+            Poll(ann, "view HallModel", "HallModel {", "CurrencyGold=0");
             ann.Type("click EquipmentStore/Ok");
 
             // The dressing room counts the parts owned: two heads, two bodies.
             Settle(ann, annId, "(14,-11)");
             ann.Type("call HallModel Logout");
-            string hall = Until(ann, "view HallModel", "HallModel {", l => l.Contains("ShowUserEquipment=True"));
-            Assert.Contains("CountHead=\"<color=#63FFFF>2</color>/<color=#FF34CE>2</color>\", CountBody=\"<color=#63FFFF>2</color>", hall);
-            (Child bob, _, _) = EnterTheHall("Bob");
-            Until(bob, "players", $"{annId} player", l => l.Contains("\"Anna\"") && l.EndsWith("wears 202,302,401,501"));
+            Poll(ann, "view HallModel", "HallModel {", @"ShowUserEquipment=True, CountHead=""<color=#63FFFF>2</color>/<color=#FF34CE>2</color>"", CountBody=""<color=#63FFFF>2</color>");
+            (Child bob, _) = EnterTheHall("Bob");
+            Poll(bob, "players", annId + " player", @"""Anna"" .* wears 202,302,401,501$");
         }
 
-        /// <summary>A new player through consent, log-in and the menu's new game into the hall, where the name box opens (--name types the name).</summary>
-        private (Child, string, string) EnterTheHall(string name, string device = null)
+        [Fact]
+        public void C7MissionsGiveTheirRewardsAreSkippedShowMoreInfoJoinAQuestAndLevelUp()
         {
-            Child client = Start(new[] { "client", "--device", device ?? Guid.NewGuid().ToString(), "--name", name });
-            client.WaitFor("[popup] GDPR/Title");
-            client.Type("popup 1");
-            client.WaitFor("[show] MainMenuModel");
-            string user = client.WaitFor("[login] ").Substring("[login] ".Length);
-            client.Type("call MainMenuModel NewGame");
-            client.WaitFor("[scene] Level1_Client");
-            string id = Regex.Match(client.WaitFor(l => Regex.IsMatch(l, @"^\[spawn\] \d+\* player")), @"\d+").Value;
-            client.WaitFor("[show] HallModel");
-            client.WaitFor("[show] InputNameBoxModel {Name=\"\"");
-            client.WaitFor($"[name] {id} {name}");
-            return (client, id, user);
-        }
+            StartMaster();
+            (Child ann, _) = EnterTheHall("Ann");
+            string boss = BotId(ann, "Boss");
 
-        /// <summary>A command's answer: its first line that starts so.</summary>
-        private static string Ask(Child client, string command, string answer)
-        {
-            client.Type(command);
-            return client.WaitFor(answer);
-        }
-
-        /// <summary>Asks again until the answer holds (what the server sends back takes its time), within 30 s.</summary>
-        private static string Until(Child client, string command, string answer, Func<string, bool> holds)
-        {
-            var clock = Stopwatch.StartNew();
-            string line;
-            while (!holds(line = Ask(client, command, answer)))
+            // Three hearts for the first campaign mission: it is done, and it brings level 2.
+            for (int i = 0; i < 3; i++)
             {
-                Assert.True(clock.Elapsed < TimeSpan.FromSeconds(30), "not yet: " + line);
-                Thread.Sleep(100);
+                ann.Type($"drop 103 {boss}");
+                ann.WaitFor("[notice] Ann ");
             }
-            return line;
+            Assert.Contains("LevelUp=True", ann.WaitFor("[show] MissionsCompleteBoxModel {Name=\"Missions/SendHearts\""));
+            ann.WaitFor("[AppsFlyer] [mission] level_up level=2");
+            ann.Type("call MissionsCompleteBoxModel OnPickUpReward");
+            ann.WaitFor("[notice] +20");
+            ann.Type("call HallModel OpenDaylie");
+            string box = ann.WaitFor("[show] MissionsBoxModel");
+            Assert.Contains("LevelUp=True", box);
+            ann.WaitFor(l => l.Contains("MissionItems[0] MissionItemModel") && l.Contains("Missions/VisitBar"));
+            ann.Type("call MissionsBoxModel HideLevelUpPopUp");
+
+            // The next mission's details, and a skip paid in crystals.
+            ann.Type("call MissionsBoxModel.MissionItems[0] OnShowMoreInfo");
+            ann.WaitFor("[show] MissionMoreInfoBoxModel");
+            ann.Type("call MissionMoreInfoBoxModel OnSkip");
+            Assert.Contains("buy=True", ann.WaitFor("[Amplitude] [mission] mission_complete id=-2084274553"));
+            ann.WaitFor("[show] MissionsCompleteBoxModel {Name=\"Missions/VisitBar\"");
+
+            // Up to the quest board, whose quest the player joins.
+            Walk(ann, -1f, 0f, 1f);
+            Walk(ann, 0f, 1f, 2.6f);
+            ann.Type("click CoffeeRun");
+            ann.WaitFor("[Amplitude] [mission] quest_getting id_npc=");
+            ann.Type("set MissionsBoxModel IsShowTabQuest true");
+            Poll(ann, "view MissionsBoxModel", "MissionsBoxModel {", @"QuestItems=\[1\]");
+            ann.WaitFor(l => l.Contains("QuestItems[0] MissionItemModel") && l.Contains("Missions/CoffeeRun"));
+        }
+
+        [Fact]
+        public void C8BonusesAreTakenAndChangedBySpinsFreeAndPaidAndTheSlotMachineGivesARandomOne()
+        {
+            StartMaster();
+            (Child ann, _) = EnterTheHall("Ann");
+
+            ann.Type("call HallModel OnClickShowBonusTime");
+            Assert.Contains("ShowButtonPick=True", ann.WaitFor(l => l.Contains("Items[0] UIQuarterRewardItemModel")));
+            ann.Type("call QuarterBonusBoxModel.Items[0] PickUp");
+            ann.WaitFor("[Amplitude] [action] take_reward_hourly_bonus");
+            ann.WaitFor("[notice] +");
+
+            // The next card's reward changed by a free spin, then by a paid one.
+            ann.Type("call QuarterBonusBoxModel.Items[1] ChnageReward");
+            Assert.Contains("PriceSpin=\"FREE\"", ann.WaitFor("[show] SlotMachineBoxModel"));
+            ann.Type("call SlotMachineBoxModel OnClickSpin");
+            ann.WaitFor("[Amplitude] [action] choose_reward_hourly_bonus");
+            ann.Type("view QuarterBonusBoxModel");
+            ann.WaitFor(l => l.Contains("Items[1] UIQuarterRewardItemModel") && Regex.IsMatch(l, "Rewards/(Coins50|Crystals10|Coffee5|Nothing)"));
+            ann.Type("call SlotMachineBoxModel OnClickSpin");
+            ann.WaitFor("[notice] -5");
+            ann.WaitFor("[Amplitude] [action] choose_reward_hourly_bonus");
+
+            // The daily card, and the hall's slot machine with its free random bonus.
+            ann.Type("call SlotMachineBoxModel Hide");
+            ann.Type("call QuarterBonusBoxModel GoToDaily");
+            ann.WaitFor("[show] DailyRewardsModel");
+            ann.Type("call DailyRewardsModel.Items[0] PickUp");
+            ann.WaitFor("[Amplitude] [action] take_reward_daily_bonus");
+            ann.Type("call DailyRewardsModel Hide");
+            ann.Type("click SlotMachine/Button");
+            Assert.Contains("CountFreeSpeen=\"3\"", ann.WaitFor("[show] SlotMachineBoxModel"));
+            ann.Type("call SlotMachineBoxModel OnClickSpin");
+            ann.WaitFor("[Amplitude] [action] take_reward_slot_machine");
+        }
+
+        [Fact]
+        public void C9TutorialPagesRateMeAndTheRefusedVideoAndFacebookSignIn()
+        {
+            StartMaster();
+            (Child ann, _) = EnterTheHall("Ann");
+            // The SDKs start at consent: no video is loaded.
+            ann.WaitFor("[Appodeal] rewarded video failed to load: no ad");
+
+            ann.WaitFor("[show] TutorialBoxModel {Page1Anim=False");
+            ann.Type("set TutorialBoxModel Screen 2");
+            ann.Type("view TutorialBoxModel");
+            string pages = ann.WaitFor("TutorialBoxModel {");
+            Assert.Contains("Page1Anim=True", pages);
+            Assert.Contains("Page3Anim=False", pages);
+            ann.Type("call TutorialBoxModel Hide");
+            ann.WaitFor("[hide] TutorialBoxModel");
+
+            ann.Type("call HallModel OnClickShowRateMe");
+            ann.WaitFor("[show] RateMeBoxModel");
+            ann.Type("call RateMeBoxModel OnClickStar5");
+            ann.Type("call RateMeBoxModel OnClickRate");
+            ann.WaitFor("[Amplitude] [action] take_reward rate_value=5");
+            ann.WaitFor("[hide] RateMeBoxModel");
+            ann.WaitFor("[notice] +");
+
+            ann.Type("click VideoStand/Button");
+            ann.WaitFor("[show] RewardVideoBoxModel");
+            ann.Type("call RewardVideoBoxModel ShowVideo");
+            ann.WaitFor("[Appodeal] rewarded video failed to load: no ad");
+            ann.WaitFor("[hide] RewardVideoBoxModel");
+
+            ann.Type("click FacebookButton");
+            ann.WaitFor("[show] FacebookBindingBoxModel");
+            ann.Type("call FacebookBindingBoxModel BindingFacebook");
+            ann.WaitFor("[Facebook] login failed: Facebook sign-in is not available");
+        }
+
+        [Fact]
+        public void C10TheWorldsCheckInsObjectsSoundsTeleportsAndBinoculars()
+        {
+            _zones = "Level1,Level2";
+            StartMaster();
+            (Child ann, string id) = EnterTheHall("Ann");
+
+            ann.Type("tap Bar");
+            ann.WaitFor("[notice] +5");
+            ann.Type("drop 104 Smoker");
+            ann.WaitFor("[notice] +1");
+            ann.Type("sounds");
+            ann.WaitFor("checkin (SoundManager)");
+
+            // Walked to the exit to the other zone, which takes the player there.
+            Walk(ann, -1f, 0f, 3.33f);
+            Walk(ann, 0f, -1f, 1.67f);
+            Poll(ann, "players", id + "* player", @"\(-1[34](\.\d)?,-1[12](\.\d)?\)");
+            ann.Type("click TeleportToLevel2/Button");
+            ann.WaitFor("[scene] Level2_Client");
+            id = Regex.Match(ann.WaitFor(l => Regex.IsMatch(l, @"^\[spawn\] \d+\* player")), @"\d+").Value;
+
+            // Into the local teleport's area there, which takes the player across the hall.
+            Walk(ann, -1f, 0f, 2.86f);
+            ann.Type("click LocalTeleport/Button");
+            Poll(ann, "players", id + "* player", @"\(12,");
+
+            ann.Type("click Binoculars/Button");
+            ann.WaitFor("[notice] -15");
+            ann.WaitFor("[Amplitude] [action] binoculars_use");
+        }
+
+        [Fact]
+        public void C11TheSdksGetTheEventsAndTheLogsAreWrittenInTheClientsFolder()
+        {
+            string device = Guid.NewGuid().ToString();
+            Child client = Start(new[] { "client", "--device", device });
+            client.WaitFor("[MyTracker] started");
+            client.WaitFor("[Amplitude] [screen] gdpr");
+            client.Type("popup 1");
+            client.WaitFor("[Amplitude] [action] btn_ok_gdpr");
+            client.WaitFor("[scene] MainMenu");
+
+            string folder = System.IO.Path.Combine(_run, "client-" + device);
+            Assert.Contains("INFO  LoggerProxy - Log started", Read(System.IO.Path.Combine(folder, "TestLog", "log.txt")));
+            string log = Read(System.IO.Path.Combine(folder, "MyLogs.txt"));
+            Assert.Contains("LoggerProxy - Log started", log);
+            Assert.Contains("LoggerInitialization", log);
+        }
+
+        private void StartMaster()
+        {
+            Child master = Start(new[] { "master", "-spawnZones" });
+            foreach (string zone in _zones.Split(','))
+                master.WaitFor("Room registered: " + zone);
+        }
+
+        /// <summary>A bot's netId, from its spawn or naming line.</summary>
+        private static string BotId(Child client, string name) =>
+            Regex.Match(client.WaitFor(l => Regex.IsMatch(l, $@"^\[(spawn|name)\] \d+ (bot ""{name}""|{name}$)")), @"\d+").Value;
+
+        /// <summary>Holds the joystick for the seconds given and waits until the walk is over.</summary>
+        private static void Walk(Child client, float x, float y, float seconds)
+        {
+            client.Type(FormattableString.Invariant($"move {x} {y} {seconds}"));
+            Thread.Sleep(TimeSpan.FromSeconds(seconds + 0.3));
+        }
+
+        /// <summary>Types the command until its answer's line that starts so matches (within 10 s); that line.</summary>
+        private static string Poll(Child client, string command, string start, string match)
+        {
+            for (int i = 0; ; i++)
+            {
+                client.Type(command);
+                string line = client.WaitFor(start);
+                if (Regex.IsMatch(line, match))
+                    return line;
+                Assert.True(i < 20, "not yet: " + line);
+                Thread.Sleep(500);
+            }
         }
 
         /// <summary>Waits until the local player stands still at the place (the booth's moves overshoot it first).</summary>
         private static void Settle(Child client, string id, string place)
         {
             string last = null;
-            Until(client, "players", $"{id}* player", l =>
+            for (int i = 0; ; i++)
             {
-                bool still = l == last && l.Contains(place);
-                last = l;
-                return still;
-            });
+                client.Type("players");
+                string line = client.WaitFor(id + "* player");
+                if (line == last && line.Contains(place))
+                    return;
+                last = line;
+                Assert.True(i < 50, "not yet: " + line);
+                Thread.Sleep(100);
+            }
         }
 
-        /// <summary>A character's x in a players line.</summary>
-        private static float X(string line) => float.Parse(Regex.Match(line, @"\((-?[\d.]+),").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+        /// <summary>A log the client holds open.</summary>
+        private static string Read(string file)
+        {
+            using var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            return reader.ReadToEnd();
+        }
+
+        /// <summary>A new player through consent, log-in and the menu's new game into the hall, where the name box opens (--name types the name).</summary>
+        private (Child, string) EnterTheHall(string name, string device = null)
+        {
+            Child client = Start(new[] { "client", "--device", device ?? Guid.NewGuid().ToString(), "--name", name });
+            client.WaitFor("[popup] GDPR/Title");
+            client.Type("popup 1");
+            client.WaitFor("[show] MainMenuModel");
+            client.WaitFor("[login] ");
+            client.Type("call MainMenuModel NewGame");
+            client.WaitFor("[scene] Level1_Client");
+            string id = Regex.Match(client.WaitFor(l => Regex.IsMatch(l, @"^\[spawn\] \d+\* player")), @"\d+").Value;
+            client.WaitFor("[show] HallModel");
+            client.WaitFor("[show] InputNameBoxModel {Name=\"\"");
+            client.WaitFor($"[name] {id} {name}");
+            return (client, id);
+        }
 
         private Child Start(string[] args)
         {
-            var child = new Child(new[] { typeof(Host.Program).Assembly.Location }.Concat(args).Concat(_settings));
+            var child = new Child(new[] { typeof(Host.Program).Assembly.Location }.Concat(args).Concat(_settings).Concat(new[] { "-Zones", _zones }));
             _children.Add(child);
             return child;
         }
