@@ -214,7 +214,7 @@ quit                             quits";
 
         private static void Objects()
         {
-            IEnumerable<Component> reached = Object.FindObjectsOfType<CastReceiver>().Where(c => c.GetComponentInParent<CharacterView>() == null)
+            IEnumerable<Component> reached = Object.FindObjectsOfType<CastReceiver>().Where(c => c.GetComponentInParent<ICharacter>() == null)
                 .Concat<Component>(Object.FindObjectsOfType<SpriteButton>()).Concat(Object.FindObjectsOfType<Button>())
                 .Concat(Object.FindObjectsOfType<Collider2D>().Where(c => c.isTrigger));
             foreach (IGrouping<GameObject, Component> group in reached.GroupBy(c => c.gameObject))

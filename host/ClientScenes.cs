@@ -13,8 +13,8 @@ namespace Host
 {
     /// <summary>
     /// The client's scenes as the code expects them: the consent scene (GDPRController, whose LoadingScene is the
-    /// main menu), the main menu (MainScene logging in, MainMenuController and UIMainMenuController; their
-    /// LoadingScene is the transition), the transition between zones (UnetRoomConnector takes the zone access and
+    /// main menu), the main menu (MainScene logging in and UIMainMenuController; its LoadingScene is the
+    /// transition), the transition between zones (UnetRoomConnector takes the zone access and
     /// loads the zone's scene) and each zone's "&lt;zone&gt;_Client" scene: ClientNetworkManager with its holders,
     /// the hall's UI controller and the level objects. Every scene has a main camera and a Services object (the
     /// sound manager joins them). Field values are in data/Scenes/Client.json.
@@ -80,7 +80,8 @@ namespace Host
             }
         }
 
-        /// <summary>The camera and the services registry every scene has (the sound manager looks for both when a scene loads).</summary>
+        /// <summary>The camera and the services registry every scene has (the sound manager looks for both when a scene loads),
+        /// the registry holding the emoji manager that GameAnalytics.Init asks for.</summary>
         private static GameObject Basics()
         {
             Scene.Values("Client");
@@ -88,7 +89,10 @@ namespace Host
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             GameObject services = Scene.Object("Services");
-            services.AddComponent<Services>();
+            IServices registry = services.AddComponent<Services>();
+            IEmojiManager emoji = Scene.Add<EmojiManager>(Scene.Object("EmojiManager", services));
+            registry.AddService(emoji);
+            emoji.Init(registry);
             Scene.Wake(camera, services);
             return services;
         }
@@ -121,9 +125,6 @@ namespace Host
             Scene.Add<GameAnalytics>(analytics);
             GameObject menu = Scene.Object("MainMenu");
             Scene.Add<MainScene>(menu);
-            GameObject loading = Scene.Object("LoadingCanvas", menu);
-            loading.SetActive(false);
-            Scene.Add<MainMenuController>(menu).canvansLoading = loading;
             GameObject fps = Scene.Object("Fps", menu);
             fps.SetActive(false);
             fps.AddComponent<ClientConsole.Fps>();
@@ -202,10 +203,15 @@ namespace Host
             SpriteButton quest = Button(board, "CoffeeRun", new Vector3(0f, 1f));
             quest.iconSpriteRenderer = Prefabs.Sprite(Scene.Object("Icon", quest.gameObject));
             Scene.Set(board.GetComponent<QuestMissionsView>(), "_buttons", new List<SpriteButton> { quest });
-            Scene.Set(holders[typeof(LevelObjectsManager)].GetComponent<LevelObjectsManager>(), "_levelObjects", new[] { dj, speaker, smoker, board });
             GameObject bar = Checkin(level, "Bar", new Vector3(10f, -2f));
             GameObject danceFloor = Checkin(level, "DanceFloor", new Vector3(0f, 9f));
             Scene.Set(holders[typeof(CheckinsController)].GetComponent<CheckinsController>(), "_checkinsObjects", new[] { bar, danceFloor });
+            // A level bot: it walks the dance path, sends smiles to the players near it and takes damage emoji.
+            GameObject localBot = Scene.Object("LocalBot", level, new Vector3(-3f, 2f));
+            localBot.AddComponent<Rigidbody2D>();
+            Prefabs.CharacterView(localBot);
+            Scene.Add<LocalBot>(localBot, ("_smilePivot", Scene.Object("SmilePivot", localBot, new Vector3(-3f, 4f)).transform));
+            Scene.Set(holders[typeof(LevelObjectsManager)].GetComponent<LevelObjectsManager>(), "_levelObjects", new[] { dj, speaker, smoker, board, localBot });
 
             // The stores (the server's, with their data), the emoji shelf with its view, binoculars, slot machine, bonus.
             GameObject stores = Scene.Object("Stores", level);

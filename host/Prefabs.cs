@@ -75,9 +75,9 @@ namespace Host
 
         /// <summary>
         /// A character's view: labels and pivots, the skin with its parts, the spot emoji are dropped on (off until
-        /// the view's Init) and the effects on the skin. Under a parent (a bot) it is the parent's child, else a prefab.
+        /// the view's Init) and the effects on the skin. Under a parent (a bot, a level bot) it is the parent's child, else a prefab.
         /// </summary>
-        private static GameObject CharacterView(GameObject parent)
+        public static GameObject CharacterView(GameObject parent)
         {
             GameObject view = parent == null ? Scene.Object("CharacterView") : Child(parent, "CharacterView");
             var animator = view.AddComponent<Animator>();

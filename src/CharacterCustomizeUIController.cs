@@ -1249,8 +1249,8 @@ public class CharacterCustomizeUIController : MonoBehaviour
 			}
 
             // An owned entry whose ItemId equals the worn part's uniqueId is skipped, so the worn
-            // part is not listed twice. The database's Items* dictionaries are keyed by item id
-            // (filled in its OnEnable), so an id the database lacks throws.
+            // part is not listed twice. The database lists are indexed by ItemId, so each list's
+            // position must equal the item id. An id past the list's end throws.
             foreach (EquipmentResource resource in inventory.GetResources<EquipmentResource>()) {
                 switch(resource.EquipmentType) {
                     case EquipmentTypes.Head:

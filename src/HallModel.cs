@@ -1339,7 +1339,7 @@ public class HallModel : DictionaryModel, IDisposable
 
         ShowHideButonChallenge = true;
 
-        Singleton<ViewManager>.Instance.ShowView<ChallegeMinuteItemModel>();
+        Singleton<ViewManager>.Instance.ShowView<ChallegeMinuteBoxModel>();
     }
 
     #endregion Challenge

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -13,6 +14,7 @@ namespace EVLAVIK
     {
         private readonly Dictionary<string, View> _views = new Dictionary<string, View>();
         private GameObject _root;
+        private MonoBehaviour _coroutines;
 
         public event Action<View, DictionaryModel> ViewShown;
 
@@ -52,6 +54,7 @@ namespace EVLAVIK
             if (_root == null)
             {
                 _root = new GameObject("Views");
+                _coroutines = _root.AddComponent<MonoBehaviourEvent>();
             }
             var viewObject = new GameObject(typeName);
             viewObject.SetActive(false);
@@ -76,18 +79,22 @@ namespace EVLAVIK
                 return;
             }
             var dictionaryModel = (DictionaryModel)model;
-            EngineLoop.Post(() =>
+            GetView(dictionaryModel);
+            _coroutines.StartCoroutine(FollowShowHide(dictionaryModel));
+        }
+
+        private IEnumerator FollowShowHide(DictionaryModel model)
+        {
+            yield return null;
+            View view = GetView(model);
+            if (model.GetProperty<bool>("ShowHide"))
             {
-                View view = GetView(dictionaryModel);
-                if (dictionaryModel.GetProperty<bool>("ShowHide"))
-                {
-                    view.Show();
-                }
-                else
-                {
-                    view.Hide();
-                }
-            });
+                view.Show();
+            }
+            else
+            {
+                view.Hide();
+            }
         }
 
         internal void OnViewShown(View view)

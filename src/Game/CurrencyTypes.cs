@@ -8,8 +8,8 @@ namespace Game
     {
         Crystals,
         Coins,
-        Like,
         Diamond,
+        Like,
         Dollar,
         Gold,
         MetaCoins

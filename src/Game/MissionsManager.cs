@@ -7,6 +7,7 @@ using MessagePack;
 using Mirror;
 using UnityEngine;
 using Game;
+
 namespace Game
 {
     /// <summary>

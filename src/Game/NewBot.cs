@@ -208,6 +208,7 @@ namespace Game
             {
                 _isDefeated = true;
                 OnDie?.Invoke();
+                StartCoroutine(DestroyWithDelay());
                 if (_serverManager.Players.TryGetValue(senderNetId, out var player))
                 {
                     var action = new PlayerActionDestroyBot
@@ -218,6 +219,18 @@ namespace Game
                 }
             }
             OnHealthChange?.Invoke(_health);
+        }
+
+        /// <summary>
+        /// As LocalBot.Die: after the defeat delay the bot leaves the server's registries and is
+        /// destroyed, which despawns it on the clients.
+        /// </summary>
+        private IEnumerator DestroyWithDelay()
+        {
+            yield return new WaitForSeconds(_botSettings.DamageSettings.DestroyDelay);
+            _serverManager.NetObjects.Remove(netId);
+            _serverManager.Characters.Remove(netId);
+            Destroy(gameObject);
         }
 
         /// <summary>

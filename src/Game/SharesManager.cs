@@ -10,6 +10,7 @@ using Mobcast.Coffee.AssetSystem;
 using I2.Loc;
 using TMPro;
 using EVLAVIK;
+
 namespace Game
 {
     /// <summary>

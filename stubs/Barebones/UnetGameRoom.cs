@@ -180,6 +180,9 @@ public class UnetRoomConnector : MonoBehaviour
     /// <summary>Access taken in one scene for the zone scene it loads.</summary>
     private static RoomAccessPacket _pendingAccess;
 
+    /// <summary>The client of the zone joined last: a scene loaded while still in a zone (a reset) leaves it connected until the next zone is joined.</summary>
+    private static NetworkClient _client;
+
     private void Start()
     {
         if (_pendingAccess != null && _pendingAccess.SceneName == SceneManager.GetActiveScene().name)
@@ -214,7 +217,9 @@ public class UnetRoomConnector : MonoBehaviour
         NetworkManager manager = NetworkManager.singleton;
         manager.networkAddress = access.RoomIp;
         manager.networkPort = access.RoomPort;
-        StartCoroutine(ShowToken(manager.StartClient(), access.Token));
+        _client?.Disconnect();
+        _client = manager.StartClient();
+        StartCoroutine(ShowToken(_client, access.Token));
     }
 
     /// <summary>Shows the token once connected; after a disconnect that was not a way out, asks the master for the next zone (a teleport).</summary>

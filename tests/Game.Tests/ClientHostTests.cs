@@ -68,6 +68,16 @@ namespace Game.Tests
             ann.Type("call HallModel ShowHistoryNotification");
             ann.WaitFor("[show] NotificationHistoryBoxModel");
             ann.WaitFor(l => Regex.IsMatch(l, @"Items\[\d+\] HistoryItemModel \{Text=""\d+\. Ann .* Bob""\}"));
+
+            // A Portal from the shelf moves Bob to a spawn point (y -3), and after its fade he walks on from there.
+            ann.Type("click EmojiStore/View/Item6");
+            ann.Type("call EmojiBuySellModel Buy");
+            ann.WaitFor("[notice] +5");
+            ann.Type($"drop 109 {bobId}");
+            Poll(bob, "players", bobId + "* player", @",-3\)");
+            Thread.Sleep(2500);
+            Walk(bob, 1f, 0f, 2f);
+            Poll(ann, "players", bobId + " player", @"\((\d\d|[6-9])(\.\d)?,-3\)");
         }
 
         /// <summary>C2: the options in the hall and in the menu, reset progress, logout, and continue after a restart.</summary>

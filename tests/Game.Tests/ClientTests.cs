@@ -80,6 +80,8 @@ namespace Game.Tests
             Assert.True(window.IsShowing());
             ui.ChallengeInfo(1, 5, 0);
             Assert.False(window.IsShowing() || hall.ShowHideButonChallenge);
+            hall.ShowChallengeMinute("Minute", 10, ScriptableObject.CreateInstance<Currency>(), new[] { "Emoji/1" });
+            Assert.True(ViewManager.Instance.GetView<ChallegeMinuteBoxModel>().IsShowing());
         }
 
         [Fact]

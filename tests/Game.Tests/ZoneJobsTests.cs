@@ -113,6 +113,11 @@ namespace Game.Tests
             Assert.Equal(("Boss", 1002, true), (answers[0].Name, answers[0].SettingsId, answers[0].IsBoss));
             Assert.Equal(answers[0].Health - 2, answers[1].Health);
             Assert.Contains(ann.Of<EffectMessage>(), m => m.TargetNetId == boss && m.EffectId == 1101 && m.EffectState == 0);
+
+            // Defeated (health at most 15), the boss leaves the zone after its DestroyDelay.
+            for (int i = 0; i < 7; i++)
+                ann.Network.Send(1001, new SmileMessage { Id = 108, SenderNetId = ann.Player.NetId, ReceiverNetId = boss });
+            Advance(() => !_server.NetObjects.ContainsKey(boss), 5, "the defeated boss gone");
         }
 
         [Fact]
