@@ -447,8 +447,6 @@ namespace Game
 		        Debug.Log("Server add player::" + player.NetId + ":: name::" + player.Name);
 
 		        _serverTransmitter.SendOtherPlayerNames(msfPlayer.Connection.connectionId);
-		        // The players already here add the new one to their characters (1028), as for a bot.
-		        _serverTransmitter.SendUpdateNetworkObjects();
 
 
 		        _serverTransmitter.SendChangePlayerName(player.NetId, name);

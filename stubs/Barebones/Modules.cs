@@ -1,6 +1,6 @@
 // Stand-in for Barebones MSF's master modules: AuthModule (accounts in a JSON file under
-// Application.persistentDataPath, log in by name and password or as a guest, logged-in users, social
-// connect), ProfilesModule (profiles built by ProfileFactory, kept in a JSON file, loaded on demand,
+// Application.persistentDataPath, log in by name and password or as a guest, logged-in users; social
+// connect refused, as sign-in is not rebuilt), ProfilesModule (profiles built by ProfileFactory, kept in a JSON file, loaded on demand,
 // updated by zone servers, reset by their owner) and RoomsModule (zone servers register rooms; a
 // room gives access tokens for the master's peers and the master confirms them when the player
 // arrives at the room).
@@ -111,26 +111,8 @@ namespace Barebones.MasterServer
             message.Respond(ResponseStatus.Success);
         }
 
-        /// <summary>Links the logged-in account to a social provider's user id; the provider's token is taken as given.</summary>
-        private void HandleSocialConnect(IIncommingMessage message)
-        {
-            var user = message.Peer.GetExtension<IUserExtension>();
-            if (user == null)
-            {
-                message.Respond("Not logged in", ResponseStatus.Unauthorized);
-                return;
-            }
-            Dictionary<string, string> data = message.Deserialize(new DictionaryPacket()).Data;
-            string provider = data.GetValueOrDefault("provider", "");
-            user.AccountInfo.Properties["provider"] = provider;
-            user.AccountInfo.Properties[provider + "_id"] = data.GetValueOrDefault("userId", "");
-            if (_accounts.TryGetValue(user.Username, out Account account))
-            {
-                account.Properties = new Dictionary<string, string>(user.AccountInfo.Properties);
-                Save();
-            }
-            message.Respond(ResponseStatus.Success);
-        }
+        /// <summary>Sign-in is not rebuilt: linking an account to a social provider is refused.</summary>
+        private void HandleSocialConnect(IIncommingMessage message) => message.Respond("Social sign-in is not available", ResponseStatus.Failed);
 
         private void Save() => File.WriteAllText(AccountsPath, JsonSerializer.Serialize(_accounts, Json.Options));
 

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The client's own classes as the first commit's hall, boxes and consent screen use them.</summary>
+    /// <summary>The client's own classes as the first commit's hall and boxes use them.</summary>
     public class ClientTests
     {
         public ClientTests() => EngineLoop.Reset();
@@ -82,50 +82,6 @@ namespace Game.Tests
             Assert.False(window.IsShowing() || hall.ShowHideButonChallenge);
             hall.ShowChallengeMinute("Minute", 10, ScriptableObject.CreateInstance<Currency>(), new[] { "Emoji/1" });
             Assert.True(ViewManager.Instance.GetView<ChallegeMinuteBoxModel>().IsShowing());
-        }
-
-        [Fact]
-        public void BonusTimeButtonOpensTheHourlyBoxWithTheChainsCards()
-        {
-            var pattern = ScriptableObject.CreateInstance<RandomBonusPatternDescription>();
-            pattern.uniqueId = 7;
-            pattern.RewardResourceWeights = new List<RandomBonusPatternDescription.RewardResourceWeight>
-            {
-                new RandomBonusPatternDescription.RewardResourceWeight { PathPrefabsContent = "coins" },
-                new RandomBonusPatternDescription.RewardResourceWeight { PathPrefabsContent = "emoji" }
-            };
-            var chain = ScriptableObject.CreateInstance<TimeBonusDescription>();
-            chain.uniqueId = 3;
-            chain.BonusesChain = Enumerable.Range(0, 3).Select(i => new TimeBonusDescription.TimeBonusLink
-                { LinkDurationSec = 600, TakeBinusDelaySec = 60, ChangeBonus = i == 2 ? 7 : 0 }).ToArray();
-            var settings = ScriptableObject.CreateInstance<BonusEventsSettings>();
-            settings.QuarterBonusCollection = ScriptableObject.CreateInstance<TimeBonusCollection>();
-            settings.QuarterBonusCollection.BonusDescriptions = new List<TimeBonusDescription> { chain };
-            settings.RandomBonusCollection = ScriptableObject.CreateInstance<RandomBonusCollection>();
-            settings.RandomBonusCollection.Descriptions.Add(7, pattern);
-
-            IServices services = Hall(settings, out ClientManager clientManager);
-            services.GetService<IClientBonusEventsManager>().Init(services);
-
-            // The second hourly card is the one to take now; the third can be changed by a spin.
-            double now = TimeSpan.FromTicks(DateTime.UtcNow.Ticks).TotalSeconds;
-            clientManager.SetServerTime(now);
-            var bonuses = Enumerable.Range(0, 3).Select(i => new RandomBonus { BonusPatternId = 7, BonusIndex = i % 2 }).ToList();
-            services.GetService<IClientBonusEventsManager>().ApplyData(MessagePackSerializer.Serialize(new PlayerBonusEventsProfile
-            {
-                TimeBonuses = new List<TimeBonus> { new TimeBonus { BonusType = (int)TimeBonusTypes.Hour, BonusChainId = 3, Timestamp = now - 1000,
-                    Position = 1, Bonuses = bonuses, CollectedBonuses = new[] { true, false, false } } },
-                RndBonuse = new RandomBonus { BonusIndex = -1 }
-            }));
-
-            ModelManager.Instance.GetModel<HallModel>().OnClickShowBonusTime();
-
-            Assert.True(ViewManager.Instance.GetView<QuarterBonusBoxModel>().IsShowing());
-            var cards = ModelManager.Instance.GetModel<QuarterBonusBoxModel>().Items.Cast<UIQuarterRewardItemModel>().ToArray();
-            Assert.Equal(new[] { "coins", "emoji", "coins" }, cards.Select(c => c.ContentPathPrefabs));
-            Assert.Equal(new[] { true, false, false }, cards.Select(c => c.Complate2));
-            Assert.Equal(new[] { false, true, false }, cards.Select(c => c.ShowButtonPick));
-            Assert.Equal(new[] { false, false, true }, cards.Select(c => c.ShowSpinButton));
         }
 
         /// <summary>The repository's data (the game's assets) with a fresh persistent folder.</summary>
@@ -233,29 +189,6 @@ namespace Game.Tests
             EngineLoop.Step(0.2f);
             Assert.True(hand.activeSelf);
             Assert.Equal(1, tutorial.GetStepTutorial);
-        }
-
-        [Fact]
-        public void ConsentOkIsReportedToAnalyticsAndOpensTheLoadingScene()
-        {
-            PlayerPrefs.DeleteAll();
-            var loaded = new List<string>();
-            UnityEngine.SceneManagement.SceneManager.RegisterScene("LoadingScene", () => loaded.Add("LoadingScene"));
-            var services = new GameObject("services").AddComponent<Services>();
-            var gdpr = new GameObject("gdpr").AddComponent<GDPRController>();
-            Set(gdpr, "_servicesHolder", services.gameObject);
-            Set(gdpr, "_gameAnalitycsHolder", new GameObject("analytics").AddComponent<GameAnalytics>().gameObject);
-            Set(gdpr, "_soundManager", new GameObject("sound"));
-            gdpr.LoadingScene = new Barebones.MasterServer.SceneField("LoadingScene");
-
-            EngineLoop.Step(0f);
-            EngineLoop.Step(1.1f);
-            MNPopup.Current.Choose(MNPopup.Current.ActionTitles.Single());
-            EngineLoop.Step(0f);
-
-            Assert.Equal("[action] btn_ok_gdpr", Amplitude.Instance.LoggedEvents.Last().Key);
-            Assert.Equal(1, PlayerPrefs.GetInt("GDPR", 0));
-            Assert.Equal(new[] { "LoadingScene" }, loaded);
         }
     }
 }

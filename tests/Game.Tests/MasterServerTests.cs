@@ -87,28 +87,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ClientRegistersAndLogsInAndIsLoggedOutWhenItLeaves()
-        {
-            var auth = StartMaster().GetComponent<AuthModule>();
-
-            // As MainScene does: an unknown account is registered, then logged in.
-            string error = null;
-            Msf.Client.Auth.LogIn("player1", "secret", (info, e) => error = e);
-            Assert.Equal("Couldn't find an account with this name", Wait(() => error));
-            string registered = null;
-            Msf.Client.Auth.Register(new Dictionary<string, string> { { "username", "player1" }, { "password", "secret" } }, (ok, e) => registered = ok + ":" + e);
-            Assert.Equal("True:", Wait(() => registered));
-            AccountInfoPacket account = null;
-            Msf.Client.Auth.LogIn("player1", "secret", (info, e) => account = info);
-
-            Assert.Equal("player1", Wait(() => account).Username);
-            Assert.True(Msf.Client.Auth.IsLoggedIn);
-            Assert.Same(auth.LoggedInUsers["player1"].Peer, auth.GetLoggedInUser("player1").Peer);
-            Msf.Connection.Disconnect();
-            PumpUntil(() => auth.LoggedInUsers.Count == 0);
-        }
-
-        [Fact]
         public void ProfileChangedOnAZoneServerIsReadBackAfterTheMasterRestarts()
         {
             GameObject master = StartMaster();

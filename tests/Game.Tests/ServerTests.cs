@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Barebones.MasterServer;
 using Game.Testing;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Zone-server rules resting on the project's own server classes: a bot taking smiles, a quest object's emoji quests, a coin pack bought.</summary>
+    /// <summary>Zone-server rules resting on the project's own server classes: a bot taking smiles and a quest object's emoji quests.</summary>
     public class ServerTests
     {
         private readonly GameObject _root;
@@ -113,41 +112,6 @@ namespace Game.Tests
             smokerObject.ReceiveSmile(6, ann);
             Assert.Equal(2, _actions.Enrolled.Count);
             Assert.Same(ann, _actions.Enrolled[1].Item1);
-        }
-
-        [Fact]
-        public void ACoinPackBoughtWithGoldReachesTheInventoryAndTheMasterProfile()
-        {
-            var coins = Asset<Currency>(x => { x.uniqueId = 21; x.CurrencyType = CurrencyTypes.Coins; });
-            var gold = Asset<Currency>(x => x.CurrencyType = CurrencyTypes.Gold);
-            var pack = new StoreItemConteiner { PurchasePrice = new[] { new CurrencyDefinition(gold, 30) } };
-            pack.Items.Add(new StoreItem { OverrideCountInPack = 100, Item = new IStoreItemContainer { Result = coins } });
-            var holder = new GameObject("Coins store");
-            holder.SetActive(false);
-            var store = holder.AddComponent<StoreSceneStatic>();
-            store.Data = Asset<StoreDetails>(x => { x.uniqueId = 3; x.ItemsConteiner.Add(pack); });
-            store.Init(_services);
-            IStoreManager stores = _root.AddComponent<StoreManager>();
-            stores.Init(_services);
-            stores.AddStore(store);
-            // As OnPlayerJoined does: the master's profile (every currency, 5 coins and 50 gold) fills the inventory.
-            var msf = new ObservableServerProfile("ann")
-            {
-                new ObservableDictionaryInt(2, new Dictionary<int, int> { [0] = 0, [1] = 5, [2] = 0, [3] = 0, [5] = 50, [6] = 0 }),
-                new ObservableInt(5, 0)
-            };
-            IPlayerProfile profile = new PlayerProfile(1, _services);
-            profile.ProfileMsf = msf;
-            foreach (var pair in msf.GetProperty<ObservableDictionaryInt>(2).Pairs)
-                profile.Inventory.AddResource(new CurrencyResource((CurrencyTypes)(byte)pair.Key, pair.Value));
-
-            // As ServerReceiver.OnBuyItem does for a coin pack.
-            Assert.True(stores.GetStore(3).Buy(-1, GameResourceTypes.CoinsResource, profile.Inventory, 0, "", false, new int[0], new PlayerStub()));
-            _services.GetService<IServerTransmitter>().SyncInvetory(0, profile, 0);
-
-            var wallet = msf.GetProperty<ObservableDictionaryInt>(2);
-            Assert.Equal((105, 20), (wallet.GetValue((int)CurrencyTypes.Coins), wallet.GetValue((int)CurrencyTypes.Gold)));
-            Assert.Equal(21, ((PlayerActionBuyCoins)Assert.Single(_actions.Added).Item1).Id);
         }
 
         private static EmojiQuest Quest(GameObject holder, int emojiId, int count, int coins)

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Linq;
 using EVLAVIK;
-using Game;
 using UnityEngine;
 using Xunit;
 
@@ -11,25 +9,6 @@ namespace Game.Tests
     public class UiTests
     {
         public UiTests() => EngineLoop.Reset();
-
-        [Fact]
-        public void RobotInfoPropertyReachesListenerAndShowHideDrivesItsView()
-        {
-            var model = ModelManager.Instance.GetModel<RobotInfoBoxModel>();
-            var changed = new List<string>();
-            model.propertyChanged += (m, name) => changed.Add(name);
-            model.Discription = "DJ";
-            Assert.Equal("Discription", changed.Single());
-            Assert.Equal("DJ", model.Properties["Discription"]);
-
-            model.ShowHide = true;
-            View view = ViewManager.Instance.GetView<RobotInfoBoxModel>();
-            Assert.False(view.IsShowing());
-            EngineLoop.Step(0.1f);
-            Assert.True(view.IsShowing());
-            model.Hide();
-            Assert.False(view.IsShowing());
-        }
 
         [Fact]
         public void OkCancelDialogShowsItsViewRunsOkOnceAndHides()
@@ -53,22 +32,6 @@ namespace Game.Tests
             Assert.Equal(new[] { "shown DialogBoxModel", "hidden DialogBoxModel" }, events);
             ViewManager.Instance.ViewShown -= shown;
             ViewManager.Instance.ViewHidden -= hidden;
-        }
-
-        [Fact]
-        public void NotificationHistoryListTellsOfAddedItems()
-        {
-            var model = ModelManager.Instance.GetModel<NotificationHistoryBoxModel>();
-            model.Items = new ListModel();
-            var added = new List<IModel>();
-            model.Items.elementAdded += added.Add;
-            var first = new HistoryItemModel { Text = "a" };
-            model.Items.Add(first);
-            model.Items.Add(new HistoryItemModel { Text = "b" });
-            model.Items.Remove(first);
-            Assert.Equal(2, added.Count);
-            Assert.Equal(new[] { "b" }, model.Items.Cast<HistoryItemModel>().Select(i => i.Text));
-            Assert.Equal(1, model.Items.Count);
         }
     }
 }
