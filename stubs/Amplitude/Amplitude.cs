@@ -18,13 +18,13 @@ public class Amplitude
     /// <summary>Stand-in API: the user's properties as set so far.</summary>
     public Dictionary<string, object> UserProperties { get; } = new Dictionary<string, object>();
 
-    public string UserId { get; private set; }
-
     public void init(string apiKey) => _apiKey = apiKey;
 
     public void trackSessionEvents(bool enabled) => _trackSessionEvents = enabled;
 
-    public void setUserId(string userId) => UserId = userId;
+    public void setUserId(string userId)
+    {
+    }
 
     public void setUserProperty(string property, int value) => UserProperties[property] = value;
 

@@ -1,6 +1,5 @@
 // Stand-in for the Appodeal ads SDK (the old API the project calls): there is no ad to show, so nothing
-// is loaded, caching a rewarded video fails, and show does nothing (both said in the device log). Only a
-// test may load an ad (LoadAdForTest); showing it then runs the listener's callbacks as the SDK would.
+// is loaded, caching a rewarded video fails, and show does nothing (both said in the device log).
 using System.Collections.Generic;
 using AppodealAds.Unity.Common;
 
@@ -8,35 +7,19 @@ namespace AppodealAds.Unity.Common
 {
     public interface IInterstitialAdListener
     {
-        void onInterstitialLoaded(bool isPrecache);
-        void onInterstitialFailedToLoad();
-        void onInterstitialShown();
-        void onInterstitialClosed();
-        void onInterstitialClicked();
     }
 
     public interface INonSkippableVideoAdListener
     {
-        void onNonSkippableVideoLoaded();
-        void onNonSkippableVideoFailedToLoad();
-        void onNonSkippableVideoShown();
-        void onNonSkippableVideoFinished();
-        void onNonSkippableVideoClosed(bool finished);
     }
 
     public interface IRewardedVideoAdListener
     {
-        void onRewardedVideoLoaded();
         void onRewardedVideoFailedToLoad();
-        void onRewardedVideoShown();
-        void onRewardedVideoFinished(int amount, string name);
-        void onRewardedVideoClosed(bool finished);
     }
 
     public interface IPermissionGrantedListener
     {
-        void writeExternalStorageResponse(int result);
-        void accessCoarseLocationResponse(int result);
     }
 }
 
@@ -52,16 +35,7 @@ namespace AppodealAds.Unity.Api
             Verbose
         }
 
-        private static int _loaded;
-        private static KeyValuePair<string, double> _reward;
         private static IRewardedVideoAdListener _rewardedVideoListener;
-
-        /// <summary>Test hook: an ad of these types is loaded, with this reward for a rewarded video.</summary>
-        public static void LoadAdForTest(int adTypes, string rewardCurrency = "", double rewardAmount = 0)
-        {
-            _loaded |= adTypes;
-            _reward = new KeyValuePair<string, double>(rewardCurrency, rewardAmount);
-        }
 
         public static void initialize(string appKey, int adTypes) => DeviceLog.Write("Appodeal", "initialized");
 
@@ -109,7 +83,7 @@ namespace AppodealAds.Unity.Api
             }
         }
 
-        public static bool isLoaded(int adTypes) => (_loaded & adTypes) != 0;
+        public static bool isLoaded(int adTypes) => false;
 
         public static bool isPrecache(int adTypes) => false;
 
@@ -117,25 +91,14 @@ namespace AppodealAds.Unity.Api
 
         public static bool canShow(int adTypes, string placement) => isLoaded(adTypes);
 
-        public static KeyValuePair<string, double> getRewardParameters(string placement) => _reward;
+        public static KeyValuePair<string, double> getRewardParameters(string placement) => default;
 
         public static bool show(int adTypes) => show(adTypes, "default");
 
         public static bool show(int adTypes, string placement)
         {
-            if (!canShow(adTypes, placement))
-            {
-                DeviceLog.Write("Appodeal", "no ad to show (" + placement + ")");
-                return false;
-            }
-            _loaded &= ~adTypes;
-            if ((adTypes & REWARDED_VIDEO) != 0 && _rewardedVideoListener != null)
-            {
-                _rewardedVideoListener.onRewardedVideoShown();
-                _rewardedVideoListener.onRewardedVideoFinished((int)_reward.Value, _reward.Key);
-                _rewardedVideoListener.onRewardedVideoClosed(true);
-            }
-            return true;
+            DeviceLog.Write("Appodeal", "no ad to show (" + placement + ")");
+            return false;
         }
     }
 }

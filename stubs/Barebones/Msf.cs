@@ -110,48 +110,24 @@ namespace Barebones.MasterServer
         public string ShowLoading = "showLoading";
     }
 
-    /// <summary>Named UI events: whoever subscribed to a name gets the argument and a promise the firer finishes.</summary>
+    /// <summary>Named UI events: nothing subscribes to them here, so firing one hands back a promise that no one finishes.</summary>
     public class EventsChannel
     {
-        private readonly Dictionary<string, List<Action<Promise, object>>> _handlers = new Dictionary<string, List<Action<Promise, object>>>();
-
-        public void Subscribe(string eventName, Action<Promise, object> handler)
-        {
-            if (!_handlers.TryGetValue(eventName, out List<Action<Promise, object>> list))
-                _handlers[eventName] = list = new List<Action<Promise, object>>();
-            list.Add(handler);
-        }
-
         public void Fire(string eventName, object arg1 = null) => FireWithPromise(eventName, arg1);
 
-        public Promise FireWithPromise(string eventName, object arg1 = null)
-        {
-            var promise = new Promise();
-            if (_handlers.TryGetValue(eventName, out List<Action<Promise, object>> list))
-                foreach (Action<Promise, object> handler in list.ToList())
-                    handler(promise, arg1);
-            return promise;
-        }
+        public Promise FireWithPromise(string eventName, object arg1 = null) => new Promise();
 
         public class Promise
         {
-            public bool IsFinished { get; private set; }
-
-            public object Result { get; private set; }
-
             public void Finish(object result)
             {
-                IsFinished = true;
-                Result = result;
             }
         }
     }
 
     public class DialogBoxData
     {
-        public string Message;
-
-        public static DialogBoxData CreateError(string error) => new DialogBoxData { Message = error };
+        public static DialogBoxData CreateError(string error) => new DialogBoxData();
     }
 
     public class MsfClient

@@ -95,8 +95,6 @@ namespace Barebones.Networking
     {
         short OpCode { get; }
 
-        byte[] Data { get; }
-
         byte[] ToBytes();
     }
 
@@ -172,10 +170,6 @@ namespace Barebones.Networking
 
         IPeer Peer { get; }
 
-        ResponseStatus Status { get; }
-
-        bool IsExpectingResponse { get; }
-
         byte[] AsBytes();
 
         string AsString();
@@ -214,8 +208,6 @@ namespace Barebones.Networking
         public short OpCode => _message.OpCode;
 
         public IPeer Peer { get; }
-
-        public ResponseStatus Status => _message.Status;
 
         public bool IsExpectingResponse => _message.RequestId >= 0;
 
@@ -266,8 +258,6 @@ namespace Barebones.Networking
 
     public interface IPacketHandler
     {
-        short OpCode { get; }
-
         void Handle(IIncommingMessage message);
     }
 
@@ -319,8 +309,6 @@ namespace Barebones.Networking
         void SendMessage(IMessage message, DeliveryMethod deliveryMethod);
 
         void SendMessage(IMessage message, ResponseCallback responseCallback);
-
-        void Disconnect(string reason);
 
         object GetProperty(int id);
 
@@ -407,8 +395,6 @@ namespace Barebones.Networking
     {
         event PeerActionHandler Connected;
 
-        event PeerActionHandler Disconnected;
-
         void Listen(int port);
 
         void Stop();
@@ -417,8 +403,6 @@ namespace Barebones.Networking
     public interface IClientSocket
     {
         bool IsConnected { get; }
-
-        event Action Connected;
 
         event Action Disconnected;
 

@@ -18,7 +18,6 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset,
         OutBack
     }
 

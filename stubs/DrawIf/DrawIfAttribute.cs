@@ -6,7 +6,6 @@ public sealed class DrawIfAttribute : PropertyAttribute
 {
     public enum DisablingType
     {
-        ReadOnly,
         DontDraw
     }
 

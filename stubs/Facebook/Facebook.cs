@@ -18,8 +18,6 @@ namespace Facebook.Unity
 
     public interface IResult
     {
-        string Error { get; }
-
         IDictionary<string, object> ResultDictionary { get; }
 
         string RawResult { get; }

@@ -5,21 +5,16 @@ namespace MRGS
 {
     public interface IMRGSServerDataDelegate
     {
-        void loadServerDataDidFinished(string jsonString);
     }
 
     public class MRGService
     {
         private static MRGService _instance;
-        private IMRGSServerDataDelegate _serverDataDelegate;
 
         public static MRGService getInstance() => _instance ?? (_instance = new MRGService());
 
         public void init(IMRGSServerDataDelegate serverDataDelegate, string appId, string secret)
-        {
-            _serverDataDelegate = serverDataDelegate;
-            DeviceLog.Write("MRGS", "started, app " + appId);
-        }
+            => DeviceLog.Write("MRGS", "started, app " + appId);
 
         public void onStart() => DeviceLog.Write("MRGS", "session started");
 

@@ -1,6 +1,6 @@
 // Stand-in for the legacy MongoDB driver API (MongoClient.GetServer, MongoServer, MongoDatabase,
-// MongoCollection<T>.FindAll and the MongoDB.Driver.Builders namespace), which no served driver has:
-// each call hands on to the served driver (IMongoDatabase, IMongoCollection<T>).
+// MongoCollection<T>.FindAll), which no served driver has: each call hands on to the served driver
+// (IMongoDatabase, IMongoCollection<T>).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -61,13 +61,5 @@ namespace MongoDB.Driver
         public IEnumerator<TDocument> GetEnumerator() => _collection.Find(FilterDefinition<TDocument>.Empty).ToEnumerable().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-}
-
-namespace MongoDB.Driver.Builders
-{
-    /// <summary>The legacy namespace of query builders; the code names it in a using line and builds no query.</summary>
-    internal static class Query
-    {
     }
 }

@@ -3,10 +3,7 @@ using UnityEngine;
 
 public class PopupAttribute : PropertyAttribute
 {
-    public readonly object[] List;
-
     public PopupAttribute(params object[] list)
     {
-        List = list;
     }
 }

@@ -179,8 +179,6 @@ namespace Telepathy
 
         public bool Connecting => _connecting;
 
-        public bool Connected => _connected;
-
         /// <summary>Connects on a background thread: Connected or, on failure, Disconnected comes through the queue.</summary>
         public void Connect(string ip, int port)
         {

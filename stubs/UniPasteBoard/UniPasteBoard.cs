@@ -1,9 +1,8 @@
-// Stand-in for UniPasteBoard (the device clipboard): the clipboard text is kept in the process.
+// Stand-in for UniPasteBoard (the device clipboard): there is no clipboard here and nothing reads it back,
+// so the text set is dropped.
 public static class UniPasteBoard
 {
-    private static string _text = string.Empty;
-
-    public static void SetClipBoardString(string text) => _text = text ?? string.Empty;
-
-    public static string GetClipBoardString() => _text;
+    public static void SetClipBoardString(string text)
+    {
+    }
 }

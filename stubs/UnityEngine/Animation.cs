@@ -47,7 +47,6 @@ namespace UnityEngine
 
     public struct AnimatorClipInfo
     {
-        public AnimationClip clip { get; internal set; }
     }
 
     public class Animator : Behaviour
@@ -84,12 +83,12 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) => _parameters[StringToHash(name)] = value;
 
-        /// <summary>The clip of the state last played, when the controller has a clip of that name.</summary>
+        /// <summary>One entry when the controller has a clip of the state last played, else none (the scripts only count them).</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
             (runtimeAnimatorController?.animationClips ?? Array.Empty<AnimationClip>())
                 .Where(c => c != null && StringToHash(c.name) == _state)
                 .Take(1)
-                .Select(c => new AnimatorClipInfo { clip = c })
+                .Select(c => new AnimatorClipInfo())
                 .ToArray();
     }
 

@@ -7,14 +7,11 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
         WindowsPlayer = 2,
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public static class Application
@@ -48,21 +45,9 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
-        public static bool isEditor => false;
-
-        public static bool isPlaying => true;
-
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-
         public static int targetFrameRate { get; set; } = -1;
 
-        public static bool runInBackground { get; set; } = true;
-
         public static string version { get; set; } = "1.0";
-
-        public static string identifier { get; set; } = "com.club.game";
-
-        public static string productName { get; set; } = "Club";
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
@@ -72,15 +57,11 @@ namespace UnityEngine
             EngineLoop.RequestQuit();
         }
 
-        public static void Quit(int exitCode) => Quit();
-
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
     }
 
     public enum SystemLanguage
     {
-        English = 10,
-        Russian = 30,
-        Unknown = 42
+        English = 10
     }
 }

@@ -11,8 +11,7 @@ namespace UnityEngine
     {
         Unloaded,
         Loading,
-        Loaded,
-        Failed
+        Loaded
     }
 
     public class AudioClip : Object
@@ -62,8 +61,6 @@ namespace UnityEngine
         }
 
         public void PlayScheduled(double time) => Play();
-
-        public void PlayOneShot(AudioClip clip) => Started?.Invoke(this, clip);
 
         public void PlayOneShot(AudioClip clip, float volumeScale) => Started?.Invoke(this, clip);
 

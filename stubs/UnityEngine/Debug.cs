@@ -26,11 +26,7 @@ namespace UnityEngine
 
         bool logEnabled { get; set; }
 
-        LogType filterLogType { get; set; }
-
         void Log(LogType logType, object message);
-
-        void Log(object message);
     }
 
     public class Logger : ILogger
@@ -53,8 +49,6 @@ namespace UnityEngine
             if (Allowed(logType))
                 logHandler?.LogFormat(logType, null, "{0}", message == null ? "Null" : message.ToString());
         }
-
-        public void Log(object message) => Log(LogType.Log, message);
 
         public void LogFormat(LogType logType, Object context, string format, params object[] args)
         {
@@ -95,29 +89,13 @@ namespace UnityEngine
     {
         public static ILogger unityLogger { get; } = new Logger(new ConsoleLogHandler());
 
-        public static bool isDebugBuild => true;
-
         public static void Log(object message) => unityLogger.Log(LogType.Log, message);
-
-        public static void Log(object message, Object context) => Log(message);
-
-        public static void LogFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Log, null, format, args);
 
         public static void LogWarning(object message) => unityLogger.Log(LogType.Warning, message);
 
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-
-        public static void LogWarningFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Warning, null, format, args);
-
         public static void LogError(object message) => unityLogger.Log(LogType.Error, message);
 
-        public static void LogError(object message, Object context) => LogError(message);
-
-        public static void LogErrorFormat(string format, params object[] args) => unityLogger.LogFormat(LogType.Error, null, format, args);
-
         public static void LogException(Exception exception) => unityLogger.LogException(exception, null);
-
-        public static void LogException(Exception exception, Object context) => unityLogger.LogException(exception, context);
 
         public static void LogAssertion(object message) => unityLogger.Log(LogType.Assert, message);
 
@@ -133,18 +111,6 @@ namespace UnityEngine
                 unityLogger.Log(LogType.Assert, message);
         }
 
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-                unityLogger.Log(LogType.Assert, message);
-        }
-
         public static void Assert(bool condition, Object context) => Assert(condition);
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-
-        public static void Break() { }
     }
 }

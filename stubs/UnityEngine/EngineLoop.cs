@@ -6,7 +6,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine.SceneManagement;
 
@@ -23,8 +22,6 @@ namespace UnityEngine
 
         /// <summary>Runs each frame after LateUpdate.</summary>
         public static event Action LateTicked;
-
-        public static bool QuitRequested => _quitRequested;
 
         /// <summary>Queues an action to run on the loop's thread at the start of the next frame.</summary>
         public static void Post(Action action) => _posted.Enqueue(action);
@@ -116,9 +113,6 @@ namespace UnityEngine
 
         internal static void RequestQuit() => _quitRequested = true;
 
-        /// <summary>Sends a Unity application message (OnApplicationPause, OnApplicationFocus, OnApplicationQuit) to every active script.</summary>
-        public static void SendApplicationMessage(string message, object arg = null) => Lifecycle.SendToAll(message, arg);
-
         /// <summary>Destroys every object, forgets the registered assets and the PlayerPrefs read, resets the clock: a fresh engine for the next run in the same process.</summary>
         public static void Reset()
         {
@@ -150,19 +144,12 @@ namespace UnityEngine
 
     public static class Time
     {
-        private static readonly Stopwatch _real = Stopwatch.StartNew();
-        private static float _levelLoadTime;
-
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)_real.Elapsed.TotalSeconds;
-        public static float timeSinceLevelLoad => time - _levelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -173,14 +160,11 @@ namespace UnityEngine
             frameCount++;
         }
 
-        internal static void MarkLevelLoad() => _levelLoadTime = time;
-
         internal static void Reset()
         {
             time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;
-            _levelLoadTime = 0f;
         }
     }
 
@@ -209,23 +193,7 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float _until;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            _until = Time.realtimeSinceStartup + time;
-        }
-
-        public override bool keepWaiting => Time.realtimeSinceStartup < _until;
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -240,34 +208,9 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => _predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         private bool _isDone;
-        private Action<AsyncOperation> _completed;
 
         public bool isDone => _isDone;
 
@@ -277,44 +220,14 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; } = true;
 
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (_isDone)
-                    value(this);
-                else
-                    _completed += value;
-            }
-            remove => _completed -= value;
-        }
-
-        /// <summary>Marks the operation done (stand-in API for whatever runs it) and calls completed.</summary>
-        public void Complete()
-        {
-            if (_isDone)
-                return;
-            _isDone = true;
-            _completed?.Invoke(this);
-        }
+        /// <summary>Marks the operation done (stand-in API for whatever runs it).</summary>
+        public void Complete() => _isDone = true;
     }
 
-    /// <summary>Runs coroutines and Invoke calls the way Unity's scheduler does.</summary>
+    /// <summary>Runs coroutines the way Unity's scheduler does.</summary>
     internal static class Coroutines
     {
         private static readonly List<Coroutine> _running = new List<Coroutine>();
-        private static readonly List<Invocation> _invokes = new List<Invocation>();
-
-        private sealed class Invocation
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float At;
-            public float Repeat;
-            public bool Cancelled;
-        }
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
@@ -353,11 +266,7 @@ namespace UnityEngine
             _running.Remove(co);
         }
 
-        internal static void Clear()
-        {
-            _running.Clear();
-            _invokes.Clear();
-        }
+        internal static void Clear() => _running.Clear();
 
         /// <summary>Resumes what waits on this frame: after Update (endOfFrame false) or at the frame's end (true).</summary>
         internal static void Tick(bool endOfFrame)
@@ -377,8 +286,6 @@ namespace UnityEngine
                     Advance(co);
                 }
             }
-            if (!endOfFrame)
-                RunInvokes();
         }
 
         private static bool Ready(Coroutine co, bool endOfFrame)
@@ -446,55 +353,6 @@ namespace UnityEngine
         private sealed class NextFrame
         {
             public static readonly NextFrame Instance = new NextFrame();
-        }
-
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            _invokes.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time, Repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            foreach (Invocation i in _invokes.Where(i => ReferenceEquals(i.Owner, owner) && (method == null || i.Method == method)))
-                i.Cancelled = true;
-            _invokes.RemoveAll(i => i.Cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => _invokes.Any(i => ReferenceEquals(i.Owner, owner) && i.Method == method && !i.Cancelled);
-
-        private static void RunInvokes()
-        {
-            foreach (Invocation i in _invokes.Where(i => i.At <= Time.time).ToList())
-            {
-                if (i.Cancelled)
-                    continue;
-                if (i.Owner._destroyed)
-                {
-                    i.Cancelled = true;
-                    continue;
-                }
-                if (i.Repeat > 0f)
-                    i.At += i.Repeat;
-                else
-                    i.Cancelled = true;
-                if (!i.Owner.gameObject.activeInHierarchy)
-                    continue;
-                MethodInfo m = i.Owner.GetType().GetMethod(i.Method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (m == null)
-                {
-                    Debug.LogError("Trying to Invoke method: " + i.Owner.GetType().Name + "." + i.Method + " couldn't be called.");
-                    continue;
-                }
-                try
-                {
-                    m.Invoke(i.Owner, null);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException ?? e);
-                }
-            }
-            _invokes.RemoveAll(i => i.Cancelled);
         }
     }
 }

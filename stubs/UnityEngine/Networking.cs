@@ -66,8 +66,6 @@ namespace UnityEngine.Networking
 
         public string GetResponseHeader(string name) => _responseHeaders != null && _responseHeaders.TryGetValue(name, out string value) ? value : null;
 
-        public Dictionary<string, string> GetResponseHeaders() => _responseHeaders;
-
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (_operation != null)
@@ -156,10 +154,6 @@ namespace UnityEngine.Networking
 
     public class DownloadHandler : IDisposable
     {
-        public bool isDone { get; private set; }
-
-        public byte[] data => GetData();
-
         public string text => GetText();
 
         protected virtual byte[] GetData() => null;
@@ -187,7 +181,6 @@ namespace UnityEngine.Networking
         {
             if (body != null && body.Length > 0)
                 ReceiveData(body, body.Length);
-            isDone = true;
             CompleteContent();
         }
     }

@@ -59,12 +59,6 @@ namespace UnityEngine
             EngineLoop.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-                World.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -76,9 +70,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false);
 
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-            => (T)Cloner.Clone(original, parent, instantiateInWorldSpace);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => Instantiate(original, position, rotation, null);
 
@@ -88,11 +79,7 @@ namespace UnityEngine
             return clone;
         }
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
-
         public static T FindObjectOfType<T>() where T : Object => World.FindAll(typeof(T), false).OfType<T>().FirstOrDefault();
-
-        public static Object FindObjectOfType(Type type) => World.FindAll(type, false).FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => World.FindAll(typeof(T), false).OfType<T>().ToArray();
 
@@ -106,15 +93,7 @@ namespace UnityEngine
         internal int _sceneHandle;
         private Transform _transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true) { }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components)
-                AddComponent(t);
-        }
 
         internal GameObject(string name, bool register)
         {
@@ -126,8 +105,6 @@ namespace UnityEngine
 
         public Transform transform => _transform;
 
-        public GameObject gameObject => this;
-
         public string tag { get; set; } = "Untagged";
 
         public int layer { get; set; }
@@ -135,8 +112,6 @@ namespace UnityEngine
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy => !_destroyed && _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy);
-
-        public Scene scene => SceneManager.GetSceneByHandle(_sceneHandle);
 
         public bool CompareTag(string tag) => this.tag == tag;
 
@@ -202,14 +177,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type) => _components.FirstOrDefault(c => !c._destroyed && c.GetType().Name == type);
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => _components.Where(c => !c._destroyed).OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -244,24 +211,6 @@ namespace UnityEngine
             }
             return default;
         }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/'))
-            {
-                string[] parts = name.TrimStart('/').Split('/', 2);
-                GameObject root = World.Roots().FirstOrDefault(g => g.name == parts[0] && g.activeInHierarchy);
-                Transform t = root?.transform.Find(parts[1]);
-                return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
-            }
-            return World.GameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag) => World.GameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) => World.GameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
     }
 
     public class Component : Object
@@ -293,29 +242,15 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get => _gameObject.tag;
-            set => _gameObject.tag = value;
-        }
-
         public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
 
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
 
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
 
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
 
-        public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
-
         public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
     }
@@ -346,8 +281,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (!_gameObject.activeInHierarchy)
@@ -358,27 +291,11 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            return StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(routine);
 
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
 
         public void StopAllCoroutines() => Coroutines.StopAll(this);
-
-        public void Invoke(string methodName, float time) => Coroutines.Invoke(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Coroutines.Invoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => Coroutines.CancelInvoke(this, null);
-
-        public void CancelInvoke(string methodName) => Coroutines.CancelInvoke(this, methodName);
-
-        public bool IsInvoking(string methodName) => Coroutines.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -399,25 +316,9 @@ namespace UnityEngine
 
         public Transform root => _parent == null ? this : _parent.root;
 
-        public int childCount => _children.Count;
-
         public Transform GetChild(int index) => _children[index];
 
         public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
-
-        public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent == null)
-                return;
-            _parent._children.Remove(this);
-            _parent._children.Insert(Math.Clamp(index, 0, _parent._children.Count), this);
-        }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
@@ -449,12 +350,6 @@ namespace UnityEngine
             _parent = null;
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToList())
-                child.SetParent(null, true);
-        }
-
         public Transform Find(string n)
         {
             Transform current = this;
@@ -465,16 +360,6 @@ namespace UnityEngine
                     return null;
             }
             return current;
-        }
-
-        public Transform FindChild(string n) => Find(n);
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-                if (ReferenceEquals(t, parent))
-                    return true;
-            return false;
         }
 
         public Vector3 localPosition
@@ -509,12 +394,6 @@ namespace UnityEngine
             set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         public Vector3 position
         {
             get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
@@ -530,25 +409,11 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
-
-        public Vector3 forward => rotation * Vector3.forward;
-
         public void Translate(Vector3 translation) => position += translation;
 
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         public void Translate(Vector3 translation, Space relativeTo) => Translate(translation);
-
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public void LookAt(Transform target) { }
     }
 
     /// <summary>Every object's transform is a RectTransform here, so UI code that asks for one finds it.</summary>
@@ -561,32 +426,11 @@ namespace UnityEngine
         }
 
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 offsetMin { get; set; }
-
-        public Vector2 offsetMax { get; set; }
-
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size) => sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
     }
 
     public enum Space
     {
-        World,
-        Self
+        World
     }
 
     public class ScriptableObject : Object
@@ -755,10 +599,7 @@ namespace UnityEngine
             if (disable && c is Behaviour b && b._enableCalled)
                 Lifecycle.Disable(b);
             if (c is MonoBehaviour mb)
-            {
                 Coroutines.StopAll(mb);
-                Coroutines.CancelInvoke(mb, null);
-            }
             if (c._awoken)
                 Lifecycle.Call(c, "OnDestroy");
             c._destroyed = true;

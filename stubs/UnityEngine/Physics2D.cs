@@ -57,12 +57,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-
-        public Vector2 point { get; internal set; }
-
-        public float distance { get; internal set; }
-
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public static class Physics2D
@@ -73,12 +67,6 @@ namespace UnityEngine
             .Where(c => !c._destroyed && c.isActiveAndEnabled && (layerMask & (1 << c.gameObject.layer)) != 0);
 
         public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask) => Active(layerMask).Where(c => c.OverlapPoint(point)).ToArray();
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = -1) => OverlapPointAll(point, layerMask).FirstOrDefault();
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, -1);
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, -1);
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
@@ -93,7 +81,7 @@ namespace UnityEngine
                 if (enter > exit || enter > distance || enter >= bestT)
                     continue;
                 bestT = enter;
-                best = new RaycastHit2D { collider = c, point = origin + dir * enter, distance = enter };
+                best = new RaycastHit2D { collider = c };
             }
             return best;
         }
@@ -159,7 +147,5 @@ namespace UnityEngine
                 if (mb._awoken)
                     Lifecycle.CallWithArg(mb, message, other);
         }
-
-        internal static void Reset() => _contacts.Clear();
     }
 }

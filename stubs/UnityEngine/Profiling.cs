@@ -25,10 +25,7 @@ namespace UnityEngine.Profiling.Memory.Experimental
     public enum CaptureFlags : uint
     {
         ManagedObjects = 1,
-        NativeObjects = 2,
-        NativeAllocations = 4,
-        NativeAllocationSites = 8,
-        NativeStackTraces = 16
+        NativeObjects = 2
     }
 
     public static class MemoryProfiler

@@ -17,8 +17,6 @@ namespace UnityEngine
             }
         }
 
-        public bool orthographic { get; set; } = true;
-
         public float orthographicSize { get; set; } = 5f;
 
         /// <summary>For an orthographic camera: the screen's centre is the camera's position, its height 2 * orthographicSize.</summary>
@@ -43,7 +41,6 @@ namespace UnityEngine
 
     public interface ICanvasRaycastFilter
     {
-        bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
     }
 
     public class Texture : Object

@@ -15,22 +15,9 @@ namespace UnityEngine.SceneManagement
 
     public struct Scene
     {
-        internal int handle;
         internal string _name;
 
         public string name => _name;
-
-        public int buildIndex => SceneManager.BuildIndex(_name);
-
-        public bool isLoaded => SceneManager.IsLoaded(handle);
-
-        public bool IsValid() => handle != 0;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = handle;
-            return World.Roots().Where(g => g._sceneHandle == h).ToArray();
-        }
 
         public override string ToString() => _name;
     }
@@ -39,7 +26,6 @@ namespace UnityEngine.SceneManagement
     {
         internal const int DontDestroyOnLoadHandle = -1;
         private static readonly Dictionary<string, Action> _builders = new Dictionary<string, Action>();
-        private static readonly List<string> _buildOrder = new List<string>();
         private static readonly Dictionary<int, string> _loaded = new Dictionary<int, string>();
         private static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> _pending = new List<(string, LoadSceneMode, AsyncOperation)>();
         private static int _nextHandle = 1;
@@ -51,16 +37,7 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene> sceneUnloaded;
 
         /// <summary>Stand-in API: registers what builds a scene's objects when the scene of that name loads (the host's scene builders).</summary>
-        public static void RegisterScene(string sceneName, Action builder)
-        {
-            _builders[sceneName] = builder;
-            if (!_buildOrder.Contains(sceneName))
-                _buildOrder.Add(sceneName);
-        }
-
-        internal static int BuildIndex(string name) => _buildOrder.IndexOf(name);
-
-        internal static bool IsLoaded(int handle) => _loaded.ContainsKey(handle);
+        public static void RegisterScene(string sceneName, Action builder) => _builders[sceneName] = builder;
 
         internal static int CreationSceneHandle
         {
@@ -80,26 +57,14 @@ namespace UnityEngine.SceneManagement
         internal static Scene GetSceneByHandle(int handle)
         {
             if (handle == DontDestroyOnLoadHandle)
-                return new Scene { handle = handle, _name = "DontDestroyOnLoad" };
-            return new Scene { handle = handle, _name = _loaded.TryGetValue(handle, out string n) ? n : null };
+                return new Scene { _name = "DontDestroyOnLoad" };
+            return new Scene { _name = _loaded.TryGetValue(handle, out string n) ? n : null };
         }
-
-        public static int sceneCount => _loaded.Count;
 
         public static Scene GetActiveScene()
         {
             int handle = CreationSceneHandle;
             return GetSceneByHandle(_loadingHandle.HasValue ? _activeHandle : handle);
-        }
-
-        public static Scene GetSceneByName(string name) => GetSceneByHandle(_loaded.FirstOrDefault(p => p.Value == name).Key);
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!_loaded.ContainsKey(scene.handle))
-                return false;
-            _activeHandle = scene.handle;
-            return true;
         }
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
@@ -110,25 +75,11 @@ namespace UnityEngine.SceneManagement
             _pending.Add((sceneName, mode, null));
         }
 
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(_buildOrder[sceneBuildIndex]);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             CheckKnown(sceneName);
             var op = new AsyncOperation();
             _pending.Add((sceneName, mode, op));
-            return op;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            var op = new AsyncOperation();
-            int handle = _loaded.FirstOrDefault(p => p.Value == sceneName).Key;
-            if (handle != 0)
-                Unload(handle);
-            op.Complete();
             return op;
         }
 
@@ -177,7 +128,6 @@ namespace UnityEngine.SceneManagement
                 {
                     _loadingHandle = null;
                 }
-                Time.MarkLevelLoad();
                 op?.Complete();
                 sceneLoaded?.Invoke(GetSceneByHandle(newHandle), mode);
             }

@@ -1,7 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing) without a store behind it: the products of the
 // catalogue are known but have no price from a store, and a purchase is declined (the listener's
-// OnPurchaseFailed) unless a test approved it (ApproveNextPurchase, a test hook), which then reaches
-// ProcessPurchase as a paid purchase does.
+// OnPurchaseFailed).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,15 +8,12 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
@@ -28,7 +24,6 @@ namespace UnityEngine.Purchasing
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable
     }
 
     public class ProductDefinition
@@ -60,26 +55,17 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
 
         public ProductMetadata metadata { get; } = new ProductMetadata();
-
-        public bool hasReceipt { get; internal set; }
     }
 
     public class ProductCollection
     {
         internal readonly List<Product> Products = new List<Product>();
 
-        public Product[] all => Products.ToArray();
-
         public Product WithID(string id) => Products.FirstOrDefault(p => p.definition.id == id);
     }
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product purchasedProduct)
-        {
-            this.purchasedProduct = purchasedProduct;
-        }
-
         public Product purchasedProduct { get; }
     }
 
@@ -92,17 +78,11 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
 
         void InitiatePurchase(string productId);
-
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-
-        void OnInitializeFailed(InitializationFailureReason error);
-
-        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
     }
@@ -131,11 +111,6 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        private static bool _approveNext;
-
-        /// <summary>Test hook: the next purchase is paid.</summary>
-        public static void ApproveNextPurchase() => _approveNext = true;
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
             => listener.OnInitialized(new StoreController(listener, builder.Products), new Extensions());
 
@@ -163,18 +138,7 @@ namespace UnityEngine.Purchasing
                     _listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
                     return;
                 }
-                if (!_approveNext)
-                {
-                    _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                    return;
-                }
-                _approveNext = false;
-                product.hasReceipt = true;
-                _listener.ProcessPurchase(new PurchaseEventArgs(product));
-            }
-
-            public void ConfirmPendingPurchase(Product product)
-            {
+                _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             }
         }
     }
