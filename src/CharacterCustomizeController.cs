@@ -224,9 +224,9 @@ public class CharacterCustomizeController : MonoBehaviour
                     Destroy(_vehicleObj);
                 }
 
-                // A vehicle with neither a prefab nor an image counts as riding nothing, so the
+                // A vehicle without a prefab counts as riding nothing, so the
                 // player's own shadow is shown.
-                if (string.IsNullOrEmpty(_itemsVehicle.Prefabs) && string.IsNullOrEmpty(_itemsVehicle.Image))
+                if (string.IsNullOrEmpty(_itemsVehicle.Prefabs))
                 {
                     _characterView.playerShadow.gameObject.SetActive(true);
                     _characterView.vehicleShadow.gameObject.SetActive(false);
