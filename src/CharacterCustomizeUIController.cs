@@ -1237,7 +1237,7 @@ public class CharacterCustomizeUIController : MonoBehaviour
             idHeadEnter = _characterCustomizeController.ItemsHead.uniqueId;
             idBodyEnter = _characterCustomizeController.ItemsBody.uniqueId;
             idLegsEnter = _characterCustomizeController.ItemsLegs.uniqueId;
-            idVehicleEnter = _characterCustomizeController.ItemsVehicle.uniqueId;
+            idVehicleEnter = _characterCustomizeController.ItemsVehicle != null ? _characterCustomizeController.ItemsVehicle.uniqueId : -1;
 
             _dataInstance.itemsHead.Add(_characterCustomizeController.ItemsHead);
             _dataInstance.itemsBody.Add(_characterCustomizeController.ItemsBody);
@@ -1564,7 +1564,7 @@ public class CharacterCustomizeUIController : MonoBehaviour
             idHeadEnter = _characterCustomizeController.ItemsHead.uniqueId;
             idBodyEnter = _characterCustomizeController.ItemsBody.uniqueId;
             idLegsEnter = _characterCustomizeController.ItemsLegs.uniqueId;
-            idVehicleEnter = _characterCustomizeController.ItemsVehicle.uniqueId;
+            idVehicleEnter = _characterCustomizeController.ItemsVehicle != null ? _characterCustomizeController.ItemsVehicle.uniqueId : -1;
 
             // The worn head, body and legs are removed from the store list and then put back at
             // index 0. Exit resets every index to 0, so each visit starts on what the player is
