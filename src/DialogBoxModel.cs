@@ -78,9 +78,12 @@ public class DialogBoxModel : EVLAVIK.DictionaryModel
 
         if (closeAction != null)
             closeAction();
-        // Each callback runs once and is then cleared, so a handler added by one ShowDialog call
+        // All callbacks are cleared after a click, so a handler added by one ShowDialog call
         // does not fire again on the next dialog.
         closeAction = null;
+        confirmAction = null;
+        cancelAction = null;
+        customAction = null;
         showHide = false;
         EVLAVIK.Singleton<EVLAVIK.ViewManager>.Instance.HideView<DialogBoxModel>();
     }
@@ -89,7 +92,10 @@ public class DialogBoxModel : EVLAVIK.DictionaryModel
     {
         if (confirmAction != null)
             confirmAction();
+        closeAction = null;
         confirmAction = null;
+        cancelAction = null;
+        customAction = null;
         showHide = false;
         EVLAVIK.Singleton<EVLAVIK.ViewManager>.Instance.HideView<DialogBoxModel>();
     }
@@ -98,7 +104,10 @@ public class DialogBoxModel : EVLAVIK.DictionaryModel
     {
         if (cancelAction != null)
             cancelAction();
+        closeAction = null;
+        confirmAction = null;
         cancelAction = null;
+        customAction = null;
         showHide = false;
         EVLAVIK.Singleton<EVLAVIK.ViewManager>.Instance.HideView<DialogBoxModel>();
     }

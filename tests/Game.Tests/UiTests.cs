@@ -30,6 +30,13 @@ namespace Game.Tests
             Assert.Equal(1, ok);
             Assert.False(ViewManager.Instance.GetView<DialogBoxModel>().IsShowing());
             Assert.Equal(new[] { "shown DialogBoxModel", "hidden DialogBoxModel" }, events);
+
+            // A dialog closed with its close button leaves no confirm handler for the next one.
+            DialogBoxModel.ShowDialog("Title", "Content", "", DialogBoxModel.Buttons.Close | DialogBoxModel.Buttons.Confirm, null, () => ok += 10);
+            model.CloseAction();
+            DialogBoxModel.ShowDialog("Title", "Content", "", DialogBoxModel.Buttons.OK, null, () => ok++);
+            model.ConfirmAction();
+            Assert.Equal(2, ok);
             ViewManager.Instance.ViewShown -= shown;
             ViewManager.Instance.ViewHidden -= hidden;
         }
