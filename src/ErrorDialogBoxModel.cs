@@ -77,8 +77,8 @@ public class ErrorDialogBoxModel : DictionaryModel
     }
 
     /// <summary>
-    /// Runs the close callback once, then drops the close and refresh callbacks so the next dialog
-    /// starts without them; the confirm callback survives.
+    /// Runs the close callback once, then drops the close, refresh and confirm callbacks so the
+    /// next dialog starts without them.
     /// </summary>
     public void CloseAction()
     {
@@ -88,6 +88,7 @@ public class ErrorDialogBoxModel : DictionaryModel
         }
         closeAction = null;
         refreshmAction = null;
+        confirmAction = null;
         this.showHide = false;
         ViewManager.Instance.HideView<ErrorDialogBoxModel>();
     }
