@@ -105,7 +105,7 @@ namespace Game
             _parent = parent;
             // Offset captured at start so the popup keeps its position relative to the parent
             // while the parent moves.
-            _deltaPosition = parent.position - _transform.position;
+            _deltaPosition = _transform.position - parent.position;
 
             StartCoroutine(HideWithDelay());
         }
