@@ -27,9 +27,10 @@ namespace Game
         protected Transform _characterTransform; 
         protected bool _enableMoving = true;
         bool ICharacter.EnableMoving { get => _enableMoving; set => _enableMoving = value; }
-        Vector3 ICharacter.TargetPosition { get; }
+        Vector3 ICharacter.TargetPosition => _targetPosition;
         private float _velocity;
         private float _duration;
+        private float _lastMoveTime;
         private const float StartMovementShift = 0.5f;
         
         protected Character(NetworkObjectTypes networkObjectType) : base(networkObjectType)
@@ -113,7 +114,8 @@ namespace Game
             {
                 return;
             }
-            _duration = Time.time - _duration;
+            _duration = Time.time - _lastMoveTime;
+            _lastMoveTime = Time.time;
             // _velocity stores the distance to the new target.
             _velocity = Vector2.Distance(_characterTransform.position, target);
             _targetPosition = target;
