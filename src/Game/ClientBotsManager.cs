@@ -115,11 +115,11 @@ namespace Game
 
 		int IClientBotsManager.TryGetBotId(uint netId)
 		{
-			if (_bots.TryGetValue(netId, out var value))
+			if (_bots.TryGetValue(netId, out var value) && value.GetBotSettings != null)
 			{
 				return value.GetBotSettings.UniqueId;
 			}
-			// 0 means no bot with that netId.
+			// 0 means no bot with that netId, or no settings for it yet.
 			return 0;
 		}
 
