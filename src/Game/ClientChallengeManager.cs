@@ -170,7 +170,7 @@ namespace Game
 					_uiGameplayController.UpdateChallengeWindow(_currentChallengeDescription, result);
 				}
 			}
-			return false;
+			return result != null;
 		}
 
 		private void ReceiveSmile(int smileId, int objectId)
