@@ -176,8 +176,8 @@ namespace Game
             _characters.TryGetValue(receiver, out ICharacter receiverСharacter);
 
             // The sender needs a live transform because the sound is played at its position. The
-            // receiver only needs to exist here, although its transform is read just below.
-            if (senderCharacter != null && senderCharacter.CharacterTransform != null && receiverСharacter != null)
+            // receiver needs a live transform because its position is read just below.
+            if (senderCharacter != null && senderCharacter.CharacterTransform != null && receiverСharacter != null && receiverСharacter.CharacterTransform != null)
             {
 
                 // Vector2.Distance ignores z, so the range is measured in the XY plane only.
