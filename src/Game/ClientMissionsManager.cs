@@ -163,7 +163,8 @@ namespace Game
                 // A new list is built on every read, and ids without a description are skipped.
                 _playerMissionsProfile.WaitRewardMissions.ForEach(x =>
                 {
-                    if (_missionsCollection.Descriptions.TryGetValue(x, out var desc))
+                    if (_missionsCollection.Descriptions.TryGetValue(x, out var desc)
+                        && desc.MissionType != MissionTypes.Quest && desc.MissionType != MissionTypes.Bosses)
                     {
                         result.Add(desc);
                     }

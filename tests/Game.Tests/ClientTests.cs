@@ -120,6 +120,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "level 2", "campaign 1301 True", "Quest 1306" }, events);
             Assert.Equal(1f / 3, manager.TotalProgress, 3);
             Assert.Equal(1306, manager.WaitRewardQuestMissions.Single().uniqueId);
+            Assert.Equal(1301, manager.WaitRewardCampaignMissions.Single().uniqueId);
 
             // The campaign's end: its last mission is done and all progress is full.
             events.Clear();
