@@ -279,7 +279,8 @@ namespace Game
             // Calls Disconnect directly before stopping. OnClientDisconnectEvent is raised just
             // before this, so subscribers may see that event twice if OnClientDisconnect also
             // runs.
-            client.Disconnect();
+            if (client != null)
+                client.Disconnect();
             StopClient();
             StopHost();
         }
