@@ -117,8 +117,8 @@ namespace Game
 
         /// <summary>
         /// Handles the local player's first data from the server: profile ids, tutorial state,
-        /// spawn position and name prompt. It assumes the local player, its profile and its
-        /// character already exist, because pp and character are used without a null check.
+        /// spawn position and name prompt. It assumes the local player and its profile already
+        /// exist, because pp is used without a null check.
         /// </summary>
         void OnGetDataInitPlayer(NetworkMessage netMsg)
         {
@@ -139,8 +139,8 @@ namespace Game
                 pp.TutrorialEnd = true;
             }
 
-            // Called before any null check on character, so a missing local character throws here.
-            character.SetName(msg.NameUser);
+            // Skipped when the local character is not listed yet.
+            character?.SetName(msg.NameUser);
 
             if (pp.TutrorialEnd)
             {
