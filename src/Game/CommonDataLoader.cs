@@ -58,7 +58,7 @@ namespace Game
                         Loaded = true; 
                         CommonData = bundle.LoadAsset<CommonDataHolder>("CommonDataHolder");
                     }
-                }, 0));
+                }, Mathf.Max(dataBundleVersion, 0)));
             }
         }
 
@@ -91,9 +91,8 @@ namespace Game
             {
                 yield return request.SendWebRequest();
 
-                // Only network errors are filtered. An HTTP error page still passes its text to
-                // the callback, where it would be parsed as JSON.
-                if (request.isNetworkError)
+                // Network and HTTP errors are filtered, so an error page never reaches the callback.
+                if (request.isNetworkError || request.isHttpError)
                 {
                     Debug.Log(request.error);
                 }
