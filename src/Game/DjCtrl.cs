@@ -108,6 +108,8 @@ namespace Game
             // the source now fading in.
             _fadeInTweener?.Kill();
             _fadeOutTweener?.Kill();
+            _musicTrack1.DOKill();
+            _musicTrack2.DOKill();
 
             noPlayingAudio.volume = 0;
             _fadeOutTweener = playingAudio.DOFade(0, _fadeDuration).OnComplete(() =>
