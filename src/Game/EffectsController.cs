@@ -284,8 +284,8 @@ namespace Game
 
         private void VfxWaterfall(int id)
         {
-            var effect = _mainCamera.gameObject.AddComponent<_2dxFX_Waterfall>();
-            _effectObjects.Add(id, new[] {effect});
+            var effect = ApplySpriteEffect<_2dxFX_Waterfall>(new[] {_headSprite, _bodySprite, _legsSprite}, id);
+            _effectObjects.Add(id, effect);
             PlaySfx(id);
         }
 
@@ -322,8 +322,8 @@ namespace Game
 
         private void VfxHologram(int id)
         {
-            var effect = _mainCamera.gameObject.AddComponent<_2dxFX_Hologram>();
-            _effectObjects.Add(id, new[] {effect});
+            var effect = ApplySpriteEffect<_2dxFX_Hologram>(new[] {_headSprite, _bodySprite, _legsSprite}, id);
+            _effectObjects.Add(id, effect);
             PlaySfx(id);
         }
 
