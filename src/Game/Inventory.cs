@@ -498,7 +498,7 @@ namespace Game
 
         /// <summary>
         /// Fills priceDict with 0 for every non-Dollar currency, then overlays the price. It
-        /// returns true only when each currency held covers its price. storeType reports the first
+        /// returns true only when each currency covers its price. storeType reports the first
         /// short currency, or stays 255.
         /// </summary>
         bool IInventory.СheckForCoins(Vector2Int[] price, out byte storeType)
@@ -536,12 +536,12 @@ namespace Game
 
             }
 
-            // The count starts at the number of currency types, so a currency missing from the
-            // inventory keeps it above 0 and makes the check fail even when its price is 0.
+            // The count starts at the number of currency types and drops for each one covered;
+            // a currency missing from the inventory counts as a balance of 0.
             int count = priceDict.Count;
-            foreach (System.Collections.DictionaryEntry item in resultCurrency)
+            foreach (System.Collections.DictionaryEntry item in priceDict)
             {
-                if ((int)item.Value >= (int)priceDict[item.Key])
+                if ((resultCurrency.ContainsKey(item.Key) ? (int)resultCurrency[item.Key] : 0) >= (int)item.Value)
                 {
                     --count;
                 }
@@ -596,9 +596,9 @@ namespace Game
             }
 
             int count = priceDict.Count;
-            foreach (System.Collections.DictionaryEntry item in resultCurrency)
+            foreach (System.Collections.DictionaryEntry item in priceDict)
             {
-                if ((int)item.Value >= (int)priceDict[item.Key])
+                if ((resultCurrency.ContainsKey(item.Key) ? (int)resultCurrency[item.Key] : 0) >= (int)item.Value)
                 {
                     --count;
                 }
@@ -653,9 +653,9 @@ namespace Game
             }
 
             int count = priceDict.Count;
-            foreach (System.Collections.DictionaryEntry item in resultCurrency)
+            foreach (System.Collections.DictionaryEntry item in priceDict)
             {
-                if ((int)item.Value >= (int)priceDict[item.Key])
+                if ((resultCurrency.ContainsKey(item.Key) ? (int)resultCurrency[item.Key] : 0) >= (int)item.Value)
                 {
                     --count;
                 }
