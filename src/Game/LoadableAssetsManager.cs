@@ -148,12 +148,13 @@ namespace Game
                 var oldUploadAssetsData = JsonUtility.FromJson<UploadAssetsData>(_saveLoadManager.LoadString(AssetsListCacheKey));
                 Debug.Assert(oldUploadAssetsData.UploadAssetItems.Count == newUploadAssetsData.UploadAssetItems.Count);
                 
-                for (var i = 0; i < oldUploadAssetsData.UploadAssetItems.Count; i++)
+                for (var i = 0; i < newUploadAssetsData.UploadAssetItems.Count; i++)
                 {
-                    if (oldUploadAssetsData.UploadAssetItems[i].ModificationTime !=
-                        newUploadAssetsData.UploadAssetItems[i].ModificationTime)
+                    var uploadAssetItem = newUploadAssetsData.UploadAssetItems[i];
+                    var oldIndex = oldUploadAssetsData.UploadAssetItems.FindIndex(x => x.AssetId == uploadAssetItem.AssetId);
+                    if (oldIndex < 0 || oldUploadAssetsData.UploadAssetItems[oldIndex].ModificationTime !=
+                        uploadAssetItem.ModificationTime)
                     {
-                        var uploadAssetItem = newUploadAssetsData.UploadAssetItems[i];
                         yield return UpdateAsset(uploadAssetItem.AssetId);
                     }
                 }
@@ -171,7 +172,7 @@ namespace Game
             {
                 _dataBundleVersion = newUploadAssetsData.DataBundleVersion;
 
-                StopCoroutine(LoadBundles());
+                StartCoroutine(LoadBundles());
             }
             
             _saveLoadManager.SaveString(AssetsListCacheKey, assetsDataJson);
@@ -199,7 +200,7 @@ namespace Game
             
             yield return request.SendWebRequest();
             
-            if (request.isNetworkError)
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.Log(request.error);
             }
