@@ -12,6 +12,7 @@ namespace Game
     public class LocalBotDamageMod : IBotDamageMod, IUpdatable
     {
         private int _health;
+        private bool _isDead;
         
         private readonly Dictionary<int, int> _damageSmiles;
         private readonly BotDamageSettings _damageSettings;
@@ -42,15 +43,16 @@ namespace Game
 
         void IBotDamageMod.ProcessSmile(int smileId, uint senderNetId)
         {
-            // Unlisted emoji are ignored. Health keeps falling after death, so OnDie fires again
-            // for every later damaging emoji.
-            if (_damageSmiles.TryGetValue(smileId, out int damage))
+            // Unlisted emoji are ignored. Emoji received after death are ignored, so OnDie fires
+            // only once.
+            if (!_isDead && _damageSmiles.TryGetValue(smileId, out int damage))
             {
                 _health -= damage;
                 if (_health <= 0)
                 {
                     // Die runs before OnHealthChanged, so listeners see the death first and then
                     // the final, possibly negative, health.
+                    _isDead = true;
                     Die();
                     OnHealthChanged?.Invoke(_health);
                 }
