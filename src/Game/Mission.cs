@@ -185,7 +185,7 @@ namespace Game {
                 _resourcesCompleted = HasResources();
                 if (_resourcesCompleted && _eventsCompleted) {
                     _missionState.State = MissionStates.WaitReward;
-                    OnCompleted.Invoke(this, _player);
+                    OnCompleted?.Invoke(this, _player);
                 }
             }
 
