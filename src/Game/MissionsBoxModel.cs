@@ -46,7 +46,8 @@ namespace Game
         /// </summary>
         private void UpdateMissionsDataMission()
         {
-            if (Singleton<ViewManager>.Instance.GetView<MissionsBoxModel>().IsShowing())
+            var view = Singleton<ViewManager>.Instance.GetView<MissionsBoxModel>();
+            if (view != null && view.IsShowing())
             {
                 if (Singleton<ModelManager>.Instance.GetModel<MissionsBoxModel>().IsShowTabQuest)
                 {
