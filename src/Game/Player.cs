@@ -64,11 +64,15 @@ namespace Game
                 // network id.
                 IPlayerProfile profile = new PlayerProfile((int)netId, Services);
                 Services.GetService<IGameAnalytics>().Inventory = profile.Inventory;
+                while (!Services.HasService<IClientManager>())
+                {
+                    yield return new WaitForEndOfFrame();
+                }
+
                 Services.GetService<IClientManager>().LinkPlayerProfile(netId, profile);
                 if (isLocalPlayer)
                 {
-                    // Waits frame by frame until the client manager is registered; GetService
-                    // above already expects it to exist.
+                    // Waits frame by frame until the client manager is registered.
                     while (!Services.HasService<IClientManager>())
                     {
                         yield return new WaitForEndOfFrame();
@@ -211,9 +215,9 @@ namespace Game
             {
                 yield return null;
 
-                // Delta points from the target to the current position and is passed to the view
+                // Delta points from the current position to the target and is passed to the view
                 // as is.
-                var delta = (Vector2)(CharacterTransform.position - _targetPosition);
+                var delta = (Vector2)(_targetPosition - CharacterTransform.position);
                 var diff = delta.magnitude;
 
                 // The step speed is the larger of a term growing with distance and the normal
