@@ -108,8 +108,10 @@ namespace Game
 
         private void AddServerTime(int conn, int id, byte[] bytes)
         {
+#if DEBUG
             var seconds = BitConverter.ToInt32(bytes, 0);
             _bonusEventsManager.DevAddTime(seconds);
+#endif
         }
     }
 }
