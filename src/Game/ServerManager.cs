@@ -207,10 +207,10 @@ namespace Game
 		{
 			get
 			{
-				// Mixes local Today with UtcNow. The result is 86400 minus the seconds left until
-				// local midnight, which is the seconds already elapsed, not the seconds remaining.
-				TimeSpan length = DateTime.Today.AddDays(1) - DateTime.UtcNow;
-				return 86400 - (int)length.TotalSeconds;
+				// Seconds remaining until the next UTC midnight.
+				DateTime now = DateTime.UtcNow;
+				TimeSpan length = now.Date.AddDays(1) - now;
+				return (int)length.TotalSeconds;
 			}
 		}
 	}
