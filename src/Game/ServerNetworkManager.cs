@@ -153,12 +153,14 @@ namespace Game
         {
 	        
 	       
-	        var sceneName = SceneManager.GetActiveScene().name.Split('_')[0];
+	        int online = 0;
+	        foreach (KeyValuePair<uint, IPlayer> player in _serverManager.Players)
+	        {
+		        if (player.Value != null) online++;
+	        }
 	        
-	        string path = string.Format("{0}/{1}_snapshot.snap", Application.dataPath,sceneName);
-	        Debug.Log("Path : "+path);
-	        // Save a memory snapshot right now.
-	        UnityEngine.Profiling.Memory.Experimental.MemoryProfiler.TakeSnapshot(path, null, UnityEngine.Profiling.Memory.Experimental.CaptureFlags.ManagedObjects | UnityEngine.Profiling.Memory.Experimental.CaptureFlags.NativeObjects);
+	        string json = string.Format("{{\"name\":\"{0}\",\"online\":\"{1}\"}}", Room.Name, online);
+	        message.Respond(json, ResponseStatus.Success);
         }
 
         public virtual void HandleAdminAddCoins(IIncommingMessage message)
