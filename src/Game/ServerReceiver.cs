@@ -108,22 +108,25 @@ namespace Game
 
             INetworkObject senderObject;
             _serverManager.NetObjects.TryGetValue(msg.SenderNetId, out senderObject);
+            if (senderObject is IPlayer && msg.SenderNetId != netMsg.conn.playerController.netId)
+                return;
             INetworkObject receiverObject;
             _serverManager.NetObjects.TryGetValue(msg.ReceiverNetId, out receiverObject);
 
             Debug.Assert(senderObject != null);
             if (msg.NonPlayer)
             {
-                var playerSmilePlayerAction = new PlayerActionSendSmile {SmileId = msg.Id, ObjectId = msg.ObjectId};
-                _playerActionsManager.AddPlayerAction(playerSmilePlayerAction, senderObject as IPlayer);
-
                 if (_emojiManager.GetEmoji(msg.Id).CountDefault > 0)
                 {
                     IPlayer sender;
                     _serverManager.Players.TryGetValue(msg.SenderNetId, out sender);
-                    _serverManager.GetPlayerProfile(sender.NetId).Inventory.EjectResource(new EmojiResource(msg.Id, 1));
+                    if (sender == null || !_serverManager.GetPlayerProfile(sender.NetId).Inventory.EjectResource(new EmojiResource(msg.Id, 1)))
+                        return;
                     _serverTransmitter.SyncInvetory(((Player)sender).connectionToClient.connectionId, _serverManager.GetPlayerProfile(sender.NetId), sender.NetId);
                 }
+
+                var playerSmilePlayerAction = new PlayerActionSendSmile {SmileId = msg.Id, ObjectId = msg.ObjectId};
+                _playerActionsManager.AddPlayerAction(playerSmilePlayerAction, senderObject as IPlayer);
 
                 IActionObject actionObject;
                 _serverManager.ActionObjects.TryGetValue(msg.ObjectId, out actionObject);
@@ -137,6 +140,14 @@ namespace Game
                 if (receiverObject != null && senderObject != null)
                 {
                     var emoji = _emojiManager.GetEmoji(msg.Id);
+                    if (senderObject.GetNetworkObjectType == NetworkObjectTypes.Player && emoji.CountDefault > 0)
+                    {
+                        IPlayer sender;
+                        _serverManager.Players.TryGetValue(msg.SenderNetId, out sender);
+                        if (sender == null || !_serverManager.GetPlayerProfile(sender.NetId).Inventory.EjectResource(new EmojiResource(msg.Id, 1)))
+                            return;
+                        _serverTransmitter.SyncInvetory(((Player)sender).connectionToClient.connectionId, _serverManager.GetPlayerProfile(sender.NetId), sender.NetId);
+                    }
                     if (emoji.Effect != null)
                         _effectsManager.ProcessEffect(receiverObject, senderObject, emoji);
 
@@ -150,15 +161,6 @@ namespace Game
                             playerSmilePlayerAction.ObjectId = msg.ObjectId;
                             Debug.Assert(senderObject is IPlayer);
                             _playerActionsManager.AddPlayerAction(playerSmilePlayerAction, (IPlayer)senderObject);
-                            {
-                                if (emoji.CountDefault > 0)
-                                {
-                                    IPlayer sender;
-                                    _serverManager.Players.TryGetValue(msg.SenderNetId, out sender);
-                                    _serverManager.GetPlayerProfile(sender.NetId).Inventory.EjectResource(new EmojiResource(msg.Id, 1));
-                                    _serverTransmitter.SyncInvetory(((Player)sender).connectionToClient.connectionId, _serverManager.GetPlayerProfile(sender.NetId), sender.NetId);
-                                }
-                            }
                             break;
                         case NetworkObjectTypes.Bot:
                             break;

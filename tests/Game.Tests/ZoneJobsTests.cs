@@ -135,6 +135,7 @@ namespace Game.Tests
 
             Advance(() => Quest(ann, 902).Any(q => q.CurrentQuest == 2), 121, "the speaker broken");
             Assert.Equal(-1, Quest(ann, 901).Last().NextTrack);
+            _server.GetPlayerProfile(ann.Player.NetId).Inventory.GetFreeSlot().Emoji = new EmojiResource(107, 3);
             for (int i = 0; i < 3; i++)
                 SmileAt(ann, 107, 902);
             _master.PumpUntil(() => Quest(ann, 901).Last() is { CurrentQuest: 0, NextTrack: 0 }, "the DJ playing again");
