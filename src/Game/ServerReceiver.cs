@@ -594,6 +594,8 @@ namespace Game
                                         }
                                         foreach (var coin in sharesItem.Coins)
                                         {
+                                            if (coin.coins == null)
+                                                continue;
                                             var count = profileInventory.GetCurrencyCount((byte)coin.coins.CurrencyType);
                                             var currencyResource = new CurrencyResource(coin.coins.CurrencyType, coin.count + count);
                                             profileInventory.AddResource(currencyResource);

@@ -73,7 +73,7 @@ namespace Game
             {
                 if (!item.Use)
                 {
-                    if (item.Coins.Exists(s => s.coins.CurrencyType == CurrencyTypes.Like))
+                    if (item.Coins.Exists(s => s.coins != null && s.coins.CurrencyType == CurrencyTypes.Like))
                     {
                         has = true;
                         break;
