@@ -47,7 +47,12 @@ namespace Game
             SmokerQuest.SmokerDTO dto = MessagePackSerializer.Deserialize<SmokerQuest.SmokerDTO>(data);
             // States 0 and 2 play the idle clip and sound, any other state plays sleep; the bubble
             // shows only while the state is 0 or less.
-            StartCoroutine(SwitchAnimation(dto.CurrentState));
+            int targetAnim = dto.CurrentState == 0 || dto.CurrentState == 2 ? _animIdle : _animSleep;
+            if (targetAnim != _animState)
+            {
+                _animState = targetAnim;
+                StartCoroutine(SwitchAnimation(dto.CurrentState));
+            }
             if (dto.CurrentState > 0)
             {
                 _smokerBubble.Active = false;
@@ -77,16 +82,18 @@ namespace Game
             if (state == 0 || state == 2)
             {
                 _animator.Play(_animToIdle);
-                // Waits as many seconds as there are clips in layer 0, then plays the looping
-                // clip.
-                yield return new WaitForSeconds(_animator.GetCurrentAnimatorClipInfo(0).Length);
+                // Waits one frame for the transition state to start, then for its length, then
+                // plays the looping clip.
+                yield return null;
+                yield return new WaitForSeconds(_animator.GetCurrentAnimatorStateInfo(0).length);
                 _animator.Play(_animIdle);
                 _soundManager.Play2DSound(Audio, _idleLoop, true, 1f);
             }
             else
             {
                 _animator.Play(_animToSleep);
-                yield return new WaitForSeconds(_animator.GetCurrentAnimatorClipInfo(0).Length);
+                yield return null;
+                yield return new WaitForSeconds(_animator.GetCurrentAnimatorStateInfo(0).length);
                 _animator.Play(_animSleep);
                 _soundManager.Play2DSound(Audio, _sleepLoop, true, 1f);
             }

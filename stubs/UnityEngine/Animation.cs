@@ -45,8 +45,10 @@ namespace UnityEngine
         }
     }
 
-    public struct AnimatorClipInfo
+    public struct AnimatorStateInfo
     {
+        /// <summary>The state's length in seconds: 0, as nothing is animated.</summary>
+        public float length => 0f;
     }
 
     public class Animator : Behaviour
@@ -83,13 +85,8 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) => _parameters[StringToHash(name)] = value;
 
-        /// <summary>One entry when the controller has a clip of the state last played, else none (the scripts only count them).</summary>
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
-            (runtimeAnimatorController?.animationClips ?? Array.Empty<AnimationClip>())
-                .Where(c => c != null && StringToHash(c.name) == _state)
-                .Take(1)
-                .Select(c => new AnimatorClipInfo())
-                .ToArray();
+        /// <summary>The state last played; its length is 0, as nothing is animated.</summary>
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
     }
 
     public struct Keyframe
