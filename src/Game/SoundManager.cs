@@ -192,6 +192,7 @@ namespace Game
 
             if (loadCompleted)
             {
+                _isLoaded = true;
                 OnSoundsLoaded?.Invoke();
                 Debug.Log("Sounds loaded");
             }
@@ -209,7 +210,7 @@ namespace Game
             {
                 yield return request.SendWebRequest();
 
-                if (request.isNetworkError)
+                if (request.isNetworkError || request.isHttpError)
                 {
                     Debug.Log(request.error);
                 }
@@ -357,7 +358,7 @@ namespace Game
             audioData = _soundsCollection.AudioClips[(int)sound];
             source.clip = audioData.Clip;
             source.loop = loop;
-            source.volume = audioData.Volume;
+            source.volume = audioData.Volume * volume;
             source.Play();
         }
 
