@@ -62,6 +62,7 @@ namespace Game
             if (dto.CurrentQuest == 0)
             {
                 _speakerBubble.Active = false;
+                AnimState = 0;
                 _animState = -1;
                 return;
             }
