@@ -190,7 +190,7 @@ namespace Game
                         return true;
                     }
                 }
-                if (itemData == null)
+                if (itemData == null || type == GameResourceTypes.Equipment)
                 {
                     return result;
                 }
@@ -274,6 +274,10 @@ namespace Game
                                 }
                                 else
                                 {
+                                    if (emoji.Count >= emojiItem.CountMax)
+                                    {
+                                        return false;
+                                    }
                                     emoji.Count += (int)emojiItem.CountDefault;
 
                                     if (emoji.Count > emojiItem.CountMax)
@@ -334,6 +338,10 @@ namespace Game
                             }
                             else
                             {
+                                if (emoji.Count >= emojiItem.CountMax)
+                                {
+                                    return false;
+                                }
                                 emoji.Count += (int)emojiItem.CountInPack;
 
                                 if (emoji.Count > emojiItem.CountMax)
@@ -406,7 +414,7 @@ namespace Game
                             new PlayerActionBuyCoins
                             {
                                 Id = ((Currency)storeItem.Item.Result).uniqueId,
-                                Count = (int)countCrystal
+                                Count = (int)storeItem.OverrideCountInPack
                             }, player);  
                     }
 
@@ -437,7 +445,7 @@ namespace Game
                     _playerActionsManager.AddPlayerAction(
                         new PlayerActionBuyCoins
                         {
-                            Id = ((Currency)storeItem.Item.Result).uniqueId, Count = (int)countResource
+                            Id = ((Currency)storeItem.Item.Result).uniqueId, Count = (int)storeItem.OverrideCountInPack
                         }, player);  
                 }
                 return true;
