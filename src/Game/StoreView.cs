@@ -416,6 +416,7 @@ namespace Game
                     emjoiBuyPanel.ColorCoins = "#" + Barebones.Utils.BmHelper.ColorToHex(emojiItem.PurchasePrice[0].Currency.TextColor);
                     emjoiBuyPanel.CountBuy = 1;
                     emjoiBuyPanel.CountCoins = emojiItem.PurchasePrice[0].Amount;
+                    emjoiBuyPanel.EmojiCount = "";
                     // A Value of 0 is shown as an infinite count.
                     if (emojiItem.Value == 0)
                     {
