@@ -133,6 +133,11 @@ namespace Game
             if (timeBonus != null && timeBonus.BonusChainId != 0 && !timeBonus.Failed)
             {
                 TimeBonusDescription description = _collection.BonusDescriptions.Find(x => x.uniqueId == timeBonus.BonusChainId);
+                if (description == null)
+                {
+                    StartChainForPlayer(player, bonusType);
+                    return;
+                }
                 if (!IsInLinkRange(timeBonus.Timestamp, description, timeBonus.Position))
                 {
                     if (IsInLinkRange(timeBonus.Timestamp, description, timeBonus.Position + 1))
@@ -209,8 +214,8 @@ namespace Game
 
         private double GetStartDayTime()
         {
-            // Current time minus UntilMidnightTimeSeconds, as used for the daily chain timestamp.
-            return GetCurrentTime() - _serverManager.UntilMidnightTimeSeconds;
+            // Current time minus the seconds elapsed since midnight, as used for the daily chain timestamp.
+            return GetCurrentTime() - (24 * 60 * 60 - _serverManager.UntilMidnightTimeSeconds);
         }
 
         /// <summary>
