@@ -121,9 +121,14 @@ public class GameModule : ServerModuleBehaviour
     {
         int count = -1;
         var zones = RoomsModule.GetAllRooms().Where(s => s.Options.Properties[MsfDictKeys.Region] == idWorld);
-        var MaxCountOfWorld =int.Parse( SpawnersModule.GetSpawners()
+        var worldSpawner = SpawnersModule.GetSpawners()
             .Where(s => s.Options.Region == idWorld)
-            .FirstOrDefault().Options.Properties[MsfDictKeys.MaxPlayers]);
+            .FirstOrDefault();
+        if (worldSpawner == null)
+        {
+            return false;
+        }
+        var MaxCountOfWorld =int.Parse(worldSpawner.Options.Properties[MsfDictKeys.MaxPlayers]);
         foreach (var zoneserver in zones)
         {
             count += zoneserver.OnlineCount;

@@ -98,6 +98,7 @@ namespace Game.Tests
             _master.Command("mserver world remove World3");
             Assert.Equal(new[] { "World1:0/200", "World2:0/200" }, Worlds());
             PumpUntil(() => Request(teleport).Response.AsString() == "Zone was not found", "World3's zone gone");
+            Assert.Equal("Zone not found: WorldId: World3 NameZone: Level1", Request(MessageHelper.Create(101, "Level1,World3,False,1.0")).Response.AsString());
             Assert.Equal("Zone not found: WorldId: World1 NameZone: Level9", Request(MessageHelper.Create(101, "Level9,World1,True,1.0")).Response.AsString());
         }
 
