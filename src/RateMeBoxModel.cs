@@ -77,6 +77,7 @@ public class RateMeBoxModel : DictionaryModel
     /// button.
     /// </summary>
     public void OnClickStar1(){
+		_rateStar = 1;
 	
 		Star1 = true;
 		Star2 = false;
@@ -87,6 +88,7 @@ public class RateMeBoxModel : DictionaryModel
 	}
     	 		
 	public void OnClickStar2(){
+		_rateStar = 2;
 
 		Star1 = true;
 		Star2 = true;
@@ -97,6 +99,7 @@ public class RateMeBoxModel : DictionaryModel
     }
     	 		
 	public void OnClickStar3(){
+		_rateStar = 3;
 
 		Star1 = true;
 		Star2 = true;
@@ -108,8 +111,8 @@ public class RateMeBoxModel : DictionaryModel
     }
     	 		
 	/// <summary>
-	/// Only the four- and five-star handlers set _rateStar, and that value decides whether
-	/// GoToStore opens the store.
+	/// Every star handler sets _rateStar, and only a value of 4 or 5 makes
+	/// GoToStore open the store.
 	/// </summary>
 	public void OnClickStar4(){
 

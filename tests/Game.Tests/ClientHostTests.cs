@@ -322,8 +322,9 @@ namespace Game.Tests
             ann.Type("call HallModel OnClickShowRateMe");
             ann.WaitFor("[show] RateMeBoxModel");
             ann.Type("call RateMeBoxModel OnClickStar5");
+            ann.Type("call RateMeBoxModel OnClickStar2");
             ann.Type("call RateMeBoxModel OnClickRate");
-            ann.WaitFor("[Amplitude] [action] take_reward rate_value=5");
+            ann.WaitFor("[Amplitude] [action] take_reward rate_value=2");
             ann.WaitFor("[hide] RateMeBoxModel");
             ann.WaitFor("[notice] +");
 
