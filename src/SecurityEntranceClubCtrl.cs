@@ -29,11 +29,15 @@ public class SecurityEntranceClubCtrl : MonoBehaviour
     private void OnEnable()
     {
         ClientNetworkManager.OnInitAllServices += OnInitAllServices;
+        if (_services != null)
+            _services.GetService<IClientReceiver>().OnSyncInventory += ChangeInventory;
     }
 
     private void OnDisable()
     {
         ClientNetworkManager.OnInitAllServices -= OnInitAllServices;
+        if (_services != null)
+            _services.GetService<IClientReceiver>().OnSyncInventory -= ChangeInventory;
     }
 
     /// <summary>
@@ -42,6 +46,8 @@ public class SecurityEntranceClubCtrl : MonoBehaviour
     /// </summary>
     void OnInitAllServices(IServices services)
     {
+        if (_services != null)
+            _services.GetService<IClientReceiver>().OnSyncInventory -= ChangeInventory;
         _services = services;
         _services.GetService<IClientReceiver>().OnSyncInventory += ChangeInventory;
     }
@@ -88,6 +94,9 @@ public class SecurityEntranceClubCtrl : MonoBehaviour
                 lockBubble.gameObject.SetActive(true);
                 lockBubble.Find("Count").GetComponent<TextMeshPro>().text = storeData.AccessLikes.ToString();
             }
+            teleportBubble.gameObject.SetActive(false);
+            teleportButton.GetComponent<BoxCollider2D>().enabled = false;
+            _teleportButtonRenderer.material = _defaultMaterial;
         }
         else
         {
@@ -122,6 +131,9 @@ public class SecurityEntranceClubCtrl : MonoBehaviour
                 lockBubble.gameObject.SetActive(true);
                 lockBubble.Find("Count").GetComponent<TextMeshPro>().text = storeData.AccessLikes.ToString();
             }
+            teleportBubble.gameObject.SetActive(false);
+            teleportButton.GetComponent<BoxCollider2D>().enabled = false;
+            _teleportButtonRenderer.material = _defaultMaterial;
         }
         else
         {
