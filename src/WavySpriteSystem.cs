@@ -1,5 +1,6 @@
  using Unity.Entities;
 using UnityEngine;
+using System.Collections.Generic;
 /// <summary>
 /// Drives the sway of every entity that has a WavySpriteComponent, Transform and SpriteRenderer by
 /// writing per-frame values into each renderer's materials.
@@ -15,6 +16,7 @@ public class WavySpriteSystem : ComponentSystem {
     private float _rotationStrength;
     private float _rotAmount;
     private Vector2 _realPivot;
+    private readonly Dictionary<WavySpriteComponent, Vector3> _waveStates = new Dictionary<WavySpriteComponent, Vector3>();
     private readonly float _waveDissipationRn = .5f;
     private int _foliageShakeProp;
     private readonly float _waveFrictionRn = .5f;
@@ -41,8 +43,13 @@ public class WavySpriteSystem : ComponentSystem {
             var spriteRenderers = _componentGroup.GetComponentArray<SpriteRenderer>();
             var renderer = spriteRenderers[i];
             var wavySpriteComponent = _componentGroup.GetComponentArray<WavySpriteComponent>()[i];
-            // The wave state fields are shared across all sprites in the loop, so each sprite
-            // continues from the values the previous one left behind.
+            // Each sprite keeps its own wave state and resolves its own ranges before use.
+            RecalculateValues(wavySpriteComponent);
+            Vector3 state;
+            _waveStates.TryGetValue(wavySpriteComponent, out state);
+            _waveForce = state.x;
+            _waveScew = state.y;
+            _rotAmount = state.z;
             _waveForce += deltaTime;
             wavySpriteComponent.Time += deltaTime;
             _waveScew += _waveForce;
@@ -55,6 +62,7 @@ public class WavySpriteSystem : ComponentSystem {
             // A skew of exactly zero counts as negative, mirroring the pivot to the left.
             var dir = _waveScew > 0 ? 1 : -1;
             var yRot = CalculateRotationAmount(friction, wavySpriteComponent);
+            _waveStates[wavySpriteComponent] = new Vector3(_waveForce, _waveScew, _rotAmount);
             // Converts the Euler angles from degrees to radians for the shader.
             var angle = .0174532924f * trans.rotation.eulerAngles;
             _realPivot = new Vector2(wavySpriteComponent.rotationPivot.x * dir, wavySpriteComponent.rotationPivot.y);
@@ -70,9 +78,6 @@ public class WavySpriteSystem : ComponentSystem {
                 material.SetVector(_foliageRotationProp, rotInfo);
                 material.SetVector(_foliageTransformRotationProp, angle);
             }
-            // Ranges are resolved after the material update, so the first sprite of the first
-            // frame uses zero friction, dissipation, bending, speed and strength.
-            RecalculateValues(wavySpriteComponent);
         }
     }
 
