@@ -18,8 +18,8 @@ public class test23 : MonoBehaviour
     public void Save(EmojiItem item)
     {
         string data = JsonUtility.ToJson(item);
-        // Written under Application.dataPath with the same name that Load reads back.
-        File.WriteAllText(Application.dataPath + "/Filename.txt", data);
+        // Written under Application.persistentDataPath with the same name that Load reads back.
+        File.WriteAllText(Application.persistentDataPath + "/Filename.txt", data);
     }
 
     public void Load()
@@ -27,7 +27,7 @@ public class test23 : MonoBehaviour
         // A fresh instance is made on each load; JsonUtility cannot construct a ScriptableObject
         // itself, so FromJsonOverwrite fills it instead.
         item = ScriptableObject.CreateInstance<EmojiItem>();
-        JsonUtility.FromJsonOverwrite(File.ReadAllText(Application.dataPath + "/Filename.txt"), item);
+        JsonUtility.FromJsonOverwrite(File.ReadAllText(Application.persistentDataPath + "/Filename.txt"), item);
     }
 
     // Update is called once per frame
