@@ -15,7 +15,7 @@ namespace Game.Tests
     /// <summary>
     /// The client's jobs as the README starts them: the master (with -spawnZones, which spawns the zone servers) and
     /// clients, each a child process driven through its console: consent, main menu, log in, enter a world, hall and
-    /// name box (C1), then each job's typed commands (C2-C11).
+    /// name box, then each job's typed commands.
     /// </summary>
     public class ClientHostTests : IDisposable
     {
@@ -37,7 +37,7 @@ namespace Game.Tests
             Directory.Delete(_run, true);
         }
 
-        /// <summary>C1, and the hall (C3): two players see each other, chat, and are told of a smile, which the history lists.</summary>
+        /// <summary>The start and the hall: two players see each other, chat, and are told of a smile, which the history lists.</summary>
         [Fact]
         public void TwoClientsComeIntoTheHallSeeEachOtherChatAndAreToldOfASmile()
         {
@@ -60,7 +60,7 @@ namespace Game.Tests
             ann.Type("call ChatBoxModel Close");
             ann.WaitFor("[hide] ChatBoxModel");
 
-            // A heart from Ann, off the spot both arrived on, to Bob, who has not moved (C5): both are told, and Ann's history lists it.
+            // A heart from Ann, off the spot both arrived on, to Bob, who has not moved: both are told, and Ann's history lists it.
             Walk(ann, -1f, 0f, 1f);
             ann.Type($"drop 103 {bobId}");
             ann.WaitFor(l => l.StartsWith("[notice] Ann ") && l.EndsWith(" Bob"));
@@ -80,9 +80,9 @@ namespace Game.Tests
             Poll(ann, "players", bobId + " player", @"\((\d\d|[6-9])(\.\d)?,-3\)");
         }
 
-        /// <summary>C2: the options in the hall and in the menu, reset progress, logout, and continue after a restart.</summary>
+        /// <summary>The options in the hall and in the menu, reset progress, logout, and continue after a restart.</summary>
         [Fact]
-        public void C2OptionsResetTheProgressAndAfterALogoutTheMenuContinuesTheGame()
+        public void OptionsResetTheProgressAndAfterALogoutTheMenuContinuesTheGame()
         {
             StartMaster();
             string device = Guid.NewGuid().ToString();
@@ -129,9 +129,9 @@ namespace Game.Tests
             again.WaitFor(l => Regex.IsMatch(l, @"^\[spawn\] \d+\* player ""Ann""|^\[name\] \d+ Ann$"));
         }
 
-        /// <summary>C4: the coin lists and the offers; crystals bought with rubies and the special offer with crystals, while the billing stand-in refuses the in-app ones.</summary>
+        /// <summary>The coin lists and the offers; crystals bought with rubies and the special offer with crystals, while the billing stand-in refuses the in-app ones.</summary>
         [Fact]
-        public void C4TheStoreListsItsTabsSellsForInGameCurrencyAndTheInAppPurchasesAreRefused()
+        public void TheStoreListsItsTabsSellsForInGameCurrencyAndTheInAppPurchasesAreRefused()
         {
             StartMaster();
             (Child ann, _) = EnterTheHall("Ann");
@@ -153,11 +153,11 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// C5: a heart dropped on the dancing bot (first seen walking), emoji bought on the shelf (one and a pack), sold (one and all),
-        /// a slot bought, edit mode through a sync. The smile on a player is in the first test, on an object in C10's.
+        /// A heart dropped on the dancing bot (first seen walking), emoji bought on the shelf (one and a pack), sold (one and all),
+        /// a slot bought, edit mode through a sync. The smile on a player is in the first test, on an object in the world's.
         /// </summary>
         [Fact]
-        public void C5EmojiGoToABotAreBoughtAndSoldASlotIsBoughtAndEditModeHoldsThroughASync()
+        public void EmojiGoToABotAreBoughtAndSoldASlotIsBoughtAndEditModeHoldsThroughASync()
         {
             StartMaster();
             (Child ann, _) = EnterTheHall("Ann");
@@ -190,9 +190,9 @@ namespace Game.Tests
             Poll(ann, "view InventoryModel", "InventoryModel {", @"Items=\[7\]");
         }
 
-        /// <summary>C6: a name bought in the booth, parts previewed, one bought and then the rest, the avatar changed as a player coming later sees it.</summary>
+        /// <summary>A name bought in the booth, parts previewed, one bought and then the rest, the avatar changed as a player coming later sees it.</summary>
         [Fact]
-        public void C6TheWardrobeSellsANameAndThePartsPreviewedAndTheAvatarChanges()
+        public void TheWardrobeSellsANameAndThePartsPreviewedAndTheAvatarChanges()
         {
             StartMaster();
             (Child ann, string annId) = EnterTheHall("Ann");
@@ -227,7 +227,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C7MissionsGiveTheirRewardsAreSkippedShowMoreInfoJoinAQuestAndLevelUp()
+        public void MissionsGiveTheirRewardsAreSkippedShowMoreInfoJoinAQuestAndLevelUp()
         {
             StartMaster();
             (Child ann, _) = EnterTheHall("Ann");
@@ -267,7 +267,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C8BonusesAreTakenAndChangedBySpinsFreeAndPaidAndTheSlotMachineGivesARandomOne()
+        public void BonusesAreTakenAndChangedBySpinsFreeAndPaidAndTheSlotMachineGivesARandomOne()
         {
             StartMaster();
             (Child ann, _) = EnterTheHall("Ann");
@@ -303,7 +303,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C9TutorialPagesRateMeAndTheRefusedVideoAndFacebookSignIn()
+        public void TutorialPagesRateMeAndTheRefusedVideoAndFacebookSignIn()
         {
             StartMaster();
             (Child ann, _) = EnterTheHall("Ann");
@@ -341,7 +341,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C10TheWorldsCheckInsObjectsSoundsTeleportsAndBinoculars()
+        public void TheWorldsCheckInsObjectsSoundsTeleportsAndBinoculars()
         {
             _zones = "Level1,Level2";
             StartMaster();
@@ -373,7 +373,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void C11TheSdksGetTheEventsAndTheLogsAreWrittenInTheClientsFolder()
+        public void TheSdksGetTheEventsAndTheLogsAreWrittenInTheClientsFolder()
         {
             string device = Guid.NewGuid().ToString();
             Child client = Start(new[] { "client", "--device", device });

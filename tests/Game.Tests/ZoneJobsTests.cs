@@ -20,7 +20,7 @@ namespace Game.Tests
     using Path = System.IO.Path;
 
     /// <summary>
-    /// The zone server's jobs that run by themselves (JOBS S9–S14): the host's zone scene on a copy of data/ in this process,
+    /// The zone server's jobs that run by themselves: the host's zone scene on a copy of data/ in this process,
     /// its clock stepped by the test (a minute in sixty frames), the host's master in a child process, and players that are
     /// bare clients joining through the master. The jobs a player's message drives are in ZonePlayerJobsTests.cs.
     /// </summary>

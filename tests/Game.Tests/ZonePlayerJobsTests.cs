@@ -13,7 +13,7 @@ namespace Game.Tests
     using Object = UnityEngine.Object;
 
     /// <summary>
-    /// The zone server's jobs a player's message drives (JOBS S2–S8), on the same zone, master and bare clients as the
+    /// The zone server's jobs a player's message drives, on the same zone, master and bare clients as the
     /// timed jobs: each message as the client's transmitter sends it.
     /// </summary>
     public partial class ZoneJobsTests
@@ -139,7 +139,7 @@ namespace Game.Tests
             Client ann = Join();
             Client bob = Join();
 
-            // S6: avatar, name, rate me, social connect, rewarded video, check-in.
+            // Profile edits: avatar, name, rate me, social connect, rewarded video, check-in.
             ann.Network.Send(1005, new ChangeAvatarMessage { NetId = ann.Player.NetId, HeadId = 202, BodyId = 302, LegsId = 401, VehicleId = 501 });
             _master.PumpUntil(() => bob.Of<ChangeAvatarMessageNotification>().Any(m => m.SenderNetId == ann.Player.NetId && m.HeadId == 202), "the new avatar");
             _master.PumpUntil(() => Stored(ann, new ObservableDictionaryInt(1)).Pairs.Any(p => p.Value == 302), "the avatar kept");
@@ -156,7 +156,7 @@ namespace Game.Tests
                 ann.Of<AddCurrencyMessage>().Where(m => m.NetId == ann.Player.NetId).Select(m => ((CurrencyTypes)m.CurrencyType, m.count)));
             _master.PumpUntil(() => Stored(ann, new ObservableInt(9)).Value == 5, "the rating kept");
 
-            // S7: the skins of all (1017 → 1015), one player's skin (1023 → 1009), the inventory (1018 → 1012), the init data (1029).
+            // Queries: the skins of all (1017 → 1015), one player's skin (1023 → 1009), the inventory (1018 → 1012), the init data (1029).
             bob.Network.Send(1017, new EmptyMessage());
             bob.Network.Send(1023, new GetSkinPlayerMessage { PlayerNetId = ann.Player.NetId });
             bob.Network.Send(1018, new GetInventoryPlayerMessage { PlayerNetId = ann.Player.NetId });
