@@ -35,25 +35,25 @@ namespace Game
             _bonusEventsManager = _services.GetService<IBonusEventsManager>();
             _bonusEventsSettings = _serverManager.GetServerSettings.BonusEventsSettings;
 
-            NetworkServer.RegisterHandler(500, OnMoveNetObjects);
-            NetworkServer.RegisterHandler(1001, OnSendSmile);
-            NetworkServer.RegisterHandler(1005, OnSendChangeAvatar);
-            NetworkServer.RegisterHandler(1003, OnCheckin);
-            NetworkServer.RegisterHandler(1010, OnBuyItem);
-            NetworkServer.RegisterHandler(1011, OnSellItem);
-            NetworkServer.RegisterHandler(1014, BotDataRequest);
-            NetworkServer.RegisterHandler(1017, OnGetOtherPlayerSkins);
-            NetworkServer.RegisterHandler(1018, OnGetInventoryPlayer);
-            NetworkServer.RegisterHandler(1006, OnChangePlayerName);
-            NetworkServer.RegisterHandler(1020, OnRewardedVideoFinished);
-            NetworkServer.RegisterHandler(1022, OnTeleportPlayerToAnotherZone);
-            NetworkServer.RegisterHandler(1023, OnGetPlayerSkin);
-            NetworkServer.RegisterHandler(1024, OnSocialConnect);
-            NetworkServer.RegisterHandler(1025, OnCharacterTeleport);
-            NetworkServer.RegisterHandler(1019, OnActionObject);
-            NetworkServer.RegisterHandler(1029, OnGetDataInitPlayer);
-            NetworkServer.RegisterHandler(1030, OnGetData);
-            NetworkServer.RegisterHandler(1031, OnReteMe);
+            NetworkServer.RegisterHandler(MsgTypes.MoveSingle, OnMoveNetObjects);
+            NetworkServer.RegisterHandler(MsgTypes.SendSmile, OnSendSmile);
+            NetworkServer.RegisterHandler(MsgTypes.ChangeAvatar, OnSendChangeAvatar);
+            NetworkServer.RegisterHandler(MsgTypes.CheckIn, OnCheckin);
+            NetworkServer.RegisterHandler(MsgTypes.BuyItem, OnBuyItem);
+            NetworkServer.RegisterHandler(MsgTypes.SellItem, OnSellItem);
+            NetworkServer.RegisterHandler(MsgTypes.BotData, BotDataRequest);
+            NetworkServer.RegisterHandler(MsgTypes.GetOtherPlayerSkins, OnGetOtherPlayerSkins);
+            NetworkServer.RegisterHandler(MsgTypes.GetInventoryPlayer, OnGetInventoryPlayer);
+            NetworkServer.RegisterHandler(MsgTypes.ChangePlayerName, OnChangePlayerName);
+            NetworkServer.RegisterHandler(MsgTypes.OnRewardedVideoFinished, OnRewardedVideoFinished);
+            NetworkServer.RegisterHandler(MsgTypes.TeleportToAnotherZone, OnTeleportPlayerToAnotherZone);
+            NetworkServer.RegisterHandler(MsgTypes.GetPlayerSkin, OnGetPlayerSkin);
+            NetworkServer.RegisterHandler(MsgTypes.OnSocialConnect, OnSocialConnect);
+            NetworkServer.RegisterHandler(MsgTypes.CharacterTeleport, OnCharacterTeleport);
+            NetworkServer.RegisterHandler(MsgTypes.ActionObjectData, OnActionObject);
+            NetworkServer.RegisterHandler(MsgTypes.GetDataInitPlayer, OnGetDataInitPlayer);
+            NetworkServer.RegisterHandler(MsgTypes.DataMessage, OnGetData);
+            NetworkServer.RegisterHandler(MsgTypes.OnReteMe, OnReteMe);
         }
 
         private void OnGetData(NetworkMessage netMsg)
