@@ -52,7 +52,7 @@ namespace Game
                 EndTutorial = endTutroial,
                 NameUser = userName
             };
-            NetworkServer.SendToClient(connId, 1029, dataMessage);
+            NetworkServer.SendToClient(connId, MsgTypes.GetDataInitPlayer, dataMessage);
         }
         /// <summary>
         /// Keys and values are read from the same dictionary with no change in between, so
@@ -67,7 +67,7 @@ namespace Game
             };
 
             // Sent even when nothing moved, giving clients an empty batch each tick.
-            NetworkServer.SendToAll(501, messageMove);
+            NetworkServer.SendToAll(MsgTypes.MoveMultiple, messageMove);
             // Clearing after the send means each position is broadcast once; anything added after
             // the arrays were built but before this clear would be lost.
             _serverManager.MovedNetObjects.Clear();
@@ -82,7 +82,7 @@ namespace Game
                 ObjectId = objectId,
                 NonPlayer = nonPlayer
             };
-            NetworkServer.SendToAll(1008, smileMessage);
+            NetworkServer.SendToAll(MsgTypes.SendSmileNotification, smileMessage);
         }
 
         //Server->Client
@@ -109,7 +109,7 @@ namespace Game
                 Names = playerNames.ToArray(),
                 NetIds = netIds.ToArray()
             };
-            NetworkServer.SendToClient(connId, 1007, playerNamesMessage);
+            NetworkServer.SendToClient(connId, MsgTypes.GetOtherPlayerNames, playerNamesMessage);
         }
         
         /// <summary>
@@ -132,14 +132,14 @@ namespace Game
             {
                 HeadId = headId, BodyId = bodyId, LegsId = legsId, VehicleId = vehicleId, Success = success, SenderNetId = sender
             };
-            NetworkServer.SendToAll(1009, changeAvatarMessage);
+            NetworkServer.SendToAll(MsgTypes.SendChangeAvatarNotification, changeAvatarMessage);
         }
 
         void IServerTransmitter.SendChangePlayerName(uint playerNetId, string newName)
         {
             var changePlayerNameMessage = new ChangePlayerNameMessage {PlayerName = newName, NetId = playerNetId};
 
-            NetworkServer.SendToAll(1006, changePlayerNameMessage);
+            NetworkServer.SendToAll(MsgTypes.ChangePlayerName, changePlayerNameMessage);
         }
 
         //Server->Clients
@@ -148,20 +148,20 @@ namespace Game
             // Challenge state 0 means started, 1 finished and 2 completed by one player; all three
             // share message id 1004.
             var messages = new ChallengeMessage {ChallengeId = challengeId, ChallengeState = 0};
-            NetworkServer.SendToAll(1004, messages);
+            NetworkServer.SendToAll(MsgTypes.Challange, messages);
         }
 
         void IServerTransmitter.SendChallengeFinish(int challengeId)
         {
             var messages = new ChallengeMessage {ChallengeId = challengeId, ChallengeState = 1};
-            NetworkServer.SendToAll(1004, messages);
+            NetworkServer.SendToAll(MsgTypes.Challange, messages);
         }
 
         void IServerTransmitter.SendChallengeCompleted(uint playerNetId, int challengeId)
         {
             var messages = new ChallengeMessage
                 {ChallengeId = challengeId, ChallengeState = 2, CompletedPlayer = playerNetId};
-            NetworkServer.SendToAll(1004, messages);
+            NetworkServer.SendToAll(MsgTypes.Challange, messages);
         }
 
         //Server->Client
@@ -177,7 +177,7 @@ namespace Game
                 EquipmentType = equipmentType,
                 PlayerNetId = playerNetId
             };
-            NetworkServer.SendToAll(1012, dataMessage);
+            NetworkServer.SendToAll(MsgTypes.SyncInventory, dataMessage);
         }
 
         void IServerTransmitter.SendEffect(uint targetNetId, uint senderNetId, int effectId, int effectState)
@@ -189,19 +189,19 @@ namespace Game
                 EffectState = effectState,
                 SenderNetId = senderNetId
             };
-            NetworkServer.SendToAll(1013, messages);
+            NetworkServer.SendToAll(MsgTypes.Effect, messages);
         }
 
         void IServerTransmitter.SendBotData(int connId, uint botNetId, BotDataMessage.BotData data)
         {
             var message = new BotDataMessage {BotNetId = botNetId, Data = data};
-            NetworkServer.SendToClient(connId, 1014, message);
+            NetworkServer.SendToClient(connId, MsgTypes.BotData, message);
         }
 
         void IServerTransmitter.SendAllBotData(uint botNetId, BotDataMessage.BotData data)
         {
             var message = new BotDataMessage {BotNetId = botNetId, Data = data};
-            NetworkServer.SendToAll(1014, message);
+            NetworkServer.SendToAll(MsgTypes.BotData, message);
         }
 
         //Server->Client
@@ -223,19 +223,19 @@ namespace Game
             }
 
             var message = new OtherPlayerSkinsMessage {Skins = skins.ToArray()};
-            NetworkServer.SendToClient(connId, 1015, message);
+            NetworkServer.SendToClient(connId, MsgTypes.SendOtherPlayerSkins, message);
         }
 
         void IServerTransmitter.SendOnAddCurrency(uint netId, CurrencyTypes currencyType, int count)
         {
             AddCurrencyMessage message = new AddCurrencyMessage {NetId = netId, CurrencyType = (byte) currencyType, count = count};
-            NetworkServer.SendToAll(1016, message);
+            NetworkServer.SendToAll(MsgTypes.OnAddCurrency, message);
         }
 
         void IServerTransmitter.SendActionObject(int id, byte[] data)
         {
             var message = new ActionObjectMessage {Id = id, Data = data};
-            NetworkServer.SendToAll(1019, message);
+            NetworkServer.SendToAll(MsgTypes.ActionObjectData, message);
         }
 
         void IServerTransmitter.SendTeleportPosition(uint netId, Vector2 position)
@@ -245,7 +245,7 @@ namespace Game
                 PlayerNetId = netId,
                 Postion = position
             };
-            NetworkServer.SendToAll(1021, message);
+            NetworkServer.SendToAll(MsgTypes.TeleportPosition, message);
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace Game
                 NetId = netId,
                 EventData = data
             };
-            NetworkServer.SendToAll(1026, messages);
+            NetworkServer.SendToAll(MsgTypes.NetObjectEvent, messages);
         }
 
         /// <summary>
@@ -339,9 +339,9 @@ namespace Game
             };
             
             if (connId == -1)
-                NetworkServer.SendToAll(1027, message);
+                NetworkServer.SendToAll(MsgTypes.SharesData, message);
             else
-                NetworkServer.SendToClient(connId, 1027, message);
+                NetworkServer.SendToClient(connId, MsgTypes.SharesData, message);
         }
         
         #region ServerSide SendingData
@@ -350,7 +350,7 @@ namespace Game
         void IServerTransmitter.SendUpdateNetworkObjects()
         {
             var message = new EmptyMessage();
-            NetworkServer.SendToAll(1028, message);
+            NetworkServer.SendToAll(MsgTypes.UpdateNetworkObjects, message);
         }
 
         /// <summary>
@@ -360,13 +360,13 @@ namespace Game
         void IServerTransmitter.SendDataToAll(int id, byte[] data)
         {
             var message = new DataMessage {Id = id, Data = data};
-            NetworkServer.SendToAll(1030, message);
+            NetworkServer.SendToAll(MsgTypes.DataMessage, message);
         }
 
         void IServerTransmitter.SendDataToClient(int connId, int id, byte[] data)
         {
             var message = new DataMessage { Id = id, Data = data };
-            NetworkServer.SendToClient(connId, 1030, message);
+            NetworkServer.SendToClient(connId, MsgTypes.DataMessage, message);
         }
         #endregion
     }
