@@ -63,7 +63,7 @@ public class ResetUserEndTutorial : NetworkBehaviour
     /// </summary>
     bool IsLock(IPlayerProfile profile)
     {
-        int countLikes = profile.Inventory.GetCurrencyCount(3);
+        int countLikes = profile.Inventory.GetCurrencyCount((byte)CurrencyTypes.Like);
         if (accessLikes > 0 && countLikes < accessLikes)
             return true;
 

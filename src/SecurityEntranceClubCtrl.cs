@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// Club entrance that stays locked until the local player's count of currency type 3 reaches
+/// Club entrance that stays locked until the local player's count of likes reaches
 /// storeData.AccessLikes; the teleport button only becomes clickable once unlocked.
 /// </summary>
 public class SecurityEntranceClubCtrl : MonoBehaviour
@@ -71,7 +71,7 @@ public class SecurityEntranceClubCtrl : MonoBehaviour
     /// </summary>
     bool IsLock()
     {
-        int count = _services.GetService<IClientManager>().GetPlayerProfile(_services.GetService<IPlayer>().NetId).Inventory.GetCurrencyCount(3);
+        int count = _services.GetService<IClientManager>().GetPlayerProfile(_services.GetService<IPlayer>().NetId).Inventory.GetCurrencyCount((byte)CurrencyTypes.Like);
 
         if (storeData.AccessLikes > 0)
         {

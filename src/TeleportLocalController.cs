@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// Local teleport locked until the player's currency type 3 count reaches accessLikes; Current
+/// Local teleport locked until the player's likes count reaches accessLikes; Current
 /// holds the last teleport that started a jump.
 /// </summary>
 public class TeleportLocalController : MonoBehaviour
@@ -75,7 +75,7 @@ public class TeleportLocalController : MonoBehaviour
     {
         if (_services != null && _services.GetService<IPlayer>() != null)
         {
-            int count = _services.GetService<IClientManager>().GetPlayerProfile(_services.GetService<IPlayer>().NetId).Inventory.GetCurrencyCount(3);
+            int count = _services.GetService<IClientManager>().GetPlayerProfile(_services.GetService<IPlayer>().NetId).Inventory.GetCurrencyCount((byte)CurrencyTypes.Like);
             if (accessLikes > 0)
             {
                 if (count < accessLikes)

@@ -67,7 +67,7 @@ public class TeleportToAnotherZoneController : MonoBehaviour
         // _services is not null-checked here, so this needs OnInitAllServices to have run first.
         if (_services.GetService<IPlayer>() != null)
         {
-            int count = _services.GetService<IClientManager>().GetPlayerProfile(_services.GetService<IPlayer>().NetId).Inventory.GetCurrencyCount(3);
+            int count = _services.GetService<IClientManager>().GetPlayerProfile(_services.GetService<IPlayer>().NetId).Inventory.GetCurrencyCount((byte)CurrencyTypes.Like);
             if (accessLikes > 0)
             {
                 if (count < accessLikes)
