@@ -356,7 +356,7 @@ namespace Game
             // Stored as Base64 MessagePack text in profile property 6; LoadMissionsProfile reads
             // the same property back.
             string data = Convert.ToBase64String(MessagePackSerializer.Serialize(missionsProfile));
-            playerProfile.ProfileMsf.GetProperty<ObservableString>(6).Set(data);
+            playerProfile.ProfileMsf.GetProperty<ObservableString>(ProfileKeys.MissionsData).Set(data);
         }
 
         private IEnumerator LoadMissionsProfile(IPlayer player, Action<PlayerMissionsProfile> loading)
@@ -367,7 +367,7 @@ namespace Game
                 // Reads property 6 without an empty check; an empty or malformed value throws
                 // here.
                 PlayerMissionsProfile mProfile = MessagePackSerializer.Deserialize<PlayerMissionsProfile>(
-                Convert.FromBase64String(playerProfile.ProfileMsf.GetProperty<ObservableString>(6).Value));
+                Convert.FromBase64String(playerProfile.ProfileMsf.GetProperty<ObservableString>(ProfileKeys.MissionsData).Value));
                 UpdatePlayerMissionsProfile(ref mProfile);
                 loading.Invoke(mProfile);
                 yield break;

@@ -75,7 +75,7 @@ namespace Game
                 // pushed later.
                 if (_profileMsf != null)
                 {
-                    _profileMsf.GetProperty<ObservableDictionaryInt>(1).SetValue(0, value); // set head
+                    _profileMsf.GetProperty<ObservableDictionaryInt>(ProfileKeys.EquipmentData).SetValue(0, value); // set head
                 }
             }
         }
@@ -87,7 +87,7 @@ namespace Game
                 _equipmentBodyId = value;
                 if (_profileMsf != null)
                 {
-                    _profileMsf.GetProperty<ObservableDictionaryInt>(1).SetValue(1, value); // set body
+                    _profileMsf.GetProperty<ObservableDictionaryInt>(ProfileKeys.EquipmentData).SetValue(1, value); // set body
                 }
             }
         }
@@ -99,7 +99,7 @@ namespace Game
                 _equipmentLegsId = value;
                 if (_profileMsf != null)
                 {
-                    _profileMsf.GetProperty<ObservableDictionaryInt>(1).SetValue(2, value); // set legs
+                    _profileMsf.GetProperty<ObservableDictionaryInt>(ProfileKeys.EquipmentData).SetValue(2, value); // set legs
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace Game
                 _equipmentVechiclesId = value;
                 if (_profileMsf != null)
                 {
-                    _profileMsf.GetProperty<ObservableDictionaryInt>(1).SetValue(3, value); // set vechicles
+                    _profileMsf.GetProperty<ObservableDictionaryInt>(ProfileKeys.EquipmentData).SetValue(3, value); // set vechicles
                 }
             }
         }

@@ -377,18 +377,18 @@ namespace Game
 	        // (Base64 MessagePack), 7 tutorial flag.
 	        var defaultProfile = new ObservableServerProfile(msfPlayer.Username)
 	        {
-		        new ObservableString(0,""),
+		        new ObservableString(ProfileKeys.UserName,""),
 		        
-		        new ObservableDictionaryInt(1, new Dictionary<int, int>()),
-		        new ObservableDictionaryInt(2, new Dictionary<int, int>()),
-		        new ObservableDictionaryInt(3, new Dictionary<int, int>()),
-		        new ObservableDictionaryInt(4, new Dictionary<int, int>()),
+		        new ObservableDictionaryInt(ProfileKeys.EquipmentData, new Dictionary<int, int>()),
+		        new ObservableDictionaryInt(ProfileKeys.InventoryCurrencyData, new Dictionary<int, int>()),
+		        new ObservableDictionaryInt(ProfileKeys.InventoryEmojiData, new Dictionary<int, int>()),
+		        new ObservableDictionaryInt(ProfileKeys.InventoryEquipmentData, new Dictionary<int, int>()),
 		        
-		        new ObservableInt(5, 0),//SlotInventoryCounter
-				new ObservableString(6, ""),
-		        new ObservableInt(7, 0),
-		        new ObservableString(8, ""),
-		        new ObservableInt(9, 0)
+		        new ObservableInt(ProfileKeys.SlotInventoryCount, 0),//SlotInventoryCounter
+				new ObservableString(ProfileKeys.MissionsData, ""),
+		        new ObservableInt(ProfileKeys.EndTutorial, 0),
+		        new ObservableString(ProfileKeys.BonusEvents, ""),
+		        new ObservableInt(ProfileKeys.RateMe, 0)
 	        };
 
 
@@ -411,24 +411,24 @@ namespace Game
 		        
 		        // An empty missions string is replaced by the default missions profile serialized
 		        // with MessagePack and encoded in Base64.
-		        if (string.IsNullOrEmpty(defaultProfile.GetProperty<ObservableString>(6).Value))
+		        if (string.IsNullOrEmpty(defaultProfile.GetProperty<ObservableString>(ProfileKeys.MissionsData).Value))
 		        {
 			        var missionsManager = _services.GetService<IMissionsManager>();
 			        var missionsManaagProfile = missionsManager.GetDefaultMissionsProfile();
 			        
 			        var b64 = Convert.ToBase64String(MessagePackSerializer.Serialize(missionsManaagProfile));
 			        Debug.Log("DEFAULT: "+b64);
-			        defaultProfile.GetProperty<ObservableString>(6).Set(b64);
+			        defaultProfile.GetProperty<ObservableString>(ProfileKeys.MissionsData).Set(b64);
 
 
 		        }
 		        // The bonus-events string gets the same treatment as the missions string above.
-		        if (string.IsNullOrEmpty(defaultProfile.GetProperty<ObservableString>(8).Value))
+		        if (string.IsNullOrEmpty(defaultProfile.GetProperty<ObservableString>(ProfileKeys.BonusEvents).Value))
 		        {
 			        var b64Bonus = Convert.ToBase64String(MessagePackSerializer.Serialize(
 				        _services.GetService<IBonusEventsManager>().GetDefaultPlayerBonusEventsProfile));
 			        Debug.Log("DEFAULT: " + b64Bonus);
-			        defaultProfile.GetProperty<ObservableString>(8).Set(b64Bonus);
+			        defaultProfile.GetProperty<ObservableString>(ProfileKeys.BonusEvents).Set(b64Bonus);
 		        }
 
 		        
@@ -440,7 +440,7 @@ namespace Game
 		        var player = CreateDebugGuestPlayer(out tmpPlayer, msfPlayer.Connection, msfPlayer.Username.GetHashCode(),defaultProfile);
 
 		        //SetDefaultProfile Custom
-		        var nameProperty = defaultProfile.GetProperty<ObservableString>(0);
+		        var nameProperty = defaultProfile.GetProperty<ObservableString>(ProfileKeys.UserName);
 		        var name = nameProperty.Value;
 		        
 		        
@@ -460,7 +460,7 @@ namespace Game
 		        
 		        // Only a stored value of exactly 1 marks the tutorial as finished. Any other value
 		        // leaves the flag unchanged.
-		        if (defaultProfile.GetProperty<ObservableInt>(7).Value == 1)
+		        if (defaultProfile.GetProperty<ObservableInt>(ProfileKeys.EndTutorial).Value == 1)
 		        {
 			        playerProfile.TutrorialEnd = true;
 		        }
@@ -590,13 +590,13 @@ namespace Game
 
                 if (profile.ProfileMsf != null)
                 {
-				    if (!string.IsNullOrEmpty(profile.ProfileMsf.GetProperty<ObservableString>(6).Value))
+				    if (!string.IsNullOrEmpty(profile.ProfileMsf.GetProperty<ObservableString>(ProfileKeys.MissionsData).Value))
 				    {
 					    var missionsManager = _services.GetService<IMissionsManager>();
 					    var missionsManaagProfile = missionsManager.GetDefaultMissionsProfile();
 			        
 					    var b64 = Convert.ToBase64String(MessagePackSerializer.Serialize(missionsManaagProfile));
-					    profile.ProfileMsf.GetProperty<ObservableString>(6).Set(b64);
+					    profile.ProfileMsf.GetProperty<ObservableString>(ProfileKeys.MissionsData).Set(b64);
 
 
 				    }

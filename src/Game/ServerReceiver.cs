@@ -298,7 +298,7 @@ namespace Game
                     {
                         if (profileInventory.GetSlotOnEmojiId(msg.IdItem) == null)
                             if (profile.ProfileMsf != null)
-                                profile.ProfileMsf.GetProperty<ObservableDictionaryInt>(3)
+                                profile.ProfileMsf.GetProperty<ObservableDictionaryInt>(ProfileKeys.InventoryEmojiData)
                                     .Remove(msg.IdItem);
 
                         var playerActionEjectSmile = new PlayerActionSellEmoji
@@ -332,7 +332,7 @@ namespace Game
 
                         profileInventory.AddResource(currencyResource);
                         if (profile.ProfileMsf != null)
-                            profile.ProfileMsf.GetProperty<ObservableDictionaryInt>(3)
+                            profile.ProfileMsf.GetProperty<ObservableDictionaryInt>(ProfileKeys.InventoryEmojiData)
                                 .Remove(msg.IdItem);
 
                         isAccessSell = true;
@@ -361,7 +361,7 @@ namespace Game
                     if (profile.ProfileMsf != null)
                     {
                         Debug.Log("DELETEMSF");
-                    profile.ProfileMsf.GetProperty<ObservableDictionaryInt>(3).Remove(msg.IdItem);
+                    profile.ProfileMsf.GetProperty<ObservableDictionaryInt>(ProfileKeys.InventoryEmojiData).Remove(msg.IdItem);
                 }
                     
 
@@ -697,7 +697,7 @@ namespace Game
                 player.SetName(msg.PlayerName);
                 var profile = _serverManager.GetPlayerProfile(player.NetId);
                 if (profile.ProfileMsf != null) 
-                    profile.ProfileMsf.GetProperty<ObservableString>(0).Set(msg.PlayerName);
+                    profile.ProfileMsf.GetProperty<ObservableString>(ProfileKeys.UserName).Set(msg.PlayerName);
 
                 _serverTransmitter.SendChangePlayerName(player.NetId, msg.PlayerName);
             }
@@ -722,7 +722,7 @@ namespace Game
 
                 var profile = _serverManager.GetPlayerProfile(player.NetId);
                 if (profile.ProfileMsf != null) 
-                    profile.ProfileMsf.GetProperty<ObservableInt>(9).Set(msg.Rating);
+                    profile.ProfileMsf.GetProperty<ObservableInt>(ProfileKeys.RateMe).Set(msg.Rating);
 
                 if (profile.ProfileMsf != null) 
                     profile.UserMsf.AccountInfo.Properties.Add("rateme", msg.Rating.ToString());
