@@ -102,9 +102,11 @@ namespace Game.Tests
             Buy(ann, new BuyItemMessage { StoreId = 804, IndexInStore = 0, InAppId = "", Type = GameResourceTypes.Сurrency }, coins: 100, crystals: -10);
             Buy(ann, new BuyItemMessage { StoreId = (int)TimeBonusTypes.Random, IdItem = 1510, Type = GameResourceTypes.SpinSlotMachine }, crystals: -5);
             Assert.True(Bonuses(ann).RndBonuse.BonusIndex >= 0);
-            // The campaign's first mission skipped for 10 crystals: the level it finishes pays 10.
+            // The campaign's first mission skipped for 10 crystals: the level it finishes pays 10 (a sync for each).
+            int skipSyncs = ann.Of<SyncInventoryPlayeMessage>().Count() + 2;
             Buy(ann, new BuyItemMessage { MissionId = 1301, IsPack = true, Type = GameResourceTypes.None });
-            _master.PumpUntil(() => MissionsSent(ann).WaitRewardMissions.Contains(1301) && MissionsSent(ann).Level == 2, "the mission skipped");
+            _master.PumpUntil(() => MissionsSent(ann).WaitRewardMissions.Contains(1301) && MissionsSent(ann).Level == 2
+                && ann.Of<SyncInventoryPlayeMessage>().Count() == skipSyncs, "the mission skipped");
             Buy(ann, new BuyItemMessage { StoreId = 808, Type = GameResourceTypes.None, StoreType = StoreItemTypes.ChangeName }, crystals: -20);
             Buy(ann, new BuyItemMessage { StoreId = 809, Type = GameResourceTypes.None, StoreType = StoreItemTypes.Observation }, crystals: -15);
             Buy(ann, new BuyItemMessage { StoreId = -1, IndexInShares = 1, InAppId = "", Type = GameResourceTypes.None }, coins: 100, crystals: -30);
