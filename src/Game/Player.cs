@@ -64,6 +64,7 @@ namespace Game
                 // network id.
                 IPlayerProfile profile = new PlayerProfile((int)netId, Services);
                 Services.GetService<IGameAnalytics>().Inventory = profile.Inventory;
+                // Waits frame by frame until the client manager is registered.
                 while (!Services.HasService<IClientManager>())
                 {
                     yield return new WaitForEndOfFrame();
@@ -72,12 +73,6 @@ namespace Game
                 Services.GetService<IClientManager>().LinkPlayerProfile(netId, profile);
                 if (isLocalPlayer)
                 {
-                    // Waits frame by frame until the client manager is registered.
-                    while (!Services.HasService<IClientManager>())
-                    {
-                        yield return new WaitForEndOfFrame();
-                    }
-
                     Services.GetService<IClientManager>().LocalPlayerNetId = netId;
 
                     // A saved key named after the scene prefix before "_" skips random spawning
