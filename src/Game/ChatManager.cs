@@ -16,7 +16,7 @@ namespace Game
         void IChatManager.ApplyData(IPlayer sender, byte[] data)
         {
             var chatMessage = MessagePackSerializer.Deserialize<ChatMessage>(data);
-            if (chatMessage == null)
+            if (chatMessage == null || chatMessage.SenderNetId != sender.NetId)
             {
                 return;
             }

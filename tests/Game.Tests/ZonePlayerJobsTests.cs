@@ -204,11 +204,13 @@ namespace Game.Tests
             Data(ann, DataMessageTypes.ChangeBonusReward, BitConverter.GetBytes((int)TimeBonusTypes.Hour));
             _master.PumpUntil(() => Bonuses(ann).TimeBonuses[0].Spins == 0, "the hour link rerolled");
 
-            // Chat: a private line reaches its receiver only, a public one everybody.
-            byte[] Line(uint to, byte channel) => MessagePackSerializer.Serialize(new ChatMessage { SenderNetId = ann.Player.NetId, ReceiverNetId = to, Text = "hi", Channel = channel });
-            Data(ann, DataMessageTypes.ChatMessage, Line(bob.Player.NetId, (byte)ChatChannels.Private));
-            Data(ann, DataMessageTypes.ChatMessage, Line(0, 0));
-            _master.PumpUntil(() => bob.Of<DataMessage>().Count(m => m.Id == PacketTypes.Chat) == 2 && ann.Of<DataMessage>().Any(m => m.Id == PacketTypes.Chat), "the chat");
+            // Chat: a private line reaches its receiver only, a public one everybody, a line naming another sender nobody.
+            byte[] Line(uint from, uint to, byte channel) => MessagePackSerializer.Serialize(new ChatMessage { SenderNetId = from, ReceiverNetId = to, Text = "hi", Channel = channel });
+            Data(ann, DataMessageTypes.ChatMessage, Line(bob.Player.NetId, ann.Player.NetId, (byte)ChatChannels.Private));
+            Data(ann, DataMessageTypes.ChatMessage, Line(ann.Player.NetId, bob.Player.NetId, (byte)ChatChannels.Private));
+            Data(ann, DataMessageTypes.ChatMessage, Line(ann.Player.NetId, 0, 0));
+            _master.PumpUntil(() => bob.Of<DataMessage>().Count(m => m.Id == PacketTypes.Chat) == 2 &&
+                ann.Of<DataMessage>().Any(m => m.Id == PacketTypes.Chat && MessagePackSerializer.Deserialize<ChatMessage>(m.Data).ReceiverNetId == 0), "the chat");
             Assert.Single(ann.Of<DataMessage>(), m => m.Id == PacketTypes.Chat);
         }
 
