@@ -248,6 +248,13 @@ public class GameModule : ServerModuleBehaviour
     /// </summary>
     public virtual void HandleTeleportRequest(IIncommingMessage message)
     {
+        // Only a zone server teleports its player.
+        if (!RoomsModule.GetAllRooms().Any(r => r.Peer == message.Peer))
+        {
+            message.Respond("Only a zone may teleport a player", ResponseStatus.Unauthorized);
+            return;
+        }
+
         var request = message.Deserialize(new TeleportRequestPacket());
         var user = AuthModule.GetLoggedInUser(request.Username);
         var peer = user.Peer;

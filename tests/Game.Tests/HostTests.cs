@@ -89,8 +89,11 @@ namespace Game.Tests
             PumpUntil(() => _master.Printed("Room registered: Level1") == 3, "World3's zone");
             Assert.Equal(new[] { "World1:0/200", "World2:0/200", "World3:0/200" }, Worlds());
 
-            // As GamesRoom.TeleportPlayerToAnotherZone asks (100); the client then takes the access (102).
+            // As GamesRoom.TeleportPlayerToAnotherZone asks (100): refused from a player, answered once it registers a room (32006); the client then takes the access (102).
             IMessage teleport = MessageHelper.Create(100, new TeleportRequestPacket { Username = account.Username, WorldId = "World3", ZoneName = "Level1", Position = "1,2,0" });
+            Assert.Equal(ResponseStatus.Unauthorized, Request(teleport).Status);
+            var room = new RoomOptions { Name = "Test", Properties = { [MsfDictKeys.Region] = "Test", [GameModule.ZoneNameKey] = "Test" } };
+            Assert.Equal(ResponseStatus.Success, Request(MessageHelper.Create(32006, room)).Status);
             Assert.Equal(ResponseStatus.Success, Request(teleport).Status);
             RoomAccessPacket access = Request(MessageHelper.Create(102)).Response.Deserialize(new RoomAccessPacket());
             Assert.Equal(("World3", "1,2,0", "Level1_Client"), (access.Properties[MsfDictKeys.Region], access.Properties[GameModule.ZonePosition], access.SceneName));
