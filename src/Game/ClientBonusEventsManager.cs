@@ -166,13 +166,14 @@ namespace Game {
                     }
                 }
 
-                // A BonusIndex crossing zero in either direction marks a random bonus being
-                // granted or taken.
-                if (oldPlayerBonusEventProfile.RndBonuse.BonusIndex < 0 && newPlayerBonusEventProfile.RndBonuse.BonusIndex >= 0) {
-                    OnRandomBonusReceived?.Invoke(newPlayerBonusEventProfile.RndBonuse.BonusPatternId, newPlayerBonusEventProfile.RndBonuse.BonusIndex, newPlayerBonusEventProfile.RndSpins);
-                } else if (oldPlayerBonusEventProfile.RndBonuse.BonusIndex >= 0 && newPlayerBonusEventProfile.RndBonuse.BonusIndex < 0) {
-                    OnBonusTaken?.Invoke(TimeBonusTypes.Random, newPlayerBonusEventProfile.RndBonuse.BonusPatternId, oldPlayerBonusEventProfile.RndBonuse.BonusIndex);
-                }
+            }
+
+            // A BonusIndex crossing zero in either direction marks a random bonus being
+            // granted or taken.
+            if (oldPlayerBonusEventProfile.RndBonuse.BonusIndex < 0 && newPlayerBonusEventProfile.RndBonuse.BonusIndex >= 0) {
+                OnRandomBonusReceived?.Invoke(newPlayerBonusEventProfile.RndBonuse.BonusPatternId, newPlayerBonusEventProfile.RndBonuse.BonusIndex, newPlayerBonusEventProfile.RndSpins);
+            } else if (oldPlayerBonusEventProfile.RndBonuse.BonusIndex >= 0 && newPlayerBonusEventProfile.RndBonuse.BonusIndex < 0) {
+                OnBonusTaken?.Invoke(TimeBonusTypes.Random, newPlayerBonusEventProfile.RndBonuse.BonusPatternId, oldPlayerBonusEventProfile.RndBonuse.BonusIndex);
             }
         }
 
