@@ -28,7 +28,7 @@ namespace Game
         public event Action<float> OnProgress;
 
         /// <summary>
-        /// The request runs as a coroutine and the callback is invoked once for every attempt.
+        /// The request runs as a coroutine and the callback is invoked once, with the bundle or the error.
         /// </summary>
         void IResourcesLoader.LoadBundle(string url, int version, Action<AssetBundle, string> result)
         {
@@ -51,8 +51,7 @@ namespace Game
         private IEnumerator GetAssetBundle(string url, Action<AssetBundle, string> result, int version = 0)
         {
             AssetBundle bundle;
-            // A failed download is retried without any delay or limit until a bundle arrives. The
-            // callback gets the error on each failure.
+            // A failed download ends the load: the callback gets the error once.
             do
             {
                 var bundleWww = WWW.LoadFromCacheOrDownload(url, version);
@@ -75,6 +74,7 @@ namespace Game
                 {
                     result(null, bundleWww.error);
                     Debug.LogError("Asset bundle loading error::" + bundleWww.error);
+                    yield break;
                 }
             } while (bundle == null);
         }
