@@ -53,10 +53,9 @@ public class PlayerProfilesModule : ServerModuleBehaviour
                 switch (data.item.Result.GameResourceType)
                 {
                     case GameResourceTypes.Equipment:
-                        // Equipment is stored as equipment type to item Id, so two inventory items
-                        // of the same EquipmentType throw on Add.
-                        inventoryequipmentData.Add((int) ((ItemBodyPart) data.item.Result).EquipmentType,
-                            ((ItemBodyPart) data.item.Result).Id);
+                        // Equipment is stored as item Id to equipment type, as the zone reads it.
+                        inventoryequipmentData.Add(((ItemBodyPart) data.item.Result).Id,
+                            (int) ((ItemBodyPart) data.item.Result).EquipmentType);
                         break;
                     case GameResourceTypes.Emoji:
                         inventoryEmojiData.Add(((EmojiItem) data.item.Result).Id, data.count);
